@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component: attaching it adds no behaviour.
+/// </summary>
+public class DebugHotkeys : MonoBehaviour {
+}

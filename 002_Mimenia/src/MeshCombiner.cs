@@ -1,0 +1,68 @@
+using UnityEngine;
+
+/// <summary>
+/// Rebuilds this object's mesh whenever the set of filters in Meshes changes. A reordered list with
+/// the same members does not trigger a rebuild.
+/// </summary>
+[RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
+public class MeshCombiner : MonoBehaviour {
+    public MeshFilter[] Meshes = {};
+
+    [SerializeField]
+    [HideInInspector]
+    MeshFilter[] prevMeshes = {};
+
+    void OnValidate()
+    {
+        bool dirty = false;
+
+        // Membership is checked in both directions, and null entries are ignored, so a rebuild
+        // happens only on an added or removed filter.
+        if (prevMeshes.Length != Meshes.Length)
+        {
+            dirty = true;
+        }
+        else
+        {
+            foreach (MeshFilter filter in prevMeshes)
+            {
+                if (filter != null && Meshes.IndexOf(filter) < 0)
+                {
+                    dirty = true;
+                    break;
+                }
+            }
+
+            if (!dirty)
+            {
+                foreach (MeshFilter filter in Meshes)
+                {
+                    if (filter != null && prevMeshes.IndexOf(filter) < 0)
+                    {
+                        dirty = true;
+                        break;
+                    }
+                }
+            }
+        }
+
+        if (dirty)
+        {
+            prevMeshes = Meshes.ToArray();
+
+            var mesh = new Mesh();
+            var combine = new CombineInstance[Meshes.Length];
+
+            for (var i = 0; i < Meshes.Length; ++i)
+            {
+                combine[i].mesh = Meshes[i].sharedMesh;
+                // World-space matrices place each source mesh in the combined mesh where it sits
+                // in the scene.
+                combine[i].transform = Meshes[i].transform.localToWorldMatrix;
+            }
+
+            GetComponent<MeshFilter>().mesh = mesh;
+            GetComponent<MeshFilter>().mesh.CombineMeshes(combine);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace Mimenia.SDK.Entities
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	internal class SettingCategoryGlobal : Attribute { }
+}

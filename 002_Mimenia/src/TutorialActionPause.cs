@@ -1,0 +1,5 @@
+using Mimenia.SDK.Tutorial;
+
+public class TutorialActionPause : TutorialAction
+{
+}
