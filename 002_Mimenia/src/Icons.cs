@@ -1,0 +1,10 @@
+public enum Icons
+{
+	area,
+	basket,
+	citizen,
+	coinIcon,
+	goodsIcon,
+	hand,
+	handPoint
+}

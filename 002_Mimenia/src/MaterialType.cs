@@ -1,0 +1,4 @@
+public enum MaterialType : byte
+{
+	Grayscale
+}

@@ -1,0 +1,7 @@
+namespace Mimenia.SDK.BannerRouter
+{
+	public enum FileParam
+	{
+		PERCENT
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Mimenia.SDK.Config
+{
+	[Flags]
+	public enum PlatformTypes
+	{
+	}
+}

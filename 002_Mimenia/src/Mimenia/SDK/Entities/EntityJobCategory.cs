@@ -1,0 +1,6 @@
+namespace Mimenia.SDK.Entities
+{
+	public enum EntityJobCategory
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Mimenia.SDK.Items
+{
+	public enum ItemCategory : byte
+	{
+		None,
+		Currency,
+		Resource
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Mimenia.SDK.Items
+{
+	public delegate void PlayerItemsHandlerVisual(int _id, int _count, GameObject _object, DisplayType _type, bool _isFirstItem);
+}

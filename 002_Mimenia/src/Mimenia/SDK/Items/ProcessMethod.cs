@@ -1,0 +1,14 @@
+namespace Mimenia.SDK.Items
+{
+	public enum ProcessMethod
+	{
+		Truncate,
+		Reject,
+		NoCheck,
+		Normal,
+		Experience,
+		Discard,
+		Forced,
+		Ignore
+	}
+}

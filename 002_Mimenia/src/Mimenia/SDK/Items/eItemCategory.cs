@@ -1,0 +1,7 @@
+namespace Mimenia.SDK.Items
+{
+	public enum eItemCategory
+	{
+		Equipment
+	}
+}

@@ -1,0 +1,7 @@
+namespace Mimenia.SDK.Networking
+{
+	public enum ServerModeName
+	{
+		CHECK_PROFILE
+	}
+}

@@ -1,0 +1,8 @@
+namespace Mimenia.SDK.Networking
+{
+	public enum StoreParamName
+	{
+		UserId,
+		UID
+	}
+}

@@ -1,0 +1,4 @@
+namespace Mimenia.SDK
+{
+	public delegate void PlayerLevelHandler();
+}

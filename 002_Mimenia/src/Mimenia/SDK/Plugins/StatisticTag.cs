@@ -1,0 +1,35 @@
+namespace Mimenia.SDK.Plugins
+{
+	public enum StatisticTag
+	{
+		NONE,
+		Test,
+		RUN,
+		HARVEST,
+		SELL,
+		SHOP,
+		UPGRADE_STORAGE,
+		TRANSFER_IN,
+		INCOME_VIA_GEMS,
+		BONUS_LEVELUP,
+		BONUS_ADMIN,
+		SPEEDUP,
+		SPEEDUP_FESTIVAL,
+		Festival,
+		GarbageClick,
+		CLICKER,
+		CLICKER_EXPERIENCE,
+		QUEST,
+		Quest,
+		CBQuest,
+		QUEST_MOB,
+		QUEST_MOB_SPECIAL,
+		QUEST_SHIP,
+		REPAIR_SHIP,
+		QUEST_STATION,
+		QUEST_TRANING,
+		Order,
+		Train,
+		TrainPlus
+	}
+}

@@ -1,0 +1,9 @@
+namespace Mimenia.SDK
+{
+	public enum QuestState
+	{
+		Active,
+		Complete,
+		Done
+	}
+}

@@ -1,0 +1,7 @@
+namespace Mimenia.SDK.Quests
+{
+	public enum QuestRewardType : byte
+	{
+		Items
+	}
+}

@@ -1,0 +1,7 @@
+namespace Mimenia.SDK.Quests
+{
+	public enum QuestTaskType : byte
+	{
+		Items_Get
+	}
+}

@@ -1,0 +1,13 @@
+namespace Mimenia.SDK.Quests
+{
+	public enum QuestType : byte
+	{
+		Board,
+		Boat,
+		Citizen,
+		Railway,
+		BUILD,
+		CLICKER,
+		RemindBee
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+namespace Mimenia.SDK.Tools
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public class HideInEditorAttribute : PropertyAttribute
+	{
+	}
+}

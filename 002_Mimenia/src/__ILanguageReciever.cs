@@ -1,0 +1,4 @@
+public interface __ILanguageReciever
+{
+	void ChangedLanguage(LanguageCode _code);
+}

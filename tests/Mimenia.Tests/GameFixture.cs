@@ -1,0 +1,46 @@
+// Starts the game as the host does, on a PlayerPrefs file of its own, and drives it through the host's commands.
+using System;
+using System.IO;
+using System.Linq;
+using Mimenia.Host;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Mimenia.Tests
+{
+	public sealed class GameFixture : IDisposable
+	{
+		public readonly StringWriter Output = new StringWriter();
+		public readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "mimenia-test-" + Guid.NewGuid().ToString("N") + ".prefs.json");
+		public Game Game { get; private set; }
+
+		public GameFixture()
+		{
+			UnityEngine.Debug.Quiet = true;
+			UnityEngine.Debug.Logged.Clear();
+			PlayerPrefs.FilePath = PrefsFile;
+			Game = Game.Start(Output);
+		}
+
+		public string Run(params string[] commands)
+		{
+			Output.GetStringBuilder().Clear();
+			foreach (string c in commands)
+				Game.Execute(c);
+			return Output.ToString();
+		}
+
+		public string[] Errors
+		{
+			get { return UnityEngine.Debug.Logged.Where(l => l.Key == LogType.Error || l.Key == LogType.Exception).Select(l => l.Value).ToArray(); }
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			if (File.Exists(PrefsFile))
+				File.Delete(PrefsFile);
+		}
+	}
+}
