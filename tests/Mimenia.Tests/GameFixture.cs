@@ -13,14 +13,14 @@ namespace Mimenia.Tests
 	{
 		public readonly StringWriter Output = new StringWriter();
 		public readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "mimenia-test-" + Guid.NewGuid().ToString("N") + ".prefs.json");
-		public Game Game { get; private set; }
+		public Host.Game Game { get; private set; }
 
 		public GameFixture()
 		{
 			UnityEngine.Debug.Quiet = true;
 			UnityEngine.Debug.Logged.Clear();
 			PlayerPrefs.FilePath = PrefsFile;
-			Game = Game.Start(Output);
+			Game = Host.Game.Start(Output);
 		}
 
 		public string Run(params string[] commands)
