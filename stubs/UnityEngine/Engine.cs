@@ -354,10 +354,10 @@ namespace UnityEngine
 		internal static bool Call(Object target, string name, params object[] args)
 		{
 			MethodInfo m = FindMethod(target.GetType(), name, args.Length);
-			if (m == null && args.Length > 0)
+			if (m == null)
 			{
-				m = FindMethod(target.GetType(), name, 0);
-				args = new object[0];
+				m = FindMethod(target.GetType(), name, args.Length > 0 ? 0 : 1);
+				args = args.Length > 0 ? new object[0] : new object[1];
 			}
 			if (m == null)
 				return false;

@@ -1,0 +1,7 @@
+namespace Mimenia.SDK.Entities
+{
+	public class ComponentAnimatorSettings : ComponentSettingsBase
+	{
+		public string DefaultState = "idle";
+	}
+}

@@ -1,0 +1,13 @@
+namespace Mimenia.SDK.Entities
+{
+	public class EntityStatic : EntityBase
+	{
+		public ComponentMapObjectData Map { get; protected set; }
+
+		protected override void Init()
+		{
+			base.Init();
+			Map = GetData<ComponentMapObjectData>();
+		}
+	}
+}
