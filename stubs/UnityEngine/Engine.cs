@@ -29,7 +29,7 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		static readonly List<ScriptableObject> scriptables = new List<ScriptableObject>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
-		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		// Runs one frame of the given length in seconds.
 		public static void Step(float deltaTime)
@@ -339,7 +339,7 @@ namespace UnityEngine
 		// A message of that name (and that many arguments) on the type or one of its bases, public or not.
 		internal static MethodInfo FindMethod(Type type, string name, int argCount)
 		{
-			string key = type.AssemblyQualifiedName + ":" + name + ":" + argCount;
+			(Type, string, int) key = (type, name, argCount);
 			MethodInfo found;
 			if (methods.TryGetValue(key, out found))
 				return found;
