@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Plugins.Yandex;
 using Mimenia.SDK;
 using Mimenia.SDK.Quests;
 using Mimenia.SDK.Items;

@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Mimenia.SDK;
+using Mimenia.SDK.Quests;
 using UnityEngine;
 
 // The game's data, loaded on first use from Resources (002_Mimenia/Resources/<name>.json):
-// "Items", "Entities" and "Generators" hold a database, its settings as fields and its entries
+// "Items", "Entities", "Generators" and "Tasks" hold a database, its settings as fields and its entries
 // under "entries", each entry an object of its fields with "id" and "name"; "Levels" holds the
 // fields of PlayerExperience ("levels"). A missing file gives an empty database.
 public static class DataManager
@@ -12,11 +13,13 @@ public static class DataManager
 	public const string ItemsPath = "Items";
 	public const string EntitiesPath = "Entities";
 	public const string GeneratorsPath = "Generators";
+	public const string TasksPath = "Tasks";
 	public const string LevelsPath = "Levels";
 
 	private static ItemDatabase _items;
 	private static EntityDatabase _entities;
 	private static GeneratorDatabase _generators;
+	private static TaskDatabase _tasks;
 	private static PlayerExperience _levelData;
 
 	public static ItemDatabase items
@@ -49,6 +52,16 @@ public static class DataManager
 		}
 	}
 
+	public static TaskDatabase tasks
+	{
+		get
+		{
+			if (_tasks == null)
+				_tasks = LoadDatabase<TaskDatabase, TaskData>(TasksPath, (TaskDatabase db) => _tasks = db);
+			return _tasks;
+		}
+	}
+
 	public static PlayerExperience levelData
 	{
 		get
@@ -72,6 +85,7 @@ public static class DataManager
 		_items = null;
 		_entities = null;
 		_generators = null;
+		_tasks = null;
 		if (_levelData != null)
 			UnityEngine.Object.Destroy(_levelData.gameObject);
 		_levelData = null;
@@ -91,6 +105,8 @@ public static class DataManager
 			database = entities;
 		else if (typeof(GeneratorData).IsAssignableFrom(_type))
 			database = generators;
+		else if (typeof(TaskData).IsAssignableFrom(_type))
+			database = tasks;
 
 		if (database == null)
 			return null;

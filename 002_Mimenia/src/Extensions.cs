@@ -283,6 +283,13 @@ public static partial class Extensions
 		return null;
 	}
 
+	// Icons: the sprite of the icon, from Resources "Icons/<name>" (a blank sprite when the art is
+	// missing).
+	public static Sprite GetSprite(this Icons _icon)
+	{
+		return Resources.Load<Sprite>("Icons/" + _icon.ToString());
+	}
+
 	// Destroys the list's entries and anything else under it, and forgets them.
 	public static void DestroyChildren(this GUIList _list)
 	{

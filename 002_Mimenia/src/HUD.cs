@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Mimenia.SDK.Player;
 
 using Mimenia.SDK.Items;
 using System.Collections;

@@ -72,7 +72,7 @@ public class QuestActionPutReward : TutorialAction
         if (CollectMode == QuestActions.AutoCollectMode.AutoOpen)
         {
             GUIManager.Instance.GetWindow<QuestsInterface>().OnThisClosed += OnQuestClosed;
-            QuestsInterface.Show(quest.Orders, reward: true);
+            QuestsInterface.Show(quest.Orders, isSkip: true);
         }
         else
         {

@@ -41,7 +41,7 @@ public class QuestLine : GUIItem
             {
                 // Closes the windows before the objective's own display, so it is not hidden
                 // behind them.
-                GUIManager.Instance.CloseAllWindows(false);
+                Mimenia.SDK.GUI.GUIManager.Instance.CloseAllWindows(false);
                 obj.Show();
             });            
         }

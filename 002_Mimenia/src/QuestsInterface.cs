@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using Mimenia.SDK;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.GUI;
 using System.Collections.Generic;
 using Mimenia.SDK.Plugins;

@@ -48,7 +48,7 @@ public class UIActiveQuest : MonoBehaviour
     private void GUIManager_OnWindowOpened(WindowBase obj = null)
     {
         // Cut-scene windows leave the list visible.
-        if (obj != null && (obj.Settings & WindowSettings.CutScene) > 0)
+        if (obj != null && (obj.Settings & WindowBase.WindowSettings.CutScene) > 0)
         {
             return;
         }

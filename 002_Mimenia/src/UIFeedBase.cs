@@ -8,7 +8,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
 using Animator = UnityEngine.Animator;
-using Debug = Mimenia.SDK.Debug;
+using Debug = UnityEngine.Debug;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Mimenia.SDK.HUD.Components;
 using Mimenia.SDK.HUD.MainHUD.Bubbles;
 using Mimenia.SDK.HUD.MainHUD.Bubbles.Components;
-using Mimenia.SDK.Utility;
 using JetBrains.Annotations;
 using Pathfinding;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Mimenia.SDK.Compression;
 using UnityEngine;
 using Mimenia.SDK.Extensions;
 using Mimenia.SDK.Networking.Status;

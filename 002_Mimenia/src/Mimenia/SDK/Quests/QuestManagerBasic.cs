@@ -1,7 +1,6 @@
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Items.PlayerItems;
-using Mimenia.SDK.Quests;
+using static Mimenia.SDK.Items.PlayerItems;
 using Mimenia.SDK.Tools;
 using System;
 using System.Collections.Generic;

@@ -1,17 +1,39 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using Mimenia.SDK.Profiles;
+using Mimenia.SDK.Networking.Status;
 using UnityEngine;
 
 namespace Mimenia.SDK.SocialPlatforms
 {
 	// The social sign-in. Nobody is signed in until SignIn is called: player and id stay null.
+	// Facebook is not here: a login asked through FacebookLogin waits until SignIn, invites and
+	// posts are only recorded, and there are no friends until FriendsLoaded gives them.
 	public class SocialManager : MonoBehaviour
 	{
 		[Serializable]
 		public class SocialData
 		{
+			public enum SaveStatus
+			{
+				Available,
+				Unknown,
+				Unavailable,
+				WaitingForResponse
+			}
+
+			public delegate void ServerResponseHandler(SocialData _data, SaveStatus _status);
+
 			public string id;
 			public string name;
 			public string email;
+
+			// Whether this player has a profile on the server; Unknown until CheckSaves answers.
+			[NonSerialized]
+			public SaveStatus Status = SaveStatus.Unknown;
+
+			public event ServerResponseHandler OnServerResponse;
 
 			public SocialData()
 			{
@@ -23,10 +45,45 @@ namespace Mimenia.SDK.SocialPlatforms
 				name = _name;
 				email = _email;
 			}
+
+			// Asks the profile server for this player's profile. Without a server (or a
+			// SocialManager in the scene to run the request) the answer is Unavailable at once.
+			public void CheckSaves()
+			{
+				if (Status == SaveStatus.WaitingForResponse)
+					return;
+
+				if (!ServerStatus.Available || instance == null || string.IsNullOrEmpty(id))
+				{
+					Answer(SaveStatus.Unavailable);
+					return;
+				}
+
+				Status = SaveStatus.WaitingForResponse;
+				instance.StartCoroutine(CheckSavesRoutine());
+			}
+
+			private IEnumerator CheckSavesRoutine()
+			{
+				var check = new RemoteProfiles.Check(id);
+				yield return check.Run();
+				Answer(check.Found ? SaveStatus.Available : SaveStatus.Unavailable);
+			}
+
+			private void Answer(SaveStatus _status)
+			{
+				Status = _status;
+				if (OnServerResponse != null)
+					OnServerResponse(this, _status);
+			}
 		}
+
+		public static SocialManager instance;
 
 		// Raised with true after a sign-in, with false after a sign-out.
 		public static event Action<bool> OnLogin;
+
+		public static event Action<List<SocialData>> OnFriendsLoaded;
 
 		// The signed-in player, or null.
 		public static SocialData player { get; private set; }
@@ -36,18 +93,96 @@ namespace Mimenia.SDK.SocialPlatforms
 			get { return player != null ? player.id : null; }
 		}
 
+		public static bool facebookLoggedIn
+		{
+			get { return player != null; }
+		}
+
+		// The signed-in player's friends; empty until FriendsLoaded.
+		public static List<SocialData> friends = new List<SocialData>();
+
+		// What was asked of Facebook and not answered: invites sent and levels posted.
+		public static int AppRequests { get; private set; }
+		public static readonly List<int> PostedLevels = new List<int>();
+
+		private static readonly List<Action> pendingLogins = new List<Action>();
+
+		void Awake()
+		{
+			instance = this;
+		}
+
+		void OnDestroy()
+		{
+			if (instance == this)
+				instance = null;
+		}
+
 		public static void SignIn(SocialData _player)
 		{
 			player = _player;
 			if (OnLogin != null)
 				OnLogin(player != null);
+
+			if (player == null)
+				return;
+
+			var logins = new List<Action>(pendingLogins);
+			pendingLogins.Clear();
+			foreach (var callback in logins)
+				callback.Execute();
 		}
 
 		public static void SignOut()
 		{
 			player = null;
+			friends = new List<SocialData>();
 			if (OnLogin != null)
 				OnLogin(false);
+		}
+
+		// Runs _onLogin once a player is signed in: at once when one is, else after SignIn.
+		public static void FacebookLogin(Action _onLogin)
+		{
+			if (facebookLoggedIn)
+			{
+				_onLogin.Execute();
+				return;
+			}
+
+			Debug.Log("SocialManager: Facebook login asked; nobody signs in here until SignIn.");
+			if (_onLogin != null)
+				pendingLogins.Add(_onLogin);
+		}
+
+		// The friends list arrived.
+		public static void FriendsLoaded(List<SocialData> _friends)
+		{
+			friends = _friends ?? new List<SocialData>();
+			if (OnFriendsLoaded != null)
+				OnFriendsLoaded(friends);
+		}
+
+		// The invite-friends request.
+		public static void AppRequest()
+		{
+			AppRequests++;
+			Debug.Log("SocialManager: invite request recorded.");
+		}
+
+		public static void FacebookPostLevelUp(int _level)
+		{
+			PostedLevels.Add(_level);
+			Debug.Log("SocialManager: level " + _level + " post recorded.");
+		}
+
+		// Hands the player's photo to _onLoaded; there are no photos here, so it is a blank texture.
+		public void LoadIcon(SocialData _data, Action<Texture> _onLoaded)
+		{
+			if (_data == null || _onLoaded == null)
+				return;
+
+			_onLoaded(new Texture2D(1, 1));
 		}
 	}
 }

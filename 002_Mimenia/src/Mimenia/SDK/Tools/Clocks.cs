@@ -8,10 +8,20 @@ namespace Mimenia.SDK.Tools
 		private static long totalTimeLoaded;
 		private static float totalTimeLoadedAt;
 
-		// Seconds since 1970-01-01 UTC by the real clock.
+		private static long startedAt;
+		private static float lastRealtime = float.MaxValue;
+
+		// Seconds since 1970-01-01 UTC: the real clock when the game starts, then moving with the game's own time.
 		public static long time
 		{
-			get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+			get
+			{
+				float now = UnityEngine.Time.realtimeSinceStartup;
+				if (now < lastRealtime)
+					startedAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (long)now;
+				lastRealtime = now;
+				return startedAt + (long)now;
+			}
 		}
 
 		// Seconds played: the value last set (from the save) plus the run time since then.

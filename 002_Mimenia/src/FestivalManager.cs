@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using Mimenia.SDK;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Tools;
+using UnityEngine;
+
+// The festival market: goods bought from the festival (restocked at set hours or for gems) and
+// goods sold to it, paid in coins once the export time has passed.
+public class FestivalManager : MonoBehaviour
+{
+	// An item of the festival's stock, marked once bought.
+	public class ItemFlagged : Item
+	{
+		public bool IsBought;
+
+		public ItemFlagged(int _id, int _count) : base(_id, _count)
+		{
+		}
+	}
+
+	public static FestivalManager Instance;
+
+	[Tooltip("Уровень, с которого открывается фестиваль")]
+	public int Level = 8;
+	public List<int> RestockHours = new List<int> { 0, 8, 16 };
+	public int SpeedPrice = 5;
+	public int StockCount = 4;
+	[Tooltip("Секунд экспорта на единицу товара")]
+	public float SecondsPerItem = 30f;
+	public float BuyPriceRate = 1.5f;
+	public float SellPriceRate = 1.2f;
+
+	public List<ItemFlagged> Items = new List<ItemFlagged>();
+
+	// The coins of the last sale and the Clocks time they are ready at.
+	private Item pendingCoins;
+	private long pendingTime;
+
+	public bool IsAvailable
+	{
+		get { return Player.Current != null && Player.Current.level >= Level && Player.Current.Quests.FestivalIsRepaired; }
+	}
+
+	private void Awake()
+	{
+		Instance = this;
+	}
+
+	// A new stock of StockCount items the player can produce.
+	public void GenerateItems()
+	{
+		Items.Clear();
+		var ids = new List<int>();
+		foreach (var entry in ItemDatabase.instance.entries)
+		{
+			var data = entry as ItemData;
+			if (data != null && data.Category != ItemCategory.Currency && data.CanBeProduced(Player.Current))
+				ids.Add(data.id);
+		}
+		while (ids.Count > 0 && Items.Count < StockCount)
+		{
+			var index = UnityEngine.Random.Range(0, ids.Count);
+			Items.Add(new ItemFlagged(ids[index], UnityEngine.Random.Range(1, 6)));
+			ids.RemoveAt(index);
+		}
+	}
+
+	public Item GetBuyPrice(ItemFlagged _item)
+	{
+		var price = Mathf.Max(1, Mathf.RoundToInt(_item.Data.BasicPrice * BuyPriceRate * (int)_item.Count));
+		return new Item(Player.Current.Items.Coins.id, price);
+	}
+
+	public Item GetSellPrice(Item _item)
+	{
+		var price = Mathf.Max(1, Mathf.RoundToInt(_item.Data.BasicPrice * SellPriceRate * (int)_item.Count));
+		return new Item(Player.Current.Items.Coins.id, price);
+	}
+
+	public float GetWaitTime(List<Item> _items)
+	{
+		var count = 0;
+		foreach (var item in _items)
+			count += (int)item.Count;
+		return count * SecondsPerItem;
+	}
+
+	// Pays the price in coins and takes the item; _free skips the payment.
+	public bool Buy(ItemFlagged _item, bool _free)
+	{
+		if (_item == null || _item.IsBought)
+			return false;
+		var items = Player.Current.Items;
+		if (!items.CanAddItems(new List<Item> { _item }, ProcessMethod.Reject))
+			return false;
+		if (!_free && !items.RemoveItem(GetBuyPrice(_item), null, StatisticTag.Festival))
+			return false;
+		items.AddItem(new Item(_item.id, (int)_item.Count), null, StatisticTag.Festival, ProcessMethod.NoCheck);
+		_item.IsBought = true;
+		return true;
+	}
+
+	// Takes the goods; their coins are ready after GetWaitTime. Only one sale runs at a time.
+	public bool Sell(List<Item> _items)
+	{
+		if (_items == null || _items.Count == 0 || pendingCoins != null)
+			return false;
+		var items = Player.Current.Items;
+		if (!items.CanRemoveItems(_items))
+			return false;
+		var coins = 0;
+		foreach (var item in _items)
+			coins += (int)GetSellPrice(item).Count;
+		items.RemoveItems(_items, null, StatisticTag.Festival);
+		pendingCoins = new Item(items.Coins.id, coins);
+		pendingTime = Clocks.time + (long)GetWaitTime(_items);
+		return true;
+	}
+
+	// The coins of the sale, once its time has passed.
+	public bool GetReward(Item _item)
+	{
+		if (pendingCoins == null || Clocks.time < pendingTime)
+			return false;
+		Player.Current.Items.AddItem(pendingCoins, null, StatisticTag.Festival, ProcessMethod.NoCheck);
+		pendingCoins = null;
+		return true;
+	}
+}

@@ -1,0 +1,79 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Mimenia.SDK.GUI
+{
+	// A tile of the shop's and the storage's lists: it shows one entity or item, with its count
+	// when it comes from storage.
+	public class ShopItem : GUIItem, IPooledScrollPanelItem
+	{
+		// What a tile shows: a database entry.
+		public abstract class InfoBase
+		{
+			public DatabaseEntry Data;
+		}
+
+		public class Info : InfoBase
+		{
+			// The entry is listed from the storage rather than for sale.
+			public bool FromStorage;
+
+			// The count held, for items of the storage.
+			public int Count;
+
+			public Info(EntityData _entity)
+			{
+				Data = _entity;
+			}
+
+			public Info(ItemData _item)
+			{
+				Data = _item;
+			}
+		}
+
+		// The entity bought last from the shop; the shop clears it when it opens.
+		public static EntityData lastBought;
+
+		[SerializeField]
+		private Image icon;
+
+		[SerializeField]
+		private Text nameText;
+
+		[SerializeField]
+		private Text countText;
+
+		private object entry;
+
+		// The entry on show: an Info.
+		public object Entry
+		{
+			get { return entry; }
+		}
+
+		public void Set(object _info, int _index)
+		{
+			entry = _info;
+			index = _index;
+			var info = _info as Info;
+			if (info == null || info.Data == null)
+			{
+				return;
+			}
+			if (nameText != null)
+			{
+				nameText.text = info.Data.name.Localize();
+			}
+			if (icon != null)
+			{
+				icon.sprite = info.Data.icon;
+			}
+			if (countText != null)
+			{
+				countText.gameObject.SetActive(info.FromStorage && info.Count > 0);
+				countText.text = info.Count.ToString();
+			}
+		}
+	}
+}
