@@ -78,7 +78,7 @@ namespace Mimenia.Host
 					PrintScreen();
 					break;
 				case "quit":
-					output.WriteLine("Quit at " + Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s.");
+					output.WriteLine("Quit at " + UnityEngine.Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s.");
 					Engine.Quit();
 					return false;
 				default:
@@ -121,7 +121,7 @@ namespace Mimenia.Host
 
 		void PrintScreen()
 		{
-			output.WriteLine("Time " + Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s, frame " + Time.frameCount);
+			output.WriteLine("Time " + UnityEngine.Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s, frame " + UnityEngine.Time.frameCount);
 			foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
 				output.WriteLine("  " + text.name + ": " + text.text);
 		}

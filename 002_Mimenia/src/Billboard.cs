@@ -20,8 +20,8 @@ public class Billboard : MonoBehaviour
 		if (_transform == null || _camera == null) return;
 
 		Quaternion rotation = _camera.transform.rotation;
-		if (_vertical) rotation = Quaternion.Euler(0f, rotation.eulerAngles.y, 0f);
-		if (_reverse) rotation = rotation * Quaternion.Euler(0f, 180f, 0f);
+		if (_vertical) rotation = Quaternion.Euler(new Vector3(0f, rotation.eulerAngles.y, 0f));
+		if (_reverse) rotation = rotation * Quaternion.Euler(new Vector3(0f, 180f, 0f));
 		_transform.rotation = rotation;
 	}
 }

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System;
 using Candlelight;
 using Mimenia.SDK;
-using Mimenia.SDK.Db.Tree;
-using Mimenia.SDK.Emulation;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tools;

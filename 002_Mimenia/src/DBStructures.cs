@@ -55,5 +55,5 @@ public class IdAttribute : PropertyAttribute
 public class TypeSwitchAttribute : PropertyAttribute
 {
 	public Type[] types;
-	public TypeSwitchAttribute(Type[] types){this.types = types;}
+	public TypeSwitchAttribute(params Type[] types){this.types = types;}
 }

@@ -1,5 +1,4 @@
 using Mimenia.SDK;
-using Mimenia.SDK.Datas;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Quests;
 using System;

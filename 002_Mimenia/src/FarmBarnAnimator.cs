@@ -1,5 +1,6 @@
 using UnityEngine;using System.Collections;
 using Mimenia.SDK;
+using Random = Mimenia.SDK.Random;
 
 public class FarmBarnAnimator : MonoBehaviour
 {

@@ -20,6 +20,12 @@ public class FarmBarnAnimatorsController : MonoBehaviour, IEntityView
 
 	public EntityFarm Farm { get; private set; }
 
+	// The farm's view this controller sits in.
+	public EntityView View
+	{
+		get { return GetComponentInParent<EntityView>(); }
+	}
+
 	private void Awake()
 	{
 		if (animators == null || animators.Length == 0) animators = GetComponentsInChildren<FarmBarnAnimator>();

@@ -12,6 +12,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 
 using Input = Mimenia.SDK.Input;
+using Random = Mimenia.SDK.Random;
 
 [ExecuteInEditMode]
 public partial class GameCamera : MonoBehaviour {
@@ -1319,7 +1320,7 @@ public partial class GameCamera : MonoBehaviour {
         float prog = 0;
         var zoomStart = zoom;
         while(prog < 1) {
-            SetZoom(Easing.easeInOutSine(zoomStart, _level, prog));
+            SetZoom(Easing.Equations.easeInOutSine(zoomStart, _level, prog));
             prog += Time.deltaTime;
             yield return new WaitForFixedUpdate();
         }

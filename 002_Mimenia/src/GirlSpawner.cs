@@ -6,6 +6,7 @@ using System.Collections;
 using UnityEngine;
 
 using Mimenia.SDK.Road;
+using Path = Mimenia.SDK.Road.Path;
 
 
 /// <summary>

@@ -1,6 +1,5 @@
 using Mimenia.SDK.Entities;
 using UnityEngine;
-using Mimenia.SDK._Attributes;
 
 public class HouseView: MonoBehaviour, IEntityView {
 

@@ -5,8 +5,8 @@ using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tools;
-using Mimenia.SDK.Utils;
 using EntityBase = Mimenia.SDK.Entities.EntityBase;
+using Input = Mimenia.SDK.Input;
 
 /// <summary>
 /// Drop target shown while a building is dragged; the subclasses decide what releasing a building

@@ -1,5 +1,4 @@
 using Mimenia.SDK;
-using Mimenia.SDK.Common;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Fences;
 using Mimenia.SDK.GUI;

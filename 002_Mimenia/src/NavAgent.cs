@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Mimenia.SDK.Entities;
 
 /// <summary>
 /// Wraps a Seeker: queued waypoints are turned into paths one at a time, and IsMoving covers both

@@ -7,7 +7,6 @@ using Mimenia.SDK.GUI;
 using Mimenia.SDK.Monetization;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Tutorial;
-using Mimenia.SDK.UI;
 
 
 /// <summary>

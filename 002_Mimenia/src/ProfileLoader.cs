@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Mimenia.SDK;
 using Mimenia.SDK.SocialPlatforms;
-using Mimenia.SDK.UI;
 
 
 public class ProfileLoader : MonoBehaviour

@@ -5,6 +5,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tools;
 using UnityEngine;
+using Input = Mimenia.SDK.Input;
 
 /// <summary>
 /// Drives a set of child crop or animal animators; animals get scattered yard positions, crops

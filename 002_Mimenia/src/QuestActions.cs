@@ -154,8 +154,8 @@ public class QuestActions : TutorialBranch<TutorialStage>
 			Player.Current.Quests.UpdateProgress(this, _logic);
 	}
 
-	// Moves past finished steps and runs the next condition; when none is left the group is
-	// done and its order moves on.
+	// Moves past finished steps and runs the next one (a condition through Run, any other step
+	// through Activate); when none is left the group is done and its order moves on.
 	public override void TryContinue()
 	{
 		if (!playing)
@@ -170,7 +170,11 @@ public class QuestActions : TutorialBranch<TutorialStage>
 			return;
 		}
 		if (currentStage != null)
+		{
+			// A dialog or another action: it reports back through StateChange when done.
+			currentStage.Activate();
 			return;
+		}
 
 		playing = false;
 		foreach (var stage in Stages)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Text;
 using Mimenia.SDK;
 using UnityEngine;
+using Random = Mimenia.SDK.Random;
 
 public class ReplayManager : PlayerStoredOptional
 {

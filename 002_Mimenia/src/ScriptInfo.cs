@@ -96,7 +96,7 @@ public class ScriptInfo {
     /// </summary>
     /// <param name="_baseClass">Type to search for.</param>
     /// <returns>ScriptInfo (existing or created).</returns>
-    public static ScriptInfo Get(Type _baseClass, bool includeBase) {
+    public static ScriptInfo Get(Type _baseClass, bool includeBase = false) {
         if (scriptSearchIndexer.ContainsKey(_baseClass))
             return scriptSearchIndexer[_baseClass];
         // Cached entries always include the null slot.

@@ -8,6 +8,7 @@ using Mimenia.SDK.GUI;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Storage.UI;
 using JetBrains.Annotations;
+using NotNull = JetBrains.Annotations.NotNullAttribute;
 using UnityEngine;
 using UnityEngine.UI;
 

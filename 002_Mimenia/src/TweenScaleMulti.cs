@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 // The game's squash-and-stretch tween: runs the object's scale through a row of keys (each a
@@ -10,6 +11,8 @@ public class TweenScaleMulti : MonoBehaviour
 	public Vector3[] scales = new Vector3[0];
 
 	protected float time;
+
+	private Action onFinished;
 
 	public static TweenScaleMulti Begin(GameObject _go, float _duration, Vector3 _baseScale, params Vector3[] _scales)
 	{
@@ -35,6 +38,7 @@ public class TweenScaleMulti : MonoBehaviour
 		baseScale = _baseScale;
 		scales = _scales ?? new Vector3[0];
 		time = 0f;
+		onFinished = null;
 		enabled = true;
 		Apply(0f);
 	}
@@ -46,9 +50,18 @@ public class TweenScaleMulti : MonoBehaviour
 		{
 			Apply(1f);
 			enabled = false;
+			Action finished = onFinished;
+			onFinished = null;
+			if (finished != null) finished();
 			return;
 		}
 		Apply(time / duration);
+	}
+
+	// Called once when this run ends; a new Begin drops it.
+	public void SetOnFinished(Action _onFinished)
+	{
+		onFinished = _onFinished;
 	}
 
 	// _factor 0..1 along the keys: with 4 keys, 0.5 lies halfway between the second and third.

@@ -1,5 +1,4 @@
 using Mimenia.SDK;
-using Mimenia.SDK.DataBase;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;

@@ -11,8 +11,6 @@ using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Tools;
-using Mimenia.SDK.Types;
-using Mimenia.SDK.Utils;
 using Mimenia.SDK.Extensions;
 using Mimenia.SDK.Fences;
 

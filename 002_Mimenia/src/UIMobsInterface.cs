@@ -11,6 +11,7 @@ using Mimenia.SDK.Tools;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Quests;
 using Mimenia.SDK.Items;
+using Random = Mimenia.SDK.Random;
 
 public class UIMobsInterface : WindowBase
 {

@@ -5,7 +5,7 @@ using Game.Map;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.UI;
-using static Mimenia.SDK.Extensions;
+using Mimenia.SDK.Extensions;
 
 /// <summary>
 /// The single tutorial pop-up. Show and Hide find it through GUIManager, while NextButton reads the

@@ -67,7 +67,7 @@ public abstract class Vehicle : MonoBehaviour
 	{
 		if (!wiggle || wiggleRoot == null) return;
 		wiggleTime += Time.deltaTime;
-		wiggleRoot.localRotation = Quaternion.Euler(0f, 0f, Mathf.Sin(wiggleTime * wiggleSpeed) * wiggleAngle);
+		wiggleRoot.localRotation = Quaternion.Euler(new Vector3(0f, 0f, Mathf.Sin(wiggleTime * wiggleSpeed) * wiggleAngle));
 	}
 
 	protected virtual void OnDisable()

@@ -1,12 +1,13 @@
-// Stand-in for UnityEngine.Time: game time driven by the Engine's frame loop.
+// Stand-in for UnityEngine.Time: game time driven by the Engine's frame loop. The game's replay player sets the
+// deltas of the frame it plays back, so those can be set here; the next frame sets them again.
 namespace UnityEngine
 {
 	public static class Time
 	{
 		public static float time { get; private set; }
-		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float smoothDeltaTime { get; private set; }
+		public static float deltaTime { get; set; }
+		public static float unscaledDeltaTime { get; set; }
+		public static float smoothDeltaTime { get; set; }
 		public static float timeSinceLevelLoad { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }

@@ -887,7 +887,7 @@ namespace Mimenia.SDK
 			SpecialOfferData = AddComponent<SpecialOfferData>();
 		}
 
-		public void SetEnabled(bool _isEnabled)
+		public void SetEnabled(bool _isEnabled = true)
 		{
 			foreach (var component in Components)
 			{

@@ -1,6 +1,5 @@
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
-using Mimenia.SDK.Shops;
 using Mimenia.SDK.Tools;
 using JetBrains.Annotations;
 using System;

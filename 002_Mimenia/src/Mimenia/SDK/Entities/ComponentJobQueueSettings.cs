@@ -1,7 +1,4 @@
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Map;
-using Mimenia.SDK.Shops;
-using Mimenia.SDK.UI;
 using System.Collections.Generic;
 using UnityEngine;
 

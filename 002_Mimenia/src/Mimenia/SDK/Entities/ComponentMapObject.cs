@@ -1,4 +1,3 @@
-using Mimenia.SDK.Map;
 using UnityEngine;
 
 namespace Mimenia.SDK.Entities {

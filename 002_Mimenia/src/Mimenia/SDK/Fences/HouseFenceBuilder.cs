@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.ItemBox;
 using Pathfinding;
 using UnityEngine;
 using UnityEngine.Events;

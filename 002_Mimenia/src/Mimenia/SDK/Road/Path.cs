@@ -6,7 +6,6 @@ using UnityEngine;
 using Pathfinding;
 using System.Linq;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Purchases;
 
 namespace Mimenia.SDK.Road
 {

@@ -1,7 +1,5 @@
 using Mimenia.SDK.Buildings;
 using Mimenia.SDK.Fences;
-using Mimenia.SDK.Towns;
-using Mimenia.SDK.UI;
 using Pathfinding;
 using System;
 using System.Collections;

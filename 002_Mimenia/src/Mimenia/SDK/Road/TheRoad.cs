@@ -1,5 +1,4 @@
 using Mimenia.SDK;
-using Mimenia.SDK.Core;
 using Mimenia.SDK.GUI;
 using Pathfinding;
 using System;
