@@ -106,7 +106,7 @@ public class CitizenSpawner : MonoBehaviour
 		{
 			foreach (EntityBase st in existing)
 			{
-				st.Destroy(andEffects: true);
+				st.Destroy();
 			}
 			existing.Clear();
 		}
@@ -154,7 +154,7 @@ public class CitizenSpawner : MonoBehaviour
 		{
 			position = AreaManager.instance.AreasUnlocked.GetRandom().ZoneBorder.GetRandomPoint(true);
 		}
-		EntityBase entityBase = EntityBase.Create(kind.Entity, position, entities: _player.Entities);
+		EntityBase entityBase = EntityBase.Create(kind.Entity, position, _controller: _player.Entities);
 		if (kind.Existing == null)
 		{
 			kind.Existing = new List<EntityBase>(kind.MaxCount);

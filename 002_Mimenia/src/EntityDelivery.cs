@@ -229,16 +229,16 @@ public class EntityDelivery : EntityStatic
 			ViewObject.StartCoroutine(PlayCollectAnimation());
 
 			Player.Current.Items.AddItems(new List<Item>() { new Item(Player.Current.Items.Coins.id, coins) },
-				gameObject: reward != null ? reward.gameObject : null,
-				tag: Mimenia.SDK.Plugins.StatisticTag.QUEST_STATION,
-				process: ProcessMethod.NoCheck,
-				displayType: DisplayType.Drop);
+				obj: reward != null ? reward.gameObject : null,
+				pStatisticTag: Mimenia.SDK.Plugins.StatisticTag.QUEST_STATION,
+				pMethod: ProcessMethod.NoCheck,
+				_type: DisplayType.Drop);
 
 			Player.Current.Items.AddItems(new List<Item>() { new Item(Player.Current.Items.Experience.id, exp) },
-				gameObject: reward != null ? reward.gameObject : null,
-				tag: Mimenia.SDK.Plugins.StatisticTag.QUEST_STATION,
-				process: ProcessMethod.NoCheck,
-				displayType: DisplayType.Normal);
+				obj: reward != null ? reward.gameObject : null,
+				pStatisticTag: Mimenia.SDK.Plugins.StatisticTag.QUEST_STATION,
+				pMethod: ProcessMethod.NoCheck,
+				_type: DisplayType.Normal);
 
             // The finished quest's name becomes selectable again.
             Player.Current.Quests.EnabledNames.Add(Player.Current.Quests.ActiveCarQuest.Name);

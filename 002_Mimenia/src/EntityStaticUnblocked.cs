@@ -17,14 +17,14 @@ public class EntityStaticUnblocked : EntityStatic
 			{
 				return;
 			}
-			Map.IsClickableSet(this);
+			Map.IsClickableSet(this, true);
 			Map.OnSelectFirst += (_b) =>
 			{
 				// Blocks the first selection and shows the required level when the area is locked
 				// above the player's level, or when the flag passed in is false.
 				if (Player.level < area.Level && !area.Unlocked || !_b)
 				{
-					SoaringText.instance.Init((int) area.Level);
+					SoaringText.instance.Init((int) area.Level, 1f);
 					return true;
 				}
 				return false;

@@ -2,6 +2,9 @@ using UnityEngine;
 using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tools;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK;
+using Mimenia.SDK.Items;
+using System.Collections.Generic;
 
 public static class GamePricing {
 	const float
@@ -32,5 +35,15 @@ public static class GamePricing {
 		if ( coinCount <= 0 ) return 0;
 		// Same curve with exponent 1.03, so coin prices grow slightly faster than the ratio.
 		return 1 + (int) Mathf.Exp( coinCounter * Mathf.Log( coinCount / ( coinDiv * Mathf.Sqrt( (float) coinCount + coinBonus ) ) ) );
+	}
+
+	// The reward of one order of a story quest of the current player; none when the quest or order is unknown.
+	public static IList<Item> OneQuestReward( int questId, int orderId ) {
+		foreach ( var list in Player.Current.Quests.AllQuests )
+			foreach ( var quest in list.Quests )
+				if ( quest.ID == questId )
+					foreach ( var order in quest.Orders )
+						if ( order.ID == orderId ) return order.GetReward();
+		return new List<Item>();
 	}
 }

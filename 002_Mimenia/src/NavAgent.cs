@@ -87,8 +87,8 @@ public class NavAgent : MonoBehaviour
     {
         constructingPath = true;
         
-        // Path requests wait until Map.a is set.
-        while (!Map.a)
+        // Path requests wait until Map.initialized is set.
+        while (!Map.initialized)
             yield return null;
         
         ConstructPath();

@@ -12,7 +12,7 @@ public class PathFragment : RoadBase
     private void Awake()
     {
         Init(new Vector2[] { Vector2.zero });
-        var points = Path.Instance.Settings;
+        var points = Mimenia.SDK.Road.Path.Instance.Settings;
         // Always passes true, so point types are recalculated before the first mesh is built.
         ReBuild(true, points);
     }

@@ -126,7 +126,7 @@ public class ToolsDropper : MonoBehaviour
 			{
 				// A clicker whose element is an item always drops that item. It is appended with
 				// weight 1 unless already listed, which also switches the entry off the defaults.
-				if (_c.ObjectMode != ClickerManager.EType.Element || !(_c.Object is ItemData))
+				if (_c.ObjectMode != ClickerManager.ClickerObjectInfo.Mode.Item || !(_c.Object is ItemData))
 					continue;
 
 
@@ -366,7 +366,7 @@ public class ToolsDropper : MonoBehaviour
 			{
 				// Items with a category below Equipment are shown the normal way; Equipment and
 				// later categories use the special display.
-				_player.Items.AddItem(_item, _object, pStatisticsTag, _forced ? ProcessMethod.NoCheck : method, _item.Category < global::Mimenia.SDK.Items.eItemCategory.Equipment ? global::Mimenia.SDK.Items.DisplayType.Normal : global::Mimenia.SDK.Items.DisplayType.Special);
+				_player.Items.AddItem(_item, _object, pStatisticsTag, _forced ? ProcessMethod.NoCheck : method, _item.Category < global::Mimenia.SDK.Items.ItemCategory.Equipment ? global::Mimenia.SDK.Items.DisplayType.Normal : global::Mimenia.SDK.Items.DisplayType.Special);
 			}
 		}
 		return true;

@@ -105,7 +105,7 @@ public class TutorialPrefabSpeedup : TutorialPrefab
                     UITutorialInterface.Show(TextTap, null, UITutorialInterface.TutorialPosition.TopLeft);
 
                 GameCamera.instance.Show(job.Entity.ViewObjectWorldPosition);
-                GameCamera.instance.Zoom(GameCamera.ZoomLevel.Level0, false);
+                GameCamera.instance.Zoom(GameCamera.ZoomLevel.Close, false);
 
                 break;
             case StageType.DoSpeedup:
@@ -133,7 +133,7 @@ public class TutorialPrefabSpeedup : TutorialPrefab
                     GUIManager.Instance.CloseAllWindows(false);
                     FloatingGUI.ArrowShow(Root, job.Entity.ViewObjectTransform,Vector3.up);
                     GameCamera.instance.Show(job.Entity.ViewObjectWorldPosition);
-                    GameCamera.instance.Zoom(GameCamera.ZoomLevel.Level0, false);
+                    GameCamera.instance.Zoom(GameCamera.ZoomLevel.Close, false);
                 }
                 else
                 {

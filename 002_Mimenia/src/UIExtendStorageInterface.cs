@@ -93,9 +93,9 @@ public class UIExtendStorageInterface : WindowBase
         int pos = 0;
         foreach (Mimenia.SDK.Items.Item item in Player.Current.Items.UpgradePrice())
 		{
-			((items.getElement(pos, true) as BuyItemPrefab).Init(item, () => {
+			(items.getElement(pos, true) as BuyItemPrefab).Init(item, () => {
 				LoadItems(true);
-            }, StatisticTag.UPGRADE_STORAGE));
+            }, StatisticTag.UPGRADE_STORAGE);
             pos++;
 		}
 	}

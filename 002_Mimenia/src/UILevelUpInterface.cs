@@ -101,7 +101,7 @@ public class UILevelUpInterface : WindowBase
 
     private void OnEnable()
     {
-        GameCamera.Allow(this, GameCamera.Restrictions.None, null, gameObject);
+        GameCamera.Allow(this, GameCamera.Restrictions.None, null, new[] { gameObject });
     }
 
     protected override void OnDisable()

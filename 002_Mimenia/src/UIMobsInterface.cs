@@ -89,7 +89,7 @@ public class UIMobsInterface : WindowBase
 
         // Payment removes the needed items first; the quest is only checked for completion inside
         // the success callback, so a failed payment never completes the quest.
-        Mimenia.SDK.Items.Payment.Pay(_needs, statisticTag, () => {
+        Payment.Pay(_needs, statisticTag, () => {
             if (_entityCustomer.TryCompleteQuest())
             {
                 didSell = true;
@@ -489,7 +489,7 @@ public class UIMobsInterface : WindowBase
             // Assumes PopulateTexts returned at least as many elements as there are tasks.
             DragItemPrefab ti = (DragItemPrefab)texts[i];
 
-            ti.Init(task.item, task);
+            ti.Init(task.Item, task);
 
             ti.itemImage.SetNativeSize();
             i++;

@@ -268,7 +268,7 @@ namespace Mimenia.SDK.Entities
 			{
 				// Forse reinit here
 				var def = GetDefaults(_categoryKey);
-				GUI.changed = true;
+				UnityEngine.GUI.changed = true;
 				def.OnGUIChanged();
 			}
 

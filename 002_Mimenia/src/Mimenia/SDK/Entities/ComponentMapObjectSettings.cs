@@ -50,7 +50,7 @@ namespace Mimenia.SDK.Entities
 
 		public Func<MapObject, EntityData, Pathfinding.GraphNode, bool> GetDragLogic()
 		{
-			switch (Data.Category)
+			switch (((EntityData)Data).Category)
 			{
 				case EntityCategory.Decoration:
 					return IgnoreSafety;

@@ -4,6 +4,7 @@ namespace Mimenia.SDK.Items
 	{
 		None,
 		Currency,
-		Resource
+		Resource,
+		Equipment
 	}
 }

@@ -101,7 +101,7 @@ namespace Mimenia.SDK.Road
       this.DeleteButton.bubbles[0].GetComponent<BubbleButton>().onClick += (Action) (() =>
       {
         // Deletion waits for the prompt; cancelling only hides the bubble.
-        UIConfirmAction.Instance.Init((UnityEngine.Events.UnityAction) (() => this.StartCoroutine(this.Delete())), (UnityEngine.Events.UnityAction) (() => this.DeleteButton.gameObject.SetActive(false)), this.DeleteRoadTag);
+        UIConfirmAction.Instance.Init((UnityEngine.Events.UnityAction) (() => this.StartCoroutine(this.Delete())), (UnityEngine.Events.UnityAction) (() => this.DeleteButton.gameObject.SetActive(false)), RoadBase.DeleteRoadTag);
         UIConfirmAction.Instance.Open();
       });
     }

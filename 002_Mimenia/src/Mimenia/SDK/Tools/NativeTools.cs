@@ -9,6 +9,13 @@ namespace Mimenia.SDK.Tools
 	{
 		private const string DeviceIdKey = "device_id";
 
+		// Set when the game asks to quit; the engine stand-in has no Application.Quit, so the
+		// start reads it and ends the run.
+		public static bool QuitRequested { get; private set; }
+
+		// The last page the game asked the device to open.
+		public static string OpenedURL { get; private set; }
+
 		public static string IMEI
 		{
 			get
@@ -21,6 +28,16 @@ namespace Mimenia.SDK.Tools
 				}
 				return deviceId;
 			}
+		}
+
+		public static void QuitApplication()
+		{
+			QuitRequested = true;
+		}
+
+		public static void OpenURL(string _url)
+		{
+			OpenedURL = _url;
 		}
 	}
 }

@@ -1,7 +1,0 @@
-namespace Mimenia.SDK.Items
-{
-	public enum eItemCategory
-	{
-		Equipment
-	}
-}
