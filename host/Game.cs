@@ -1,12 +1,18 @@
 // What Unity does for the game: the main scene's root objects, the frame loop at a fixed step, input from commands,
 // and what the screen would show.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
+using Pathfinding;
+using Input = UnityEngine.Input;
 
 namespace Mimenia.Host
 {
@@ -34,15 +40,66 @@ namespace Mimenia.Host
 			return game;
 		}
 
+		// The main scene as the editor saved it: its root objects, each with the game's managers it carried. All are made
+		// switched off, their links to scene parts and assets filled, then switched on in this order, so every Awake finds
+		// the objects it links to. The Player comes first: the others read its parts in their Awake, and it loads the
+		// profile a frame later.
 		static void BuildScene()
 		{
-			GameObject camera = new GameObject("Main Camera", typeof(Camera));
+			GameObject camera = Root("Main Camera", null, typeof(Camera), typeof(GameCamera));
 			camera.tag = "MainCamera";
-			new GameObject("EventSystem", typeof(EventSystem));
-			GameObject canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycaster));
-			RectTransform rect = (RectTransform)canvas.transform;
-			rect.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-			rect.sizeDelta = new Vector2(Screen.width, Screen.height);
+			camera.transform.rotation = Quaternion.Euler(new Vector3(45f, 45f, 0f));
+			camera.GetComponent<Camera>().orthographic = true;
+			GameObject players = Root("Players", null);
+			GameObject player = Root("Player", players.transform, typeof(Player));
+			Root(EntitiesController.NameFull, player.transform, typeof(EntitiesController));
+			Root(PlayerItems.NameFull, player.transform, typeof(PlayerItems));
+			List<GameObject> roots = new List<GameObject>
+			{
+				players,
+				camera,
+				Root("EventSystem", null, typeof(EventSystem)),
+				Root("Canvas", null, typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycasterEx), typeof(GUIManager)),
+				Root("Map", null, typeof(AstarPath), typeof(Map), typeof(AreaManager)),
+			};
+			// The walkable grid under the whole map, one node a cell, as the scene's AstarPath held it.
+			Map map = roots[4].GetComponent<Map>();
+			roots[4].GetComponent<AstarPath>().astarData.graphs = new NavGraph[]
+			{
+				new GridGraph { width = map.width, depth = map.height, nodeSize = 1, center = new Vector3(map.width / 2f, 0f, map.height / 2f) }
+			};
+			RectTransform canvas = (RectTransform)roots[3].transform;
+			canvas.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+			canvas.sizeDelta = new Vector2(Screen.width, Screen.height);
+			roots.Add(Root("UIMainInterface", canvas, typeof(RectTransform), typeof(UIMainInterface)));
+			foreach (Type window in typeof(WindowBase).Assembly.GetTypes().Where(t => typeof(WindowBase).IsAssignableFrom(t) && !t.IsAbstract))
+				Root(window.Name, canvas, typeof(RectTransform), window).SetActive(false);
+			// The Player's parts are made and linked by the Player itself.
+			foreach (GameObject root in roots.Where(r => r != players))
+				foreach (MonoBehaviour part in root.GetComponentsInChildren<MonoBehaviour>(true))
+					Placeholder.FillScene(part);
+			// The values the scene gave its objects: Resources/Settings/<object name>.json, field by field.
+			foreach (GameObject root in roots)
+				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+				{
+					TextAsset settings = Resources.Load<TextAsset>("Settings/" + t.name);
+					if (settings != null)
+						foreach (MonoBehaviour part in t.GetComponents<MonoBehaviour>())
+							SerializedFields.Fill(part, JsonObject.FromJson(settings.text));
+				}
+			foreach (GameObject root in roots)
+				root.SetActive(true);
+		}
+
+		static GameObject Root(string name, Transform parent, params Type[] parts)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(parent != null);
+			go.transform.SetParent(parent, false);
+			foreach (Type part in parts)
+				if (go.GetComponent(part) == null)
+					go.AddComponent(part);
+			return go;
 		}
 
 		// Runs one command; false once the game has quit.
@@ -122,6 +179,8 @@ namespace Mimenia.Host
 		void PrintScreen()
 		{
 			output.WriteLine("Time " + UnityEngine.Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s, frame " + UnityEngine.Time.frameCount);
+			foreach (WindowBase window in WindowBase.OpenedWindows)
+				output.WriteLine("  [" + window.GetType().Name + "]");
 			foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
 				output.WriteLine("  " + text.name + ": " + text.text);
 		}

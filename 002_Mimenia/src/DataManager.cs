@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.Quests;
 using UnityEngine;
 
 // The game's data, loaded on first use from Resources (002_Mimenia/Resources/<name>.json):
 // "Items", "Entities", "Generators" and "Tasks" hold a database, its settings as fields and its entries
 // under "entries", each entry an object of its fields with "id" and "name"; "Levels" holds the
-// fields of PlayerExperience ("levels"). A missing file gives an empty database.
+// fields of PlayerExperience ("levels"). A missing file gives an empty database. An entry's
+// component settings (those of its category's components, made by the components as the editor
+// makes them) are filled from its "settings": an object keyed by the settings' class name
+// ("ComponentJobQueueSettings": {"RecipeList": [...]}).
 public static class DataManager
 {
 	public const string ItemsPath = "Items";
@@ -15,6 +19,7 @@ public static class DataManager
 	public const string GeneratorsPath = "Generators";
 	public const string TasksPath = "Tasks";
 	public const string LevelsPath = "Levels";
+	public const string SettingsKey = "settings";
 
 	private static ItemDatabase _items;
 	private static EntityDatabase _entities;
@@ -127,6 +132,26 @@ public static class DataManager
 		return data;
 	}
 
+	// Makes the entry's settings for its category's components (DatabaseEntry.SettingsList) and fills
+	// each from the data under its class name.
+	private static void FillSettings(DatabaseEntry _entry, JsonObject _data)
+	{
+		var settings = _entry.SettingsList();
+		if (_data == null)
+			return;
+
+		foreach (var pair in _data)
+		{
+			var setting = settings.Find((ComponentSettingsBase t) => t != null && t.GetType().Name == pair.Key);
+			if (setting == null)
+			{
+				Debug.LogError("DataManager: " + _entry.name + " has no " + pair.Key + " (its category's components make no such settings)");
+				continue;
+			}
+			SerializedFields.Fill(setting, pair.Value as JsonObject);
+		}
+	}
+
 	// The database is handed to _store before its entries are filled, so entries that name other
 	// entries of the same database (by id) find them.
 	private static TDatabase LoadDatabase<TDatabase, TEntry>(string _path, Action<TDatabase> _store)
@@ -166,6 +191,7 @@ public static class DataManager
 		foreach (var pair in created)
 		{
 			SerializedFields.Fill(pair.Key, pair.Value);
+			FillSettings(pair.Key, pair.Value.Get<JsonObject>(SettingsKey, null));
 			if (pair.Key.icon == null)
 				pair.Key.icon = Resources.Load<Sprite>("Icons/" + pair.Key.name);
 			pair.Key.Init();

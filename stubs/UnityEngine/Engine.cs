@@ -96,16 +96,14 @@ namespace UnityEngine
 				DestroyNow(go);
 		}
 
-		// Destroys every object of the scene, for a fresh start.
+		// Destroys every object of the scene, for a fresh start; data objects (ScriptableObjects) live on, as assets
+		// outlive a scene in Unity.
 		public static void Reset()
 		{
 			DestroyScene();
-			foreach (ScriptableObject so in scriptables.ToArray())
-				DestroyNow(so);
 			roots.Clear();
 			gameObjects.Clear();
 			behaviours.Clear();
-			scriptables.Clear();
 			destroyQueue.Clear();
 			Time.Reset();
 			Input.Reset();

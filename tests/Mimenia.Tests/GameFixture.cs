@@ -12,11 +12,13 @@ namespace Mimenia.Tests
 	public sealed class GameFixture : IDisposable
 	{
 		public readonly StringWriter Output = new StringWriter();
-		public readonly string PrefsFile = Path.Combine(Path.GetTempPath(), "mimenia-test-" + Guid.NewGuid().ToString("N") + ".prefs.json");
+		public readonly string PrefsFile;
 		public Host.Game Game { get; private set; }
 
-		public GameFixture()
+		// A start on a PlayerPrefs file of its own, or on the file an earlier start saved to.
+		public GameFixture(string prefsFile = null)
 		{
+			PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "mimenia-test-" + Guid.NewGuid().ToString("N") + ".prefs.json");
 			UnityEngine.Debug.Quiet = true;
 			UnityEngine.Debug.Logged.Clear();
 			PlayerPrefs.FilePath = PrefsFile;
@@ -39,8 +41,6 @@ namespace Mimenia.Tests
 		public void Dispose()
 		{
 			Engine.Reset();
-			if (File.Exists(PrefsFile))
-				File.Delete(PrefsFile);
 		}
 	}
 }

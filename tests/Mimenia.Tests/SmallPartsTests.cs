@@ -27,6 +27,7 @@ namespace Mimenia.Tests
 			using (GameFixture game = new GameFixture())
 			{
 				GameObject watched = new GameObject("Watched", typeof(EnableDebugger));
+				UnityEngine.Debug.Logged.Clear();
 				watched.SetActive(false);
 				watched.SetActive(true);
 				string[] logged = UnityEngine.Debug.Logged.Select(l => l.Value).ToArray();

@@ -185,6 +185,7 @@ namespace Mimenia.SDK
 			if (_item.id == Current.Items.Experience.id)
 			{
 				OnLevelUpAnimation.Execute(this);
+				if (PlayerExperience.LevelUpEvent != null) PlayerExperience.LevelUpEvent();
 				UIItemCountSlider.OnAnimationEnd -= WaitForLvlUp;
 			}
 		}

@@ -35,11 +35,14 @@ namespace Mimenia.SDK.GUI
 			}
 		}
 
+		// The window events belong to the scene's window manager: listeners left by the scene's objects go with it.
 		private void OnDestroy()
 		{
 			if (Instance == this)
 			{
 				Instance = null;
+				OnWindowOpened = null;
+				OnWindowClosed = null;
 			}
 		}
 

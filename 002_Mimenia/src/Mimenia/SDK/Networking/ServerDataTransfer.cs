@@ -38,9 +38,12 @@ namespace Mimenia.SDK.Networking
 			get { return Player.Current != null ? Player.Current.UserId : null; }
 		}
 
+		// The local profile lives in the pref slots: once none is left (a new or wiped PlayerPrefs), there is none.
 		public static Dictionary<string, string> GetCachedString(string _sole)
 		{
 			Dictionary<string, string> data;
+			if (_sole == Player.Sole && !PlayerPrefs.HasKey("data_0") && !PlayerPrefs.HasKey("data_1") && !PlayerPrefs.HasKey("data_2"))
+				return null;
 			return _sole != null && cache.TryGetValue(_sole, out data) ? data : null;
 		}
 

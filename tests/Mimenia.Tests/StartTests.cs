@@ -1,0 +1,91 @@
+// Jobs 1-3: the game's start, the profile's save and load, and levelling up, through the Player as the host starts it.
+using System.IO;
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using Xunit;
+
+namespace Mimenia.Tests
+{
+	public class StartTests
+	{
+		static int Count(Item item)
+		{
+			return item.Count;
+		}
+
+		[Fact]
+		public void FirstStartMakesANewProfileWithTheDefaultItemsAndEntities()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player player = Player.Current;
+				Assert.True(player.Loaded);
+				Assert.True(player.IsNewProfile);
+				Assert.Equal(1, player.level);
+				Assert.Equal(500, Count(player.Items.Coins));
+				Assert.Equal(new[] { "farm", "flowerbed", "house" }, player.Entities.GetEntities().Select(e => e.EntityData.name).OrderBy(n => n));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void QuitSavesTheProfileAndTheNextStartLoadsTheSameCity()
+		{
+			string prefs;
+			using (GameFixture game = new GameFixture())
+			{
+				prefs = game.PrefsFile;
+				game.Run("wait 1");
+				Player.Current.Items.AddItem(ItemDatabase.instance.basicCurrencyId, 42, null, StatisticTag.NONE);
+				game.Run("quit");
+			}
+			Assert.Contains("data_0", File.ReadAllText(prefs));
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				game.Run("wait 1");
+				Player player = Player.Current;
+				Assert.False(player.IsNewProfile);
+				Assert.Equal(542, Count(player.Items.Coins));
+				Assert.Equal(3, player.Entities.GetEntities().Count);
+				Assert.Empty(game.Errors);
+			}
+			File.Delete(prefs);
+		}
+
+		[Fact]
+		public void AutosaveWritesTheProfileWhileTheGameRuns()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Assert.False(File.Exists(game.PrefsFile) && File.ReadAllText(game.PrefsFile).Contains("\"data_0\""));
+				game.Run("wait 181");
+				Assert.Contains("\"data_0\"", File.ReadAllText(game.PrefsFile));
+				File.Delete(game.PrefsFile);
+			}
+		}
+
+		[Fact]
+		public void ExperienceRaisesTheLevelPaysEachLevelsRewardAndShowsTheLevelUpWindow()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player player = Player.Current;
+				for (var t = UIMainInterface.MainInterface.expSlider.transform; t != null; t = t.parent) System.Console.WriteLine("DBG " + t.name + " " + t.gameObject.activeSelf);
+				player.Items.AddItem(ItemDatabase.instance.expId, 350, null, StatisticTag.NONE);
+				game.Run("wait 1");
+				Assert.Equal(3, player.level);
+				Assert.Equal(50, Count(player.Items.Experience));
+				Assert.Equal(500 + 100 + 150, Count(player.Items.Coins));
+				Assert.Equal(20 + 2 + 1, player.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+				Assert.Contains(WindowBase.OpenedWindows, w => w is UILevelUpInterface);
+			}
+		}
+	}
+}
