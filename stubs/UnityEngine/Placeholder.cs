@@ -1,8 +1,8 @@
-// Blank placeholders for the art, prefabs and scene links that the project does not have: an asset of the asked type
-// that is empty, or a prefab (a GameObject outside the scene) carrying the asked component, its serialized
-// component and GameObject fields filled with blank placeholders in turn. For an object the host puts in the scene,
-// FillScene does what the saved scene did: each empty link to a scene part points at the scene's root object of that
-// type, or else at a new child object carrying it; each asset a blank one.
+// Blank placeholders for the art, prefabs and scene links that the project does not have. An asset (sprite, texture,
+// material...) is an empty one of its type. A prefab is a GameObject outside the scene carrying the asked component,
+// whose serialized links to parts are filled as a saved prefab holds them: each part is a child object of its own,
+// in a holder of its own, filled in turn. FillScene does the same for an object the host puts in the scene, where a
+// link to a scene manager points at the scene's root object of that type.
 using System;
 using System.Reflection;
 
@@ -25,7 +25,7 @@ namespace UnityEngine
 			{
 				GameObject go = new GameObject(type.Name, true, typeof(RectTransform).IsAssignableFrom(type) ? type : typeof(Transform));
 				Component c = go.GetComponent(type) ?? go.AddComponent(type);
-				Fill(c, depth + 1);
+				Fill(c, depth + 1, false);
 				return c;
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type))
@@ -37,35 +37,19 @@ namespace UnityEngine
 			return (Object)Activator.CreateInstance(type);
 		}
 
-		// Fills the empty serialized component, GameObject and asset fields of a component with placeholders.
+		// Fills the empty serialized links of a prefab's component with placeholder parts.
 		public static void Fill(Component component)
 		{
-			Fill(component, 0);
+			Fill(component, 0, false);
 		}
 
-		static void Fill(Component component, int depth)
-		{
-			if (depth > MaxDepth)
-				return;
-			for (Type t = component.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
-						continue;
-					if (!typeof(Object).IsAssignableFrom(f.FieldType) || (Object)f.GetValue(component) != null)
-						continue;
-					Object value = Asset(f.FieldType, depth);
-					if (value != null)
-						f.SetValue(component, value);
-				}
-		}
-
+		// Fills the empty serialized links of a scene object's component with placeholder parts.
 		public static void FillScene(Component component)
 		{
-			FillScene(component, 0);
+			Fill(component, 0, true);
 		}
 
-		static void FillScene(Component component, int depth)
+		static void Fill(Component component, int depth, bool inScene)
 		{
 			if (depth > MaxDepth)
 				return;
@@ -76,41 +60,46 @@ namespace UnityEngine
 						continue;
 					if (!typeof(Object).IsAssignableFrom(f.FieldType) || (Object)f.GetValue(component) != null)
 						continue;
-					Object value = SceneLink(f.FieldType, f.Name, component.transform, depth);
+					Object value = Part(f.FieldType, f.Name, component.transform, depth, inScene);
 					if (value != null)
 						f.SetValue(component, value);
 				}
 		}
 
-		static Object SceneLink(Type type, string name, Transform owner, int depth)
+		static Object Part(Type type, string name, Transform owner, int depth, bool inScene)
 		{
 			if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
 				return Asset(type, depth);
 			bool generic = type == typeof(GameObject) || type == typeof(Transform) || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour);
-			foreach (GameObject root in Engine.Roots())
-			{
-				Component existing = generic ? null : root.GetComponent(type);
-				if (existing != null && existing.transform != owner.root)
-					return existing;
-			}
+			if (inScene && !generic)
+				foreach (GameObject root in Engine.Roots())
+				{
+					Component existing = root.GetComponent(type);
+					if (existing != null && existing.transform != owner.root)
+						return existing;
+				}
 			if (type.IsAbstract || type.IsInterface)
 				return null;
-			GameObject child = new GameObject(name);
+			GameObject child = NewChild(name, owner, inScene);
 			child.SetActive(false);
-			child.transform.SetParent(owner, false);
 			Object result = child;
 			if (type != typeof(GameObject))
 			{
 				// A part sits in a holder of its own (a badge, a panel), as the game may switch the part's parent.
-				GameObject holder = new GameObject(name);
-				holder.transform.SetParent(owner, false);
-				child.transform.SetParent(holder.transform, false);
+				child.transform.SetParent(NewChild(name, owner, inScene).transform, false);
 				Component c = child.GetComponent(type) ?? child.AddComponent(type);
-				FillScene(c, depth + 1);
+				Fill(c, depth + 1, inScene);
 				result = c;
 			}
 			child.SetActive(true);
 			return result;
+		}
+
+		static GameObject NewChild(string name, Transform parent, bool inScene)
+		{
+			GameObject child = inScene ? new GameObject(name) : new GameObject(name, true, typeof(Transform));
+			child.transform.SetParent(parent, false);
+			return child;
 		}
 	}
 }
