@@ -1,6 +1,7 @@
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using static Mimenia.SDK.Items.PlayerItems;
+using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tools;
 using System;
 using System.Collections.Generic;
