@@ -40,38 +40,27 @@ namespace Mimenia.Host
 			return game;
 		}
 
-		// The main scene as the editor saved it: its root objects, each with the game's managers it carried. All are made
-		// switched off, their links to scene parts and assets filled, then switched on in this order, so every Awake finds
-		// the objects it links to. The Player comes first: the others read its parts in their Awake, and it loads the
-		// profile a frame later.
+		// The main scene as the editor saved it (Resources/Scenes/Main.json): its root objects in order, each with the
+		// game's managers it carried and its children, and one switched-off object per window on the canvas. All are
+		// made switched off, their links to scene parts and assets filled, then switched on in that order, so every
+		// Awake finds the objects it links to. The Player comes before the managers that read its parts in their Awake,
+		// and it loads the profile a frame later.
 		static void BuildScene()
 		{
-			GameObject camera = Root("Main Camera", null, typeof(Camera), typeof(GameCamera));
-			camera.tag = "MainCamera";
-			camera.transform.rotation = Quaternion.Euler(new Vector3(45f, 45f, 0f));
-			camera.GetComponent<Camera>().orthographic = true;
-			GameObject players = Root("Players", null);
-			GameObject player = Root("Player", players.transform, typeof(Player));
-			Root(EntitiesController.NameFull, player.transform, typeof(EntitiesController));
-			Root(PlayerItems.NameFull, player.transform, typeof(PlayerItems));
-			List<GameObject> roots = new List<GameObject>
-			{
-				players,
-				camera,
-				Root("EventSystem", null, typeof(EventSystem)),
-				Root("Canvas", null, typeof(RectTransform), typeof(Canvas), typeof(GraphicRaycasterEx), typeof(GUIManager)),
-				Root("Map", null, typeof(AstarPath), typeof(Map), typeof(AreaManager)),
-			};
+			SceneObject scene = new SceneObject();
+			SerializedFields.Fill(scene, JsonObject.FromJson(Resources.Load<TextAsset>("Scenes/Main").text));
+			List<GameObject> roots = scene.children.Select(o => o.Make(null)).ToList();
+			GameObject players = roots.First(r => r.GetComponent<Players>() != null);
+			roots.Select(r => r.GetComponent<Camera>()).First(c => c != null).orthographic = true;
 			// The walkable grid under the whole map, one node a cell, as the scene's AstarPath held it.
-			Map map = roots[4].GetComponent<Map>();
-			roots[4].GetComponent<AstarPath>().astarData.graphs = new NavGraph[]
+			Map map = roots.Select(r => r.GetComponent<Map>()).First(m => m != null);
+			map.GetComponent<AstarPath>().astarData.graphs = new NavGraph[]
 			{
 				new GridGraph { width = map.width, depth = map.height, nodeSize = 1, center = new Vector3(map.width / 2f, 0f, map.height / 2f) }
 			};
-			RectTransform canvas = (RectTransform)roots[3].transform;
+			RectTransform canvas = (RectTransform)roots.Select(r => r.GetComponent<Canvas>()).First(c => c != null).transform;
 			canvas.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
 			canvas.sizeDelta = new Vector2(Screen.width, Screen.height);
-			roots.Add(Root("UIMainInterface", canvas, typeof(RectTransform), typeof(UIMainInterface)));
 			foreach (Type window in typeof(WindowBase).Assembly.GetTypes().Where(t => typeof(WindowBase).IsAssignableFrom(t) && !t.IsAbstract))
 				Root(window.Name, canvas, typeof(RectTransform), window).SetActive(false);
 			// The Player's parts are made and linked by the Player itself.
@@ -100,6 +89,39 @@ namespace Mimenia.Host
 				if (go.GetComponent(part) == null)
 					go.AddComponent(part);
 			return go;
+		}
+
+		// One object of the scene file: its name, tag, place, the components it carries (a type of the game, or of the
+		// engine by its full or short name) and its children.
+		sealed class SceneObject
+		{
+			public string name;
+			public string tag;
+			public Vector3 position;
+			public Vector3 rotation;
+			public List<string> parts = new List<string>();
+			public List<SceneObject> children = new List<SceneObject>();
+
+			public GameObject Make(Transform parent)
+			{
+				GameObject go = Root(name, parent, parts.Select(Part).ToArray());
+				if (tag != null)
+					go.tag = tag;
+				go.transform.localPosition = position;
+				go.transform.localRotation = Quaternion.Euler(rotation);
+				foreach (SceneObject child in children)
+					child.Make(go.transform);
+				return go;
+			}
+
+			static Type Part(string part)
+			{
+				Type engine = typeof(GameObject).Assembly.GetType(part) ?? typeof(GameObject).Assembly.GetTypes().FirstOrDefault(t => t.Name == part);
+				Type type = new TypeSerialized(part).Type ?? engine;
+				if (type == null)
+					throw new ArgumentException("The scene names no type " + part);
+				return type;
+			}
 		}
 
 		// Runs one command; false once the game has quit.

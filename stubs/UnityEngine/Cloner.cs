@@ -88,6 +88,32 @@ namespace UnityEngine
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
+		// A new component's serialized fields as Unity's serializer leaves them: a list, array or string that the class
+		// leaves null is empty, and a serializable class is an instance of its own, filled the same way.
+		internal static void SerializedDefaults(object target, int depth)
+		{
+			for (Type t = target.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					Type type = f.FieldType;
+					if (!IsSerialized(f) || f.GetValue(target) != null || typeof(Object).IsAssignableFrom(type))
+						continue;
+					if (type == typeof(string))
+						f.SetValue(target, "");
+					else if (type.IsArray)
+						f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+					else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+						f.SetValue(target, Activator.CreateInstance(type));
+					else if (depth < 7 && type.IsClass && type.IsSerializable && !type.IsAbstract && !type.IsGenericType && !typeof(Delegate).IsAssignableFrom(type)
+						&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+					{
+						object value = Activator.CreateInstance(type, true);
+						SerializedDefaults(value, depth + 1);
+						f.SetValue(target, value);
+					}
+				}
+		}
+
 		static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth)
 		{
 			for (Type t = source.GetType(); t != null && t != typeof(object); t = t.BaseType)

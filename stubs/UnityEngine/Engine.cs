@@ -171,6 +171,7 @@ namespace UnityEngine
 			if (typeof(RectTransform).IsAssignableFrom(type) && go.transform != null && !(go.transform is RectTransform))
 				return ReplaceTransform(go, type);
 			Component c = (Component)Activator.CreateInstance(type, true);
+			Cloner.SerializedDefaults(c, 0);
 			c.owner = go;
 			go.components.Add(c);
 			if (c is Transform && go.transform == null)

@@ -32,6 +32,8 @@ namespace UnityEngine
 				return ScriptableObject.CreateInstance(type);
 			if (type == typeof(Texture2D))
 				return new Texture2D(1, 1);
+			if (type == typeof(Sprite))
+				return new Sprite { texture = new Texture2D(1, 1), rect = new Rect(0f, 0f, 1f, 1f), textureRect = new Rect(0f, 0f, 1f, 1f) };
 			if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
 				return null;
 			return (Object)Activator.CreateInstance(type);

@@ -15,7 +15,7 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal Transform parentInternal;
 		[NonSerialized] internal readonly List<Transform> children = new List<Transform>();
-		Vector3 m_LocalPosition = Vector3.zero;
+		[SerializeField] Vector3 m_LocalPosition = Vector3.zero;
 		Quaternion m_LocalRotation = Quaternion.identity;
 		Vector3 m_LocalScale = Vector3.one;
 

@@ -2,6 +2,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Mimenia.Host;
 using UnityEngine;
 
@@ -38,9 +40,30 @@ namespace Mimenia.Tests
 			get { return UnityEngine.Debug.Logged.Where(l => l.Key == LogType.Error || l.Key == LogType.Exception).Select(l => l.Value).ToArray(); }
 		}
 
+		// The end of the run: the next start in this process sees what a new process would, so the game's static events
+		// drop the handlers of this run's destroyed scene objects (bound to them, or to a closure that holds them), and the
+		// scene objects' save keys are free again.
 		public void Dispose()
 		{
 			Engine.Reset();
+			foreach (Type type in typeof(Mimenia.SDK.Player).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				{
+					Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) ? (Delegate)field.GetValue(null) : null;
+					if (handlers != null)
+						field.SetValue(null, handlers.GetInvocationList().Where(h => !Dead(h.Target)).Aggregate((Delegate)null, Delegate.Combine));
+				}
+			// The scene objects' save keys, which they keep for the whole run.
+			((System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		}
+
+		static bool Dead(object target)
+		{
+			UnityEngine.Object obj = target as UnityEngine.Object;
+			if (obj is object)
+				return obj == null;
+			return target != null && target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)
+				&& target.GetType().GetFields().Any(f => { UnityEngine.Object o = f.GetValue(target) as UnityEngine.Object; return o is object && o == null; });
 		}
 	}
 }
