@@ -90,6 +90,9 @@ namespace UnityEngine
 				// A part sits in a holder of its own (a badge, a panel), as the game may switch the part's parent.
 				child.transform.SetParent(NewChild(name, owner, inScene).transform, false);
 				Component c = child.GetComponent(type) ?? child.AddComponent(type);
+				// The layout that would give it a place and a size is not here: it takes up no room on the screen.
+				if (c.transform is RectTransform)
+					((RectTransform)c.transform).sizeDelta = Vector2.zero;
 				Fill(c, depth + 1, inScene);
 				result = c;
 			}
