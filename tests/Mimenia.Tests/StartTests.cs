@@ -33,6 +33,18 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void AnEmptyPrefsFileHoldsNoProfileSoTheStartMakesANewOne()
+		{
+			using (GameFixture game = new GameFixture(Path.GetTempFileName()))
+			{
+				game.Run("wait 1");
+				Assert.True(Player.Current.IsNewProfile);
+				Assert.Empty(game.Errors);
+				File.Delete(game.PrefsFile);
+			}
+		}
+
+		[Fact]
 		public void QuitSavesTheProfileAndTheNextStartLoadsTheSameCity()
 		{
 			string prefs;
