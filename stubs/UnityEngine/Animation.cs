@@ -1,5 +1,5 @@
 // Stand-ins for UnityEngine's Animator, Animation and ParticleSystem. No clips are here: they keep the state,
-// parameters and play calls the game makes and report no states of their own.
+// parameters and play calls the game makes; an Animator has the states its data names.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -20,6 +20,10 @@ namespace UnityEngine
 	{
 		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
 		int currentState;
+
+		// The names of the controller's states, from the view's data ("states": ["Idle", "Work"]).
+		[SerializeField]
+		List<string> states = new List<string>();
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
@@ -42,7 +46,7 @@ namespace UnityEngine
 
 		public bool HasState(int layerIndex, int stateID)
 		{
-			return false;
+			return states.Exists(s => StringToHash(s) == stateID);
 		}
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
