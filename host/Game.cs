@@ -183,6 +183,21 @@ namespace Mimenia.Host
 				output.WriteLine("  [" + window.GetType().Name + "]");
 			foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
 				output.WriteLine("  " + text.name + ": " + text.text);
+			if (UIDialog.Current != null)
+				output.WriteLine("  Dialog " + UIDialog.Current);
+			// The map objects a tap reaches (GameCamera's raycast on the clicker, clickable and area layers, and the map's
+			// clickable objects), at the screen point of the collider's centre or the object's position.
+			int layers = LayersManager.clicker | LayersManager.clickable | LayersManager.area;
+			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layers & 1 << c.gameObject.layer) != 0).Select(c => c.gameObject)
+				.Concat(MapObject.objectList.Where(m => m.isActiveAndEnabled && m.IsClickable).Select(m => m.gameObject)).Distinct())
+			{
+				Collider collider = go.GetComponent<Collider>();
+				Vector3 point = Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
+				if (point.x >= 0f && point.x < Screen.width && point.y >= 0f && point.y < Screen.height)
+					output.WriteLine("  " + go.name + " at " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
+			}
+			foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.isActiveAndEnabled && a.playing != null))
+				output.WriteLine("  " + animator.name + " plays " + animator.playing);
 		}
 	}
 }

@@ -25,6 +25,9 @@ namespace UnityEngine
 		[SerializeField]
 		List<string> states = new List<string>();
 
+		// The name of the state it plays, for the host to show; null until a play.
+		public string playing { get; private set; }
+
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
 
@@ -52,11 +55,13 @@ namespace UnityEngine
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
 		{
 			Play(StringToHash(stateName), layer, normalizedTime);
+			playing = stateName;
 		}
 
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
 		{
 			currentState = stateNameHash;
+			playing = states.Find(s => StringToHash(s) == stateNameHash);
 		}
 
 		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0f)
