@@ -128,6 +128,20 @@ namespace Mimenia.Host
 				case "click":
 					Click(words.Length > 1 ? string.Join(" ", words.Skip(1)) : "");
 					break;
+				case "type":
+					Type(line.Trim().Substring(words[0].Length).Trim());
+					break;
+				case "key":
+					KeyCode key;
+					if (words.Length > 1 && Enum.TryParse(words[1], true, out key))
+						Input.PressKey(key);
+					else
+						output.WriteLine("Unknown key: " + line.Trim().Substring(words[0].Length).Trim());
+					Engine.Step(FrameTime);
+					break;
+				case "pinch":
+					Pinch(new Vector2(Number(words, 1), Number(words, 2)), Number(words, 3), Number(words, 4));
+					break;
 				case "wait":
 					Wait(Number(words, 1));
 					break;
@@ -163,10 +177,43 @@ namespace Mimenia.Host
 		void Click(string name)
 		{
 			Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled);
-			if (button == null)
-				output.WriteLine("No active button named " + name);
-			else
+			if (button != null)
 				ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			else if (!UIDialog.Press(name))
+				output.WriteLine("No active button named " + name);
+			Engine.Step(FrameTime);
+		}
+
+		// Types the text into the active input field and ends the edit, as Unity raises it.
+		void Type(string text)
+		{
+			InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
+			if (field == null)
+				output.WriteLine("No active input field");
+			else
+			{
+				field.text = text;
+				field.onEndEdit.Invoke(field.text);
+			}
+			Engine.Step(FrameTime);
+		}
+
+		// Two fingers centred at the point move apart from one distance to the other over a few frames, then lift; the
+		// pointer is held at the first finger and released with it, as Unity makes the mouse from touches.
+		void Pinch(Vector2 centre, float from, float to)
+		{
+			const int Frames = 10;
+			for (int i = 0; i <= Frames; i++)
+			{
+				Vector2 half = new Vector2(Mathf.Lerp(from, to, (float)i / Frames) / 2f, 0f);
+				Input.SetTouches(new Touch { fingerId = 0, position = centre - half }, new Touch { fingerId = 1, position = centre + half });
+				pointer = centre - half;
+				Input.SetMouse(pointer, true);
+				Engine.Step(FrameTime);
+			}
+			Input.SetTouches();
+			held = false;
+			Input.SetMouse(pointer, false);
 			Engine.Step(FrameTime);
 		}
 

@@ -1,10 +1,12 @@
 // Jobs 1-3: the game's start, the profile's save and load, and levelling up, through the Player as the host starts it.
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Mimenia.Tests
@@ -42,6 +44,24 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 				File.Delete(game.PrefsFile);
 			}
+		}
+
+		[Fact]
+		public void ABrokenProfileAsksWhetherToStopSavingAndNoPressedByItsTextKeepsSaving()
+		{
+			string profile = JsonConvert.SerializeObject(new Dictionary<string, string> { { "lvl", "1" }, { "it", "{\"i\":[5]}" } });
+			string prefs = Path.GetTempFileName();
+			File.WriteAllText(prefs, JsonConvert.SerializeObject(new Dictionary<string, string> { { "data_0", profile } }));
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				game.Run("wait 1");
+				Assert.False(Player.Current.Loaded);
+				Assert.Contains("[Yes (Recommended)] [No]", game.Run("screen"));
+				game.Run("click No");
+				Assert.True(Player.Current.Loaded);
+				Assert.Null(UIDialog.Current);
+			}
+			File.Delete(prefs);
 		}
 
 		[Fact]
