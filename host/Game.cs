@@ -11,6 +11,7 @@ using UnityEngine.UI;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Tools;
 using Pathfinding;
 using Input = UnityEngine.Input;
 
@@ -33,6 +34,7 @@ namespace Mimenia.Host
 		public static Game Start(TextWriter output)
 		{
 			Engine.Reset();
+			NativeTools.QuitRequested = false;
 			Game game = new Game(output);
 			UnityEngine.SceneManagement.SceneManager.Loader = index => BuildScene();
 			BuildScene();
@@ -149,14 +151,23 @@ namespace Mimenia.Host
 					PrintScreen();
 					break;
 				case "quit":
-					output.WriteLine("Quit at " + UnityEngine.Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s.");
-					Engine.Quit();
-					return false;
+					return Quit();
 				default:
 					output.WriteLine("Unknown command: " + words[0]);
 					break;
 			}
+			// The game asked to quit (NativeTools.QuitApplication): the run ends there.
+			if (NativeTools.QuitRequested)
+				return Quit();
 			return true;
+		}
+
+		// OnApplicationQuit (the game saves), then the scene is gone; false, as the run ends.
+		bool Quit()
+		{
+			output.WriteLine("Quit at " + UnityEngine.Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s.");
+			Engine.Quit();
+			return false;
 		}
 
 		public void Wait(float seconds)

@@ -151,8 +151,8 @@ namespace Mimenia.SDK.GUI
 			{
 				animator.CrossFade(SHOW_TRIGGER, 0);
 			}
-			OnOpen();
 			MarkOpened();
+			OnOpen();
 			return true;
 		}
 

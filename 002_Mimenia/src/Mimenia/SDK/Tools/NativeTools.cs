@@ -10,8 +10,8 @@ namespace Mimenia.SDK.Tools
 		private const string DeviceIdKey = "device_id";
 
 		// Set when the game asks to quit; the engine stand-in has no Application.Quit, so the
-		// start reads it and ends the run.
-		public static bool QuitRequested { get; private set; }
+		// start reads it and ends the run, and clears it for a new run.
+		public static bool QuitRequested { get; set; }
 
 		// The last page the game asked the device to open.
 		public static string OpenedURL { get; private set; }
