@@ -67,11 +67,15 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		// Runs frames of the given step until that much game time has passed.
+		// Runs frames of the given step until that much game time has passed. Game time runs without real time, so before
+		// each frame the requests to this machine get their replies, and a reply lands at the same frame on every run.
 		public static void Run(float seconds, float step = 1f / 30f)
 		{
 			for (float t = 0f; t < seconds - 1e-4f; t += step)
+			{
+				WWW.WaitForPending();
 				Step(Mathf.Min(step, seconds - t));
+			}
 		}
 
 		public static void ApplicationPause(bool paused)

@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.WWW: an HTTP GET, or a form POST when there is data, that a coroutine waits on.
 // Only this machine is reached: a request to any other host fails as a network error would, so a server
 // address written in the code is never called; the host points the game at a local server through a setting.
+// The requests still waiting for their replies are kept, for the engine to wait on while game time runs.
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -11,6 +13,7 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+		static readonly List<Task> pending = new List<Task>();
 		readonly Task<byte[]> request;
 
 		public WWW(string url) : this(url, null)
@@ -21,6 +24,15 @@ namespace UnityEngine
 		{
 			this.url = url;
 			request = Send(url, postData);
+			pending.Add(request);
+		}
+
+		// The engine's side: waits until every request sent so far has its reply or its failure.
+		internal static void WaitForPending()
+		{
+			foreach (Task task in pending)
+				((IAsyncResult)task).AsyncWaitHandle.WaitOne();
+			pending.Clear();
 		}
 
 		public string url { get; private set; }
@@ -37,7 +49,7 @@ namespace UnityEngine
 
 		public string error
 		{
-			get { return request.IsFaulted ? request.Exception.GetBaseException().Message : null; }
+			get { return request.IsFaulted ? request.Exception.GetBaseException().Message : request.IsCanceled ? "Request timeout" : null; }
 		}
 
 		public byte[] bytes

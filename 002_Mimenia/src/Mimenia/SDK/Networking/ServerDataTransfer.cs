@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Net.Http;
 using System.Text;
-using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Mimenia.SDK.Networking
@@ -18,8 +16,6 @@ namespace Mimenia.SDK.Networking
 		public const string ServerSetting = "MIMENIA_SERVER";
 
 		private static readonly Dictionary<string, Dictionary<string, string>> cache = new Dictionary<string, Dictionary<string, string>>();
-
-		private static HttpClient client;
 
 		private static string serverAddress = Environment.GetEnvironmentVariable(ServerSetting);
 
@@ -113,11 +109,10 @@ namespace Mimenia.SDK.Networking
 			if (uri == null)
 				yield break;
 
-			var task = Client().GetAsync(uri);
-			while (!task.IsCompleted)
-				yield return null;
+			var www = new WWW(uri.AbsoluteUri);
+			yield return www;
 
-			var bytes = Read(task, "Profile load");
+			var bytes = Read(www, "Profile load");
 			if (bytes == null)
 				yield break;
 
@@ -142,22 +137,10 @@ namespace Mimenia.SDK.Networking
 			if (uri == null)
 				yield break;
 
-			var content = new ByteArrayContent(new zipLoader().getZip(_uid, _data));
-			var task = Client().PostAsync(uri, content);
-			while (!task.IsCompleted)
-				yield return null;
+			var www = new WWW(uri.AbsoluteUri, new zipLoader().getZip(_uid, _data));
+			yield return www;
 
-			Read(task, "Profile upload");
-		}
-
-		private static HttpClient Client()
-		{
-			if (client == null)
-			{
-				client = new HttpClient();
-				client.Timeout = TimeSpan.FromSeconds(ServerConfig.LOADING_TIMEOUT);
-			}
-			return client;
+			Read(www, "Profile upload");
 		}
 
 		// Null, with a log line, when no local server is set or the id is empty.
@@ -192,23 +175,14 @@ namespace Mimenia.SDK.Networking
 			return new Uri(path);
 		}
 
-		private static byte[] Read(Task<HttpResponseMessage> _task, string _what)
+		private static byte[] Read(WWW _www, string _what)
 		{
-			if (_task.IsFaulted || _task.IsCanceled)
+			if (_www.error != null)
 			{
-				Debug.LogWarning(_what + " failed: " + (_task.Exception != null ? _task.Exception.GetBaseException().Message : "timed out"));
+				Debug.LogWarning(_what + " failed: " + _www.error);
 				return null;
 			}
-
-			using (var response = _task.Result)
-			{
-				if (!response.IsSuccessStatusCode)
-				{
-					Debug.LogWarning(_what + " failed: " + (int)response.StatusCode);
-					return null;
-				}
-				return response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
-			}
+			return _www.bytes;
 		}
 	}
 }
