@@ -11,6 +11,7 @@ using UnityEngine.UI;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Tools;
 using Pathfinding;
 using Input = UnityEngine.Input;
 
@@ -33,6 +34,7 @@ namespace Mimenia.Host
 		public static Game Start(TextWriter output)
 		{
 			Engine.Reset();
+			NativeTools.QuitRequested = false;
 			Game game = new Game(output);
 			UnityEngine.SceneManagement.SceneManager.Loader = index => BuildScene();
 			BuildScene();
@@ -150,6 +152,20 @@ namespace Mimenia.Host
 				case "click":
 					Click(words.Length > 1 ? string.Join(" ", words.Skip(1)) : "");
 					break;
+				case "type":
+					Type(line.Trim().Substring(words[0].Length).Trim());
+					break;
+				case "key":
+					KeyCode key;
+					if (words.Length > 1 && Enum.TryParse(words[1], true, out key))
+						Input.PressKey(key);
+					else
+						output.WriteLine("Unknown key: " + line.Trim().Substring(words[0].Length).Trim());
+					Engine.Step(FrameTime);
+					break;
+				case "pinch":
+					Pinch(new Vector2(Number(words, 1), Number(words, 2)), Number(words, 3), Number(words, 4));
+					break;
 				case "wait":
 					Wait(Number(words, 1));
 					break;
@@ -157,14 +173,23 @@ namespace Mimenia.Host
 					PrintScreen();
 					break;
 				case "quit":
-					output.WriteLine("Quit at " + UnityEngine.Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s.");
-					Engine.Quit();
-					return false;
+					return Quit();
 				default:
 					output.WriteLine("Unknown command: " + words[0]);
 					break;
 			}
+			// The game asked to quit (NativeTools.QuitApplication): the run ends there.
+			if (NativeTools.QuitRequested)
+				return Quit();
 			return true;
+		}
+
+		// OnApplicationQuit (the game saves), then the scene is gone; false, as the run ends.
+		bool Quit()
+		{
+			output.WriteLine("Quit at " + UnityEngine.Time.time.ToString("0.##", CultureInfo.InvariantCulture) + " s.");
+			Engine.Quit();
+			return false;
 		}
 
 		public void Wait(float seconds)
@@ -185,10 +210,43 @@ namespace Mimenia.Host
 		void Click(string name)
 		{
 			Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled);
-			if (button == null)
-				output.WriteLine("No active button named " + name);
-			else
+			if (button != null)
 				ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			else if (!UIDialog.Press(name))
+				output.WriteLine("No active button named " + name);
+			Engine.Step(FrameTime);
+		}
+
+		// Types the text into the active input field and ends the edit, as Unity raises it.
+		void Type(string text)
+		{
+			InputField field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.isActiveAndEnabled);
+			if (field == null)
+				output.WriteLine("No active input field");
+			else
+			{
+				field.text = text;
+				field.onEndEdit.Invoke(field.text);
+			}
+			Engine.Step(FrameTime);
+		}
+
+		// Two fingers centred at the point move apart from one distance to the other over a few frames, then lift; the
+		// pointer is held at the first finger and released with it, as Unity makes the mouse from touches.
+		void Pinch(Vector2 centre, float from, float to)
+		{
+			const int Frames = 10;
+			for (int i = 0; i <= Frames; i++)
+			{
+				Vector2 half = new Vector2(Mathf.Lerp(from, to, (float)i / Frames) / 2f, 0f);
+				Input.SetTouches(new Touch { fingerId = 0, position = centre - half }, new Touch { fingerId = 1, position = centre + half });
+				pointer = centre - half;
+				Input.SetMouse(pointer, true);
+				Engine.Step(FrameTime);
+			}
+			Input.SetTouches();
+			held = false;
+			Input.SetMouse(pointer, false);
 			Engine.Step(FrameTime);
 		}
 
@@ -205,6 +263,21 @@ namespace Mimenia.Host
 				output.WriteLine("  [" + window.GetType().Name + "]");
 			foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
 				output.WriteLine("  " + text.name + ": " + text.text);
+			if (UIDialog.Current != null)
+				output.WriteLine("  Dialog " + UIDialog.Current);
+			// The map objects a tap reaches (GameCamera's raycast on the clicker, clickable and area layers, and the map's
+			// clickable objects), at the screen point of the collider's centre or the object's position.
+			int layers = LayersManager.clicker | LayersManager.clickable | LayersManager.area;
+			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layers & 1 << c.gameObject.layer) != 0).Select(c => c.gameObject)
+				.Concat(MapObject.objectList.Where(m => m.isActiveAndEnabled && m.IsClickable).Select(m => m.gameObject)).Distinct())
+			{
+				Collider collider = go.GetComponent<Collider>();
+				Vector3 point = Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
+				if (point.x >= 0f && point.x < Screen.width && point.y >= 0f && point.y < Screen.height)
+					output.WriteLine("  " + go.name + " at " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
+			}
+			foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.isActiveAndEnabled && a.playing != null))
+				output.WriteLine("  " + animator.name + " plays " + animator.playing);
 		}
 	}
 }
