@@ -36,6 +36,7 @@ namespace Mimenia.Host
 			Engine.Reset();
 			NativeTools.QuitRequested = false;
 			Game game = new Game(output);
+			Resources.Prefabs = (text, type) => (UnityEngine.Object)SerializedFields.Read(JsonObject.FromJson(text), type);
 			UnityEngine.SceneManagement.SceneManager.Loader = index => BuildScene();
 			BuildScene();
 			Engine.Step(FrameTime);
@@ -78,6 +79,10 @@ namespace Mimenia.Host
 						foreach (MonoBehaviour part in t.GetComponents<MonoBehaviour>())
 							SerializedFields.Fill(part, JsonObject.FromJson(settings.text));
 				}
+			// As the editor loads a scene, each object is validated with its values before it wakes.
+			foreach (GameObject root in roots)
+				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+					t.gameObject.SendMessage("OnValidate", SendMessageOptions.DontRequireReceiver);
 			foreach (GameObject root in roots)
 				root.SetActive(true);
 		}
@@ -101,7 +106,7 @@ namespace Mimenia.Host
 			public string tag;
 			public Vector3 position;
 			public Vector3 rotation;
-			public List<string> parts = new List<string>();
+			public List<TypeSerialized> parts = new List<TypeSerialized>();
 			public List<SceneObject> children = new List<SceneObject>();
 
 			public GameObject Make(Transform parent)
@@ -116,13 +121,11 @@ namespace Mimenia.Host
 				return go;
 			}
 
-			static Type Part(string part)
+			static Type Part(TypeSerialized part)
 			{
-				Type engine = typeof(GameObject).Assembly.GetType(part) ?? typeof(GameObject).Assembly.GetTypes().FirstOrDefault(t => t.Name == part);
-				Type type = new TypeSerialized(part).Type ?? engine;
-				if (type == null)
-					throw new ArgumentException("The scene names no type " + part);
-				return type;
+				if (part.Type == null)
+					throw new ArgumentException("The scene names no type " + part.TypeName);
+				return part.Type;
 			}
 		}
 
@@ -272,12 +275,32 @@ namespace Mimenia.Host
 				.Concat(MapObject.objectList.Where(m => m.isActiveAndEnabled && m.IsClickable).Select(m => m.gameObject)).Distinct())
 			{
 				Collider collider = go.GetComponent<Collider>();
-				Vector3 point = Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
-				if (point.x >= 0f && point.x < Screen.width && point.y >= 0f && point.y < Screen.height)
-					output.WriteLine("  " + go.name + " at " + Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y));
+				Vector3 world = collider != null ? collider.bounds.center : go.transform.position;
+				if (OnScreen(world))
+					output.WriteLine("  " + go.name + " at " + ScreenPoint(world));
 			}
-			foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.isActiveAndEnabled && a.playing != null))
-				output.WriteLine("  " + animator.name + " plays " + animator.playing);
+			if (SelectionHighlight.instance != null && SelectionHighlight.instance.IsShown)
+				output.WriteLine("  selected at " + ScreenPoint(SelectionHighlight.instance.Center) + ", " + SelectionHighlight.instance.Size.x + " x " + SelectionHighlight.instance.Size.y + " cells");
+			// The animators on show that play a state, by the object of the game that carries them.
+			foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.isActiveAndEnabled && a.playing != null && OnScreen(a.transform.position)))
+			{
+				Transform owner = animator.transform;
+				while (owner.parent != null && !owner.GetComponents<MonoBehaviour>().Any(m => m.GetType().Assembly == typeof(Player).Assembly))
+					owner = owner.parent;
+				output.WriteLine("  " + owner.name + " " + animator.name + " plays " + animator.playing);
+			}
+		}
+
+		static string ScreenPoint(Vector3 world)
+		{
+			Vector3 point = Camera.main.WorldToScreenPoint(world);
+			return Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y);
+		}
+
+		static bool OnScreen(Vector3 world)
+		{
+			Vector3 point = Camera.main.WorldToScreenPoint(world);
+			return point.x >= 0f && point.x < Screen.width && point.y >= 0f && point.y < Screen.height;
 		}
 	}
 }

@@ -1,7 +1,7 @@
 using System;
 
 // A System.Type kept as its name, so it can be saved in data. TypeName is the full name
-// ("Mimenia.SDK.Entities.EntityProducer"), or the short name of a type of the game. One that
+// ("Mimenia.SDK.Entities.EntityProducer"), or the short name of a type of the game or of the engine. One that
 // names no type equals null.
 [Serializable]
 public class TypeSerialized
@@ -52,16 +52,17 @@ public class TypeSerialized
 		if (string.IsNullOrEmpty(_name))
 			return null;
 
-		var assembly = typeof(TypeSerialized).Assembly;
-		var found = Type.GetType(_name) ?? assembly.GetType(_name);
+		var assemblies = new[] { typeof(TypeSerialized).Assembly, typeof(UnityEngine.Object).Assembly };
+		var found = Type.GetType(_name) ?? assemblies[0].GetType(_name) ?? assemblies[1].GetType(_name);
 		if (found != null)
 			return found;
 
-		foreach (var candidate in assembly.GetTypes())
-		{
-			if (candidate.Name == _name)
-				return candidate;
-		}
+		foreach (var assembly in assemblies)
+			foreach (var candidate in assembly.GetTypes())
+			{
+				if (candidate.Name == _name)
+					return candidate;
+			}
 		return null;
 	}
 

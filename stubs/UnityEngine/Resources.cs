@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources: loads from 002_Mimenia/Resources. A text or JSON file there is a TextAsset;
-// art and prefabs are not in the project, so those load as blank placeholders (see Placeholder).
+// art and prefabs are not in the project, so those load as blank placeholders (see Placeholder), but for a prefab that
+// the project describes as data, read through Prefabs.
 using System;
 using System.IO;
 
@@ -45,12 +46,17 @@ namespace UnityEngine
 			return null;
 		}
 
+		// Reads a prefab that the project describes as data (a JSON file at its path) as the game's serializer reads it:
+		// the object of the asked type, with the parts and values the file gives. The host sets it.
+		public static Func<string, Type, Object> Prefabs;
+
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			string file = TextFile(path);
 			if (systemTypeInstance == typeof(TextAsset) || systemTypeInstance == typeof(Object))
 				return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
-			Object asset = Placeholder.Asset(systemTypeInstance);
+			bool prefab = systemTypeInstance == typeof(GameObject) || typeof(Component).IsAssignableFrom(systemTypeInstance);
+			Object asset = file != null && prefab && Prefabs != null ? Prefabs(File.ReadAllText(file), systemTypeInstance) : Placeholder.Asset(systemTypeInstance);
 			asset.name = Path.GetFileName(path);
 			return asset;
 		}

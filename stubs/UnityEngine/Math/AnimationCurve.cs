@@ -1,8 +1,10 @@
 // Stand-in for UnityEngine.AnimationCurve: keyed float curve, evaluated piecewise-linearly and clamped at the ends.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	[Serializable]
 	public class AnimationCurve
 	{
 		private readonly List<float> m_Times = new List<float>();
