@@ -268,11 +268,13 @@ namespace Mimenia.Host
 				output.WriteLine("  " + text.name + ": " + text.text);
 			if (UIDialog.Current != null)
 				output.WriteLine("  Dialog " + UIDialog.Current);
-			// The map objects a tap reaches (GameCamera's raycast on the clicker, clickable and area layers, and the map's
-			// clickable objects), at the screen point of the collider's centre or the object's position.
+			// The map objects a tap reaches (GameCamera's raycast on the clicker, clickable and area layers, the map's
+			// clickable objects and the areas that can be opened), at the screen point of the collider's centre or the
+			// object's position.
 			int layers = LayersManager.clicker | LayersManager.clickable | LayersManager.area;
 			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layers & 1 << c.gameObject.layer) != 0).Select(c => c.gameObject)
-				.Concat(MapObject.objectList.Where(m => m.isActiveAndEnabled && m.IsClickable).Select(m => m.gameObject)).Distinct())
+				.Concat(MapObject.objectList.Where(m => m.isActiveAndEnabled && m.IsClickable).Select(m => m.gameObject))
+				.Concat(AreaManager.instance.AllAreas.Where(a => a.IsClickable).Select(a => a.gameObject)).Distinct())
 			{
 				Collider collider = go.GetComponent<Collider>();
 				Vector3 world = collider != null ? collider.bounds.center : go.transform.position;

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
@@ -65,6 +66,20 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void TheScreenShowsTheCityAndATapOnABuildingSelectsIt()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string screen = game.Run("wait 1", "screen");
+				Assert.Contains("farm at ", screen);
+				Assert.Contains("flowerbed at ", screen);
+				string house = Regex.Match(screen, @"house at (\d+ \d+)").Groups[1].Value;
+				Assert.Contains("selected at ", game.Run("tap " + house, "wait 1", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void QuitSavesTheProfileAndTheNextStartLoadsTheSameCity()
 		{
 			string prefs;
@@ -108,7 +123,6 @@ namespace Mimenia.Tests
 			{
 				game.Run("wait 1");
 				Player player = Player.Current;
-				for (var t = UIMainInterface.MainInterface.expSlider.transform; t != null; t = t.parent) System.Console.WriteLine("DBG " + t.name + " " + t.gameObject.activeSelf);
 				player.Items.AddItem(ItemDatabase.instance.expId, 350, null, StatisticTag.NONE);
 				game.Run("wait 1");
 				Assert.Equal(3, player.level);
