@@ -209,10 +209,14 @@ namespace Mimenia.Host
 			Engine.Step(FrameTime);
 		}
 
-		// A click as the event system delivers it, on the active button of that name.
+		// A click as the event system delivers it, on the active button of that name, or else on one that shows that text
+		// or the picture of that name (a tile of a list, a tab).
 		void Click(string name)
 		{
-			Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.isActiveAndEnabled);
+			Button[] buttons = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.isActiveAndEnabled).ToArray();
+			Button button = buttons.FirstOrDefault(b => b.name == name)
+				?? buttons.FirstOrDefault(b => b.GetComponentsInChildren<Text>().Any(t => t.isActiveAndEnabled && t.text == name))
+				?? buttons.FirstOrDefault(b => b.GetComponentsInChildren<Image>().Any(i => i.isActiveAndEnabled && i.sprite != null && i.sprite.name == name));
 			if (button != null)
 				ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 			else if (!UIDialog.Press(name))

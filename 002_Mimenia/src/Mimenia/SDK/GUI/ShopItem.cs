@@ -1,3 +1,5 @@
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Plugins;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -74,6 +76,59 @@ namespace Mimenia.SDK.GUI
 				countText.gameObject.SetActive(info.FromStorage && info.Count > 0);
 				countText.text = info.Count.ToString();
 			}
+			var button = GetComponent<Button>();
+			if (button != null)
+			{
+				button.onClick.RemoveAllListeners();
+				button.onClick.AddListener(Click);
+			}
+		}
+
+		// An entity for sale is bought when the code allows it: it is placed at the view's centre and
+		// dragged; confirming the place pays for it and starts the building, cancelling removes it.
+		// One from the storage is placed the same way and leaves the storage when its place is
+		// confirmed.
+		private void Click()
+		{
+			var info = entry as Info;
+			var data = info != null ? info.Data as EntityData : null;
+			if (data == null)
+			{
+				return;
+			}
+			if (!info.FromStorage)
+			{
+				EntityData.CanBuyInfo canBuy = data.Buyable();
+				if (canBuy.Type != EntityData.CanBuyResult.Success)
+				{
+					if (canBuy.Type.CheckFlag(EntityData.CanBuyResult.FailInsufficientLevel))
+					{
+						SoaringText.instance.Init(data.MinLevel(), 1f);
+					}
+					else
+					{
+						SoaringText.instance.Init(Language.Get(canBuy.Message));
+					}
+					return;
+				}
+				lastBought = data;
+			}
+			WindowBase.Close<ShopWindow>();
+			Vector3 centre = GameCamera.instance.GetPivot();
+			if (info.FromStorage)
+			{
+				EntityBase stored = EntityBase.Create(data, centre);
+				stored.ViewObjectCreate();
+				stored.GetData<ComponentMapObjectData>().mapObject.StartDrag(
+					() => Player.Current.Entities.RemoveEntityFromStorage(data),
+					() => stored.Destroy());
+				return;
+			}
+			EntityBuilder builder = EntityBuilder.CreateStatic(data, centre, false);
+			builder.ViewObjectCreate();
+			builder.GetData<ComponentMapObjectData>().mapObject.StartDrag(
+				() => Payment.Pay(data.Price(), StatisticTag.SHOP, builder.Confirm, () => builder.Destroy()),
+				() => builder.Destroy());
 		}
 	}
 }

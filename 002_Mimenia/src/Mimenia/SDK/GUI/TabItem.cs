@@ -26,7 +26,7 @@ namespace Mimenia.SDK.GUI
 		[SerializeField]
 		private GameObject selectedMark;
 
-		[SerializeField]
+		// The button the tab's own object carries.
 		private Button button;
 
 		private int index;
