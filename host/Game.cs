@@ -285,6 +285,9 @@ namespace Mimenia.Host
 				if (OnScreen(world))
 					output.WriteLine("  " + go.name + " at " + ScreenPoint(world));
 			}
+			// The buttons a dragged building is dropped on, while they show.
+			foreach (HousesButton button in UnityEngine.Object.FindObjectsOfType<HousesButton>().Where(b => b.isActiveAndEnabled))
+				output.WriteLine("  " + button.GetType().Name + " at " + Mathf.RoundToInt(button.transform.position.x) + " " + Mathf.RoundToInt(button.transform.position.y));
 			if (SelectionHighlight.instance != null && SelectionHighlight.instance.IsShown)
 				output.WriteLine("  selected at " + ScreenPoint(SelectionHighlight.instance.Center) + ", " + SelectionHighlight.instance.Size.x + " x " + SelectionHighlight.instance.Size.y + " cells");
 			// The animators on show that play a state, by the object of the game that carries them.

@@ -309,6 +309,7 @@ public class UIStorage : WindowBase
     }
     private void Init()
     {
+        Open();
         this.StorageSettings();
     }
     public static void Show()

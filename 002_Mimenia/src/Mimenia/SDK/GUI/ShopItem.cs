@@ -113,7 +113,7 @@ namespace Mimenia.SDK.GUI
 				}
 				lastBought = data;
 			}
-			WindowBase.Close<ShopWindow>();
+			GetComponentInParent<WindowBase>().Close(false);
 			Vector3 centre = GameCamera.instance.GetPivot();
 			if (info.FromStorage)
 			{
