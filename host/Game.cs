@@ -285,6 +285,8 @@ namespace Mimenia.Host
 				if (OnScreen(world))
 					output.WriteLine("  " + go.name + " at " + ScreenPoint(world));
 			}
+			if (AreaHighlight.instance != null && AreaHighlight.instance.IsShown)
+				output.WriteLine("  area selected at " + ScreenPoint(AreaHighlight.instance.transform.position) + ", " + AreaHighlight.instance.Nodes.Count + " cells");
 			// The buttons a dragged building is dropped on, while they show.
 			foreach (HousesButton button in UnityEngine.Object.FindObjectsOfType<HousesButton>().Where(b => b.isActiveAndEnabled))
 				output.WriteLine("  " + button.GetType().Name + " at " + Mathf.RoundToInt(button.transform.position.x) + " " + Mathf.RoundToInt(button.transform.position.y));

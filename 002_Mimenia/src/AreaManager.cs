@@ -114,17 +114,21 @@ public class AreaManager : MonoBehaviour
 	{
 		// Selection works only on the player's own map.
 		if (!Player.Active.IsCurrent()) return;
-		// Any empty click clears the current selection, even if nothing new gets selected.
-		Deselect();
 		var selectionPos = GameCamera.instance.ScreenPointToNavCoord();
 		var selected = MapSimple.Instance.AreaGet(selectionPos);
 
 		var area = this[selected];
 
+		// A click outside the areas that can be opened clears the selection; on one it selects it, or
+		// activates it when it is the selected one.
 		if (area != null && area.IsClickable)
 		{
 			Activate(selected);
 			GUIManager.Instance.OnAreaSelect(area);
+		}
+		else
+		{
+			Deselect();
 		}
 	}
 

@@ -19,9 +19,13 @@ namespace Mimenia.SDK.GUI
 		// Calls waiting for every window to close.
 		private readonly Queue<Action> queue = new Queue<Action>();
 
+		// The area tapped last.
+		private Area selectedArea;
+
 		private void Awake()
 		{
 			Instance = this;
+			AreaManager.OnActivate += BuySelectedArea;
 			foreach (WindowBase window in GetComponentsInChildren<WindowBase>(true))
 			{
 				Register(window);
@@ -41,6 +45,7 @@ namespace Mimenia.SDK.GUI
 			if (Instance == this)
 			{
 				Instance = null;
+				AreaManager.OnActivate -= BuySelectedArea;
 				OnWindowOpened = null;
 				OnWindowClosed = null;
 			}
@@ -144,7 +149,24 @@ namespace Mimenia.SDK.GUI
 			if (_area != null)
 			{
 				CloseAllWindows(false);
+				selectedArea = _area;
 			}
+		}
+
+		// The selected area tapped again is bought: from its level on, paying its price, it unlocks.
+		private void BuySelectedArea()
+		{
+			Area area = selectedArea;
+			if (area == null || area.Unlocked)
+			{
+				return;
+			}
+			if (Player.Current.level < area.Level)
+			{
+				SoaringText.instance.Init(area.Level, 1f);
+				return;
+			}
+			Payment.Pay(area.ItemPrice, Plugins.StatisticTag.SHOP, () => area.Set(true));
 		}
 
 		internal static void RaiseWindowOpened(WindowBase _window)
