@@ -319,6 +319,7 @@ public class UIMainInterface : MonoBehaviour
         Player.NewBuildingListUpdate += SetCountOfNewInShop;
         Player.OnActiveChanged += PlayerOnOnActiveChanged;
         Population.OnValuesDown += SetPopulation;
+        Population.OnValuesGlobalChanged += _population => Population_OnValuesGlobalChanged();
 
 
         ShowHouseButton(false);
