@@ -11,6 +11,7 @@ using UnityEngine.UI;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Networking;
 using Mimenia.SDK.Tools;
 using Pathfinding;
 using Input = UnityEngine.Input;
@@ -20,6 +21,9 @@ namespace Mimenia.Host
 	public sealed class Game
 	{
 		public const float FrameTime = 1f / 30f;
+
+		// The game server's address the code names, used unless the MIMENIA_SERVER setting points at this machine.
+		static readonly string codeServer = ServerConfig.uServer;
 
 		readonly TextWriter output;
 		Vector3 pointer;
@@ -35,6 +39,8 @@ namespace Mimenia.Host
 		{
 			Engine.Reset();
 			NativeTools.QuitRequested = false;
+			string server = Environment.GetEnvironmentVariable(ServerDataTransfer.ServerSetting);
+			ServerConfig.uServer = string.IsNullOrEmpty(server) ? codeServer : server.TrimEnd('/') + "/";
 			Game game = new Game(output);
 			Resources.Prefabs = (text, type) => (UnityEngine.Object)SerializedFields.Read(JsonObject.FromJson(text), type);
 			UnityEngine.SceneManagement.SceneManager.Loader = index => BuildScene();
@@ -268,6 +274,9 @@ namespace Mimenia.Host
 				output.WriteLine("  " + text.name + ": " + text.text);
 			if (UIDialog.Current != null)
 				output.WriteLine("  Dialog " + UIDialog.Current);
+			// In another's city the shop button shows the way home.
+			if (Player.Active != null && !Player.Active.IsCurrent())
+				output.WriteLine("  In the city of " + Player.Active.name + ", the shop button leads home");
 			// The map objects a tap reaches (GameCamera's raycast on the clicker, clickable and area layers, the map's
 			// clickable objects and the areas that can be opened), at the screen point of the collider's centre or the
 			// object's position.

@@ -21,6 +21,11 @@ public class Players : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+	}
+
+	// The Player, a child of this object, wakes after it.
+	private void Start()
+	{
 		player = Player.Current;
 	}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using Mimenia.SDK.Networking.Status;
 using UnityEngine;
 
 namespace Mimenia.SDK.Networking
@@ -9,23 +10,21 @@ namespace Mimenia.SDK.Networking
 	// Moves profiles between the game, its PlayerPrefs slots and the profile server.
 	// Profiles are cached by sole: "CityBuilderFile" for the local one, the user id for a profile
 	// from the server. A pref slot holds the profile as a JSON object of key -> text.
-	// The server is the one named by MIMENIA_SERVER (or ServerAddress), and only a local one
-	// (127.0.0.1, localhost) is used; without it every server call fails at once.
+	// The server is ServerConfig.uServer, which the MIMENIA_SERVER setting sets at the start, and
+	// only a local one (127.0.0.1, localhost) is used; without it every server call fails at once.
 	public static class ServerDataTransfer
 	{
 		public const string ServerSetting = "MIMENIA_SERVER";
 
 		private static readonly Dictionary<string, Dictionary<string, string>> cache = new Dictionary<string, Dictionary<string, string>>();
 
-		private static string serverAddress = Environment.GetEnvironmentVariable(ServerSetting);
-
 		// The uid of the profile the last getDataFromServer received; null when it got none.
 		public static string lastUID;
 
 		public static string ServerAddress
 		{
-			get { return serverAddress; }
-			set { serverAddress = value; }
+			get { return ServerConfig.uServer; }
+			set { ServerConfig.uServer = value; }
 		}
 
 		// The id this player's profile is kept under on the server.
@@ -149,19 +148,13 @@ namespace Mimenia.SDK.Networking
 			if (string.IsNullOrEmpty(_uid))
 				return null;
 
-			Uri server;
-			if (string.IsNullOrEmpty(serverAddress) || !Uri.TryCreate(serverAddress, UriKind.Absolute, out server))
+			if (!ServerStatus.Available)
 			{
-				Debug.Log("No profile server set (" + ServerSetting + "); the call is skipped.");
-				return null;
-			}
-			if (!server.IsLoopback || (server.Scheme != Uri.UriSchemeHttp && server.Scheme != Uri.UriSchemeHttps))
-			{
-				Debug.LogWarning("The profile server must be a local http address: " + serverAddress);
+				Debug.Log("No local profile server set (" + ServerSetting + "); the call is skipped.");
 				return null;
 			}
 
-			var path = server.AbsoluteUri.TrimEnd('/') + "/" + ServerConfig.uProfile + Uri.EscapeDataString(_uid);
+			var path = ServerConfig.uServer + ServerConfig.uProfile + Uri.EscapeDataString(_uid);
 			if (_args != null && _args.Count > 0)
 			{
 				var query = new StringBuilder();

@@ -8,8 +8,11 @@ using UnityEngine;
 namespace Mimenia.SDK.SocialPlatforms
 {
 	// The social sign-in. Nobody is signed in until SignIn is called: player and id stay null.
-	// Facebook is not here: a login asked through FacebookLogin waits until SignIn, invites and
-	// posts are only recorded, and there are no friends until FriendsLoaded gives them.
+	// Facebook is not here: a login asked through FacebookLogin signs in the user that the
+	// MIMENIA_USER setting names ("id" or "id:name") with the friends MIMENIA_FRIENDS names
+	// ("id:name,id:name"), and is refused when none is set. As Facebook keeps its session, a
+	// later start with the same user set is signed in as it wakes. Invites and posts are only
+	// recorded.
 	public class SocialManager : MonoBehaviour
 	{
 		[Serializable]
@@ -107,9 +110,39 @@ namespace Mimenia.SDK.SocialPlatforms
 
 		private static readonly List<Action> pendingLogins = new List<Action>();
 
+		public const string UserSetting = "MIMENIA_USER";
+		public const string FriendsSetting = "MIMENIA_FRIENDS";
+		private const string SessionKey = "facebookSession";
+
 		void Awake()
 		{
 			instance = this;
+			var user = Setting(Environment.GetEnvironmentVariable(UserSetting));
+			if (user != null && PlayerPrefs.GetString(SessionKey, null) == user.id)
+				SignInFromSettings(user);
+		}
+
+		// "id:name" as a player; the name is the id when none is given.
+		private static SocialData Setting(string _text)
+		{
+			if (string.IsNullOrEmpty(_text))
+				return null;
+			var parts = _text.Trim().Split(new[] { ':' }, 2);
+			return new SocialData(parts[0], parts.Length > 1 ? parts[1] : parts[0]);
+		}
+
+		private static void SignInFromSettings(SocialData _user)
+		{
+			PlayerPrefs.SetString(SessionKey, _user.id);
+			SignIn(_user);
+			var friendList = new List<SocialData>();
+			foreach (var text in (Environment.GetEnvironmentVariable(FriendsSetting) ?? string.Empty).Split(','))
+			{
+				var friend = Setting(text);
+				if (friend != null)
+					friendList.Add(friend);
+			}
+			FriendsLoaded(friendList);
 		}
 
 		void OnDestroy()
@@ -150,9 +183,15 @@ namespace Mimenia.SDK.SocialPlatforms
 				return;
 			}
 
-			Debug.Log("SocialManager: Facebook login asked; nobody signs in here until SignIn.");
+			var user = Setting(Environment.GetEnvironmentVariable(UserSetting));
+			if (user == null)
+			{
+				Debug.LogWarning("SocialManager: Facebook login refused: no user is set (" + UserSetting + ").");
+				return;
+			}
 			if (_onLogin != null)
 				pendingLogins.Add(_onLogin);
+			SignInFromSettings(user);
 		}
 
 		// The friends list arrived.

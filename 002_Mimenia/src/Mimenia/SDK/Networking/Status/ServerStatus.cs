@@ -2,8 +2,8 @@ using System;
 
 namespace Mimenia.SDK.Networking.Status
 {
-	// Whether a game server can be asked: only a local one (127.0.0.1, localhost) named by
-	// ServerDataTransfer.ServerAddress (MIMENIA_SERVER) is; without it every server request is
+	// Whether a game server can be asked: only a local one (127.0.0.1, localhost) at
+	// ServerConfig.uServer (set by MIMENIA_SERVER) is; without it every server request is
 	// answered as failed at once.
 	public static class ServerStatus
 	{
