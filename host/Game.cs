@@ -181,6 +181,9 @@ namespace Mimenia.Host
 				case "screen":
 					PrintScreen();
 					break;
+				case "replay":
+					PlayReplay((int)Number(words, 1));
+					break;
 				case "quit":
 					return Quit();
 				default:
@@ -223,6 +226,17 @@ namespace Mimenia.Host
 				ExecuteEvents.Execute(button.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 			else if (!UIDialog.Press(name))
 				output.WriteLine("No active button named " + name);
+			Engine.Step(FrameTime);
+		}
+
+		// Plays back the player's saved replay of that number (ReplayManager.Replays, the newest kept first).
+		void PlayReplay(int index)
+		{
+			ReplayManager replays = Player.Current.GetComponentInChildren<ReplayManager>();
+			if (replays == null || index < 0 || index >= replays.Replays.Count)
+				output.WriteLine("No replay " + index + "; saved: " + (replays == null ? 0 : replays.Replays.Count));
+			else
+				replays.Play(replays.Replays[index]);
 			Engine.Step(FrameTime);
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in for ClockStone Audio Toolkit's AudioController: no sound comes out; it keeps the audio IDs played, the music
-// playing and the category volumes, on the scene's AudioController (one is made on first use if the scene has none).
+// playing and the category volumes, on the scene's AudioController (one is made on first use if the scene has none),
+// and writes each sound played, with its category's volume, to the log.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -112,9 +113,19 @@ public class AudioController : MonoBehaviour
 		return Instance.volumes.TryGetValue(name, out volume) ? volume : 1f;
 	}
 
+	// The volume of the category that holds the audio item, 1 if none does.
+	float CategoryVolume(string audioID)
+	{
+		foreach (AudioCategory category in AudioCategories)
+			if (category != null && Array.Exists(category.AudioItems, i => i != null && i.Name == audioID))
+				return category.Volume;
+		return 1f;
+	}
+
 	AudioObject Create(string audioID, Vector3 position, Transform parent, bool loop)
 	{
 		played.Add(audioID);
+		Debug.Log("AudioController: plays " + audioID + (loop ? " (music)" : "") + " at volume " + CategoryVolume(audioID));
 		GameObject go = new GameObject("AudioObject " + audioID);
 		if (parent != null)
 			go.transform.SetParent(parent, false);

@@ -23,8 +23,21 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
+		// Serialized under Unity's names, so scene data can give them.
+		[SerializeField] Vector3 m_Center = Vector3.zero;
+		[SerializeField] Vector3 m_Size = Vector3.one;
+
+		public Vector3 center
+		{
+			get { return m_Center; }
+			set { m_Center = value; }
+		}
+
+		public Vector3 size
+		{
+			get { return m_Size; }
+			set { m_Size = value; }
+		}
 
 		public override Bounds bounds
 		{
