@@ -41,8 +41,8 @@ namespace Mimenia.Tests
 		}
 
 		// The end of the run: the next start in this process sees what a new process would, so the game's static events
-		// drop the handlers of this run's destroyed scene objects (bound to them, or to a closure that holds them), and the
-		// scene objects' save keys are free again.
+		// drop the handlers of this run's destroyed scene objects (bound to them, or to a closure that holds them), nobody
+		// is signed in, and the scene objects' save keys are free again.
 		public void Dispose()
 		{
 			Engine.Reset();
@@ -53,6 +53,8 @@ namespace Mimenia.Tests
 					if (handlers != null)
 						field.SetValue(null, handlers.GetInvocationList().Where(h => !Dead(h.Target)).Aggregate((Delegate)null, Delegate.Combine));
 				}
+			// Nobody is signed in, as at a new process's start.
+			Mimenia.SDK.SocialPlatforms.SocialManager.SignOut();
 			// The scene objects' save keys, which they keep for the whole run.
 			((System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		}
