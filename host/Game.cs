@@ -266,6 +266,9 @@ namespace Mimenia.Host
 				output.WriteLine("  [" + window.GetType().Name + "]");
 			foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
 				output.WriteLine("  " + text.name + ": " + text.text);
+			// The items a panel lays out to be dragged onto the map (a recipe's good, a basket, a tool), by their item id.
+			foreach (DragItemPrefab item in UnityEngine.Object.FindObjectsOfType<DragItemPrefab>().Where(d => d.isActiveAndEnabled && d.transform.parent.GetComponent<GroupLayoutPool>() != null))
+				output.WriteLine("  drag item " + item.ItemId + " at " + Mathf.RoundToInt(item.transform.position.x) + " " + Mathf.RoundToInt(item.transform.position.y));
 			if (UIDialog.Current != null)
 				output.WriteLine("  Dialog " + UIDialog.Current);
 			// The map objects a tap reaches (GameCamera's raycast on the clicker, clickable and area layers, the map's

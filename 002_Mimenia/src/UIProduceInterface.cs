@@ -153,7 +153,7 @@ public class UIProduceInterface : UIFeedBase
 				if (entity.IsIdle())
 				{
 					HidePanelAndItems();
-					entity.StartJob();
+					entity.StartJob(entity.jobs.Settings.RecipeList.Find(r => (r.Components.Count > 0 ? r.Components[0].id : r.Item.id) == _reciepeId));
 					AddInCollectedItem(entity);
 					return true;
 				}

@@ -73,8 +73,8 @@ namespace Mimenia.Tests
 				string screen = game.Run("wait 1", "screen");
 				Assert.Contains("farm at ", screen);
 				Assert.Contains("flowerbed at ", screen);
-				string house = Regex.Match(screen, @"house at (\d+ \d+)").Groups[1].Value;
-				Assert.Contains("selected at ", game.Run("tap " + house, "wait 1", "screen"));
+				string flowerbed = Regex.Match(screen, @"flowerbed at (\d+ \d+)").Groups[1].Value;
+				Assert.Contains("selected at ", game.Run("tap " + flowerbed, "wait 1", "screen"));
 				Assert.Empty(game.Errors);
 			}
 		}

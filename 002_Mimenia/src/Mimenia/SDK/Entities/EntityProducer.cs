@@ -55,6 +55,13 @@ namespace Mimenia.SDK.Entities
 			}
 			jobs.OnProduceBegin += (_data, _job) => OnStart.Execute(this);
 			jobs.OnProduceFinish += (_data, _job) => OnReady.Execute(this);
+			map.OnSelectFirst += OnTap;
+		}
+
+		// The tap on the owner's producer opens the produce window over it.
+		bool OnTap(bool _isMine)
+		{
+			return _isMine && GUI.WindowBase.Open<UIProduceInterface>(this) != null;
 		}
 
 		protected override void OnViewEnable()
