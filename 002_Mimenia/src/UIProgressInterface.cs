@@ -20,6 +20,11 @@ public class UIProgressInterface : WindowBase
     private Text priceText;
     [SerializeField]
     private ExpSlider slider;
+    // Buys the queue's next slot for gems; its price, -1 when no slot is left to buy.
+    [SerializeField]
+    private Button slotButton;
+    [SerializeField]
+    private Text slotPriceText;
     private ComponentJobQueueData jobData;
     private int max = 60;
     public void SetMax(int _max)
@@ -142,10 +147,22 @@ public class UIProgressInterface : WindowBase
     {
         // Removes the listener OnOpen added, so reopening never leaves SpeedUp attached twice.
         speedUpButton.onClick.RemoveAllListeners();
+        slotButton.onClick.RemoveAllListeners();
         Unsubscribe();
     }
     public override void OnOpen()
     {
         speedUpButton.onClick.AddListener(SpeedUp);
+        slotButton.onClick.AddListener(BuySlot);
+        ShowSlotPrice();
+    }
+    private void BuySlot()
+    {
+        jobData.SlotPurchase();
+        ShowSlotPrice();
+    }
+    private void ShowSlotPrice()
+    {
+        slotPriceText.text = jobData.SlotPrice(jobData.GetQueueSlots() + 1).ToString();
     }
 }
