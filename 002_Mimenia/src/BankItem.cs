@@ -31,6 +31,9 @@ public class BankItem : GUIItem {
         bedgeImage.sprite = badge;
         priceText.text = price;
         countText.text = amount.ToString();
+        // The row's button buys its good; a pooled row is joined once.
+        GetComponent<Button>().onClick.RemoveListener(OnClick);
+        GetComponent<Button>().onClick.AddListener(OnClick);
     }
 
     /// <summary>

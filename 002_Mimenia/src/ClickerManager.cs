@@ -443,6 +443,7 @@ public class ClickerManager : MonoBehaviour, ISerializationCallbackReceiver
 	{
 		Instance = this;
 		Player.OnBeforeLoad += DoClear;
+		Player.OnAfterLoaded += (_player, _b) => Activate();
 	}
 
 	void Start()

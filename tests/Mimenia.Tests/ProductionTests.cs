@@ -11,7 +11,7 @@ namespace Mimenia.Tests
 {
 	public class ProductionTests
 	{
-		const int Wheat = 4;
+		const int Wheat = 4, Wood = 8, Axe = 40;
 
 		// The screen point of the first line that matches, "name at X Y".
 		internal static string At(string screen, string what)
@@ -79,6 +79,84 @@ namespace Mimenia.Tests
 				Assert.False(FarmJobs.GotJob());
 				Assert.True(FarmJobs.GotDrop());
 				Assert.Equal(9, Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		static int Count(int item)
+		{
+			return Player.Current.Items.ItemCount(item);
+		}
+
+		static bool Has(string entity)
+		{
+			return Player.Current.Entities.GetEntities().Any(e => e.EntityData.name == entity);
+		}
+
+		// Taps the garbage and drags the tool its window offers onto it.
+		static void DragToolOverGarbage(GameFixture game)
+		{
+			string window = game.Run("tap " + At(game.Run("screen"), "garbage"), "wait 1", "screen");
+			Assert.Contains("[UIGarbageInterface]", window);
+			game.Run(Drag(At(window, "drag item " + Axe), At(window, "garbage")));
+		}
+
+		[Fact]
+		public void TheToolDraggedOverGarbageClearsItAndIsSpent()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player.Current.Items.AddItem(Axe, 1, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				DragToolOverGarbage(game);
+				Assert.False(Has("garbage"));
+				Assert.Equal(0, Count(Axe));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void AMissingToolIsBoughtWithGemsThroughTheNeedResourcesWindowButNotWithTooFew()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				int gems = ItemDatabase.instance.bankCurrencyId;
+				DragToolOverGarbage(game);
+				Assert.Contains("[UINeedResourcesInterface]", game.Run("screen"));
+				Assert.Contains("priceText: 1", game.Run("screen"));
+				game.Run("click closeButton");
+				Assert.True(Has("garbage"));
+				Player.Current.Items.RemoveItem(Player.Current.Items.Gems, Count(gems), null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				DragToolOverGarbage(game);
+				Assert.Contains("[UIBank]", game.Run("click buyButton", "screen"));
+				Assert.True(Has("garbage"));
+				Player.Current.Items.AddItem(gems, 20, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				game.Run("click closeButton");
+				DragToolOverGarbage(game);
+				game.Run("click buyButton", "wait 1");
+				Assert.False(Has("garbage"));
+				Assert.Equal(19, Count(gems));
+				Assert.Equal(0, Count(Axe));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void ATappedBushDropsWoodAndExperienceAndComesBackOnceTheOtherIsTapped()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string screen = game.Run("wait 1", "screen");
+				Assert.Single(Regex.Matches(screen, "bush at "));
+				EntityClicker first = Player.Current.Entities.GetEntities().OfType<EntityClicker>().Single(c => c.IsActive);
+				game.Run("tap " + At(screen, "bush"), "wait 1");
+				Assert.False(first.IsActive);
+				Assert.Equal(1, Count(Wood));
+				Assert.Equal(1, Count(ItemDatabase.instance.expId));
+				game.Run("tap " + At(game.Run("screen"), "bush"), "wait 1");
+				Assert.True(first.IsActive);
+				Assert.Equal(2, Count(Wood));
 				Assert.Empty(game.Errors);
 			}
 		}

@@ -37,7 +37,7 @@ namespace Mimenia.SDK.Entities
             {
                 if (ClickerManager.Instance.DoClick(this))
                 {
-                    QuestManagerBasic.OnCompleteQuestType(QuestType.CLICKER);
+                    QuestManagerBasic.OnCompleteQuestType.Execute(QuestType.CLICKER);
                     // Reset only after DoClick accepts the click; a refused click leaves the
                     // object active and tappable.
                     this.IsActive = false;

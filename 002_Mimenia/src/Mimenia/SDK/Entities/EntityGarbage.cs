@@ -30,6 +30,13 @@ namespace Mimenia.SDK.Entities
 			if (anims == null)
 				anims = new ComponentAnimatorData();
 			garbageMap = GetData<ComponentMapObjectData>();
+			// A tap on the owner's garbage opens the window that offers its tool.
+			garbageMap.OnSelectFirst += _isMine =>
+			{
+				if (_isMine && EntityData.Category == EntityCategory.Garbage)
+					UIGarbageInterface.Show(this);
+				return _isMine;
+			};
 		}
 
 		public bool Collect(bool _paid = false)

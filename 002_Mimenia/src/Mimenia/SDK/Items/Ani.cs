@@ -839,6 +839,8 @@ namespace Mimenia.SDK.Items
 						// A maxCapacity of 0 counts as unlimited here.
 						return item.maxCapacity == 0 || item.maxCapacity - StorageItemsCount() > 0;
 					}
+				// Discard, as AddItem takes it, adds nothing that does not fit, as Reject does.
+				case ProcessMethod.Discard:
 				case ProcessMethod.Reject:
 					{
 						Item item = GetItemForced(pId);
