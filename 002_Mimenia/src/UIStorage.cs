@@ -313,6 +313,7 @@ public class UIStorage : WindowBase
     }
     public static void Show()
     {
+        UIStorage.current.Open();
         UIStorage.current.Init();
     }
 }

@@ -29,5 +29,36 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 			}
 		}
+
+		// The errors of the run but the shop window's own (its tabs' rows, issue 7), which the way to the storage passes.
+		static string[] ErrorsButTheShops(GameFixture game)
+		{
+			return game.Errors.Where(e => !e.Contains("at ShopWindow.")).ToArray();
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void TheStorageShowsItsGoodsAndIsUpgradedPaidInItemsOrWithTheShortageBought(bool withPlanks)
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				if (withPlanks)
+					Player.Current.Items.AddItem(9, 2, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				string storage = game.Run("click shopButton", "wait 1", "click storageButton", "wait 1", "screen");
+				Assert.Contains("[UIStorage]", storage);
+				Assert.Contains("nameText: wheat", storage);
+				Assert.Contains("count: " + (withPlanks ? 7 : 5) + "/60", storage);
+				game.Run("click extendStorageButton", "wait 1", "click extendButton", "wait 1");
+				if (!withPlanks)
+					Assert.Contains("priceText: 2", game.Run("screen", "click buyButton", "wait 1"));
+				Assert.Equal(80, Player.Current.Items.Size);
+				Assert.Equal(300, Player.Current.Items.ItemCount(0));
+				Assert.Equal(withPlanks ? 20 : 18, Gems);
+				Assert.Equal(0, Player.Current.Items.ItemCount(9));
+				Assert.Empty(ErrorsButTheShops(game));
+			}
+		}
 	}
 }
