@@ -60,5 +60,25 @@ namespace Mimenia.Tests
 				Assert.Empty(ErrorsButTheShops(game));
 			}
 		}
+
+		[Fact]
+		public void ALevelStartsATimedOfferWhoseButtonShowsItsPackAndWhoseExpirySetsTheCooldown()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				Assert.DoesNotContain("specialOfferTime", game.Run("wait 1", "screen"));
+				Player.Current.Items.AddItem(ItemDatabase.instance.expId, 100, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				game.Run("wait 2");
+				Assert.Equal("gems_medium", SpecialOfferData.instance.Offer.Name);
+				string offer = game.Run("click closeButton", "click specialOfferButton", "wait 1", "screen");
+				Assert.Contains("[UISuperOfferInterface]", offer);
+				Assert.Contains("amountText: 110", offer);
+				Assert.Contains("specialOfferTime: ", offer);
+				game.Run("click closeButton", "wait 605");
+				Assert.DoesNotContain("specialOfferTime", game.Run("screen"));
+				Assert.True(SpecialOfferData.instance.NextTime > Mimenia.SDK.Tools.Clocks.time + 3000);
+				Assert.Empty(game.Errors);
+			}
+		}
 	}
 }
