@@ -42,6 +42,7 @@ public class UIProgressInterface : WindowBase
             // The price is recomputed on every tick because it depends on the current job's
             // remaining time.
             priceText.text = GamePricing.SpeedUpPrice(jobData.GetCurrentJob()).ToString();
+            ShowSlotPrice();
         }
     }
     public void Subscribe(ComponentJobQueueData _jobData)
@@ -154,7 +155,6 @@ public class UIProgressInterface : WindowBase
     {
         speedUpButton.onClick.AddListener(SpeedUp);
         slotButton.onClick.AddListener(BuySlot);
-        ShowSlotPrice();
     }
     private void BuySlot()
     {

@@ -160,5 +160,27 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 			}
 		}
+
+		[Fact]
+		public void ADogTappedIsTamedForItsWheatAndItsLastTapPaysTheExperience()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string tame = game.Run("tap " + At(game.Run("wait 1", "screen"), "dog"), "wait 1", "screen");
+				Assert.Contains("[UITamePets]", tame);
+				Assert.Contains("nameText: Dog", tame);
+				game.Run("click tameButton", "wait 1");
+				Assert.Equal(3, Count(Wheat));
+				EntityPet dog = Player.Current.Entities.GetEntities().OfType<EntityPet>().Single();
+				Assert.True(dog.IsRepairing);
+				string dogAt = At(tame, "dog");
+				Assert.Contains("[UIProgressInterface]", game.Run("tap " + dogAt, "wait 1", "screen"));
+				game.Run("wait 61", "tap " + dogAt, "wait 1");
+				Assert.True(dog.IsRepaired);
+				Assert.Equal(10, Count(ItemDatabase.instance.expId));
+				Assert.DoesNotContain("dog at", game.Run("screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
 	}
 }
