@@ -30,7 +30,7 @@ namespace Mimenia.Tests
 				Assert.True(player.IsNewProfile);
 				Assert.Equal(1, player.level);
 				Assert.Equal(500, Count(player.Items.Coins));
-				Assert.Equal(new[] { "farm", "flowerbed", "house" }, player.Entities.GetEntities().Select(e => e.EntityData.name).OrderBy(n => n));
+				Assert.Equal(new[] { "bush", "bush", "dog", "farm", "flowerbed", "garbage", "house" }, player.Entities.GetEntities().Select(e => e.EntityData.name).OrderBy(n => n));
 				Assert.Empty(game.Errors);
 			}
 		}
@@ -73,8 +73,8 @@ namespace Mimenia.Tests
 				string screen = game.Run("wait 1", "screen");
 				Assert.Contains("farm at ", screen);
 				Assert.Contains("flowerbed at ", screen);
-				string house = Regex.Match(screen, @"house at (\d+ \d+)").Groups[1].Value;
-				Assert.Contains("selected at ", game.Run("tap " + house, "wait 1", "screen"));
+				string flowerbed = Regex.Match(screen, @"flowerbed at (\d+ \d+)").Groups[1].Value;
+				Assert.Contains("selected at ", game.Run("tap " + flowerbed, "wait 1", "screen"));
 				Assert.Empty(game.Errors);
 			}
 		}
@@ -97,7 +97,7 @@ namespace Mimenia.Tests
 				Player player = Player.Current;
 				Assert.False(player.IsNewProfile);
 				Assert.Equal(542, Count(player.Items.Coins));
-				Assert.Equal(3, player.Entities.GetEntities().Count);
+				Assert.Equal(7, player.Entities.GetEntities().Count);
 				Assert.Empty(game.Errors);
 			}
 			File.Delete(prefs);

@@ -1,0 +1,186 @@
+// Jobs 18-23: production, its speed-up and queue slots, garbage, clickers, table drops and pets, through the host's commands.
+using System.Linq;
+using System.Text.RegularExpressions;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
+using Xunit;
+
+namespace Mimenia.Tests
+{
+	public class ProductionTests
+	{
+		const int Wheat = 4, Wood = 8, Axe = 40;
+
+		// The screen point of the first line that matches, "name at X Y".
+		internal static string At(string screen, string what)
+		{
+			return Regex.Match(screen, Regex.Escape(what) + @" at (-?\d+ -?\d+)").Groups[1].Value;
+		}
+
+		// Presses the item, moves it past the drag threshold and over the point, then lets go.
+		internal static string[] Drag(string from, string to)
+		{
+			string[] a = from.Split(' '), b = to.Split(' ');
+			return new[] { "press " + from, "move " + (int.Parse(a[0]) - 15) + " " + a[1], "move " + to, "wait 0.2", "release", "wait 0.5" };
+		}
+
+		static ComponentJobQueueData FarmJobs
+		{
+			get { return Player.Current.Entities.GetEntities().Single(e => e.EntityData.name == "farm").GetData<ComponentJobQueueData>(); }
+		}
+
+		// Taps the farm and drags its wheat recipe onto it; the farm's screen point.
+		static string StartWheat(GameFixture game)
+		{
+			string window = game.Run("tap " + At(game.Run("screen"), "farm"), "wait 1", "screen");
+			Assert.Contains("[UIProduceInterface]", window);
+			game.Run(Drag(At(window, "drag item 4"), At(window, "farm")));
+			Assert.True(FarmJobs.GotJob());
+			return At(window, "farm");
+		}
+
+		[Fact]
+		public void AFarmTappedProducesWheatByDragAndItsHarvestPaysExperienceUpToALevel()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				for (int i = 0; i < 5; i++)
+				{
+					string farm = StartWheat(game);
+					game.Run("wait 61");
+					string window = game.Run("tap " + farm, "wait 1", "screen");
+					game.Run(Drag(At(window, "drag item -1"), At(window, "farm")));
+				}
+				Assert.Equal(5 + 5, Player.Current.Items.ItemCount(Wheat));
+				Assert.Equal(2, Player.Current.level);
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void TheProgressWindowSpeedsAJobUpAndBuysAQueueSlotWithGemsUntilTheyAreTooFew()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				string farm = StartWheat(game);
+				string window = game.Run("tap " + farm, "wait 1", "screen");
+				Assert.Contains("[UIProgressInterface]", window);
+				Assert.Contains("slotPriceText: 10", window);
+				game.Run("click slotButton");
+				Assert.Equal(2, FarmJobs.GetQueueSlots());
+				Assert.Contains("slotPriceText: 20", game.Run("click slotButton", "screen"));
+				Assert.Equal(2, FarmJobs.GetQueueSlots());
+				Assert.Equal(10, Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+				game.Run("click speedUpButton");
+				Assert.False(FarmJobs.GotJob());
+				Assert.True(FarmJobs.GotDrop());
+				Assert.Equal(9, Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		static int Count(int item)
+		{
+			return Player.Current.Items.ItemCount(item);
+		}
+
+		static bool Has(string entity)
+		{
+			return Player.Current.Entities.GetEntities().Any(e => e.EntityData.name == entity);
+		}
+
+		// Taps the garbage and drags the tool its window offers onto it.
+		static void DragToolOverGarbage(GameFixture game)
+		{
+			string window = game.Run("tap " + At(game.Run("screen"), "garbage"), "wait 1", "screen");
+			Assert.Contains("[UIGarbageInterface]", window);
+			game.Run(Drag(At(window, "drag item " + Axe), At(window, "garbage")));
+		}
+
+		[Fact]
+		public void TheToolDraggedOverGarbageClearsItAndIsSpent()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player.Current.Items.AddItem(Axe, 1, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				DragToolOverGarbage(game);
+				Assert.False(Has("garbage"));
+				Assert.Equal(0, Count(Axe));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void AMissingToolIsBoughtWithGemsThroughTheNeedResourcesWindowButNotWithTooFew()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				int gems = ItemDatabase.instance.bankCurrencyId;
+				DragToolOverGarbage(game);
+				Assert.Contains("[UINeedResourcesInterface]", game.Run("screen"));
+				Assert.Contains("priceText: 1", game.Run("screen"));
+				game.Run("click closeButton");
+				Assert.True(Has("garbage"));
+				Player.Current.Items.RemoveItem(Player.Current.Items.Gems, Count(gems), null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				DragToolOverGarbage(game);
+				Assert.Contains("[UIBank]", game.Run("click buyButton", "screen"));
+				Assert.True(Has("garbage"));
+				Player.Current.Items.AddItem(gems, 20, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				game.Run("click closeButton");
+				DragToolOverGarbage(game);
+				game.Run("click buyButton", "wait 1");
+				Assert.False(Has("garbage"));
+				Assert.Equal(19, Count(gems));
+				Assert.Equal(0, Count(Axe));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void ATappedBushDropsWoodAndExperienceAndComesBackOnceTheOtherIsTapped()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string screen = game.Run("wait 1", "screen");
+				Assert.Single(Regex.Matches(screen, "bush at "));
+				EntityClicker first = Player.Current.Entities.GetEntities().OfType<EntityClicker>().Single(c => c.IsActive);
+				game.Run("tap " + At(screen, "bush"), "wait 1");
+				Assert.False(first.IsActive);
+				Assert.Equal(1, Count(Wood));
+				Assert.Equal(1, Count(ItemDatabase.instance.expId));
+				game.Run("tap " + At(game.Run("screen"), "bush"), "wait 1");
+				Assert.True(first.IsActive);
+				Assert.Equal(2, Count(Wood));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void ADogTappedIsTamedForItsWheatAndItsLastTapPaysTheExperience()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string tame = game.Run("tap " + At(game.Run("wait 1", "screen"), "dog"), "wait 1", "screen");
+				Assert.Contains("[UITamePets]", tame);
+				Assert.Contains("nameText: Dog", tame);
+				game.Run("click tameButton", "wait 1");
+				Assert.Equal(3, Count(Wheat));
+				EntityPet dog = Player.Current.Entities.GetEntities().OfType<EntityPet>().Single();
+				Assert.True(dog.IsRepairing);
+				string dogAt = At(tame, "dog");
+				Assert.Contains("[UIProgressInterface]", game.Run("tap " + dogAt, "wait 1", "screen"));
+				game.Run("wait 61", "tap " + dogAt, "wait 1");
+				Assert.True(dog.IsRepaired);
+				Assert.Equal(10, Count(ItemDatabase.instance.expId));
+				Assert.DoesNotContain("dog at", game.Run("screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+	}
+}
