@@ -98,12 +98,13 @@ namespace Mimenia.Host
 			return go;
 		}
 
-		// One object of the scene file: its name, tag, place, the components it carries (a type of the game, or of the
+		// One object of the scene file: its name, tag, whether it is switched on, place, the components it carries (a type of the game, or of the
 		// engine by its full or short name) and its children.
 		sealed class SceneObject
 		{
 			public string name;
 			public string tag;
+			public bool active = true;
 			public Vector3 position;
 			public Vector3 rotation;
 			public List<TypeSerialized> parts = new List<TypeSerialized>();
@@ -117,7 +118,7 @@ namespace Mimenia.Host
 				go.transform.localPosition = position;
 				go.transform.localRotation = Quaternion.Euler(rotation);
 				foreach (SceneObject child in children)
-					child.Make(go.transform);
+					child.Make(go.transform).SetActive(child.active);
 				return go;
 			}
 
@@ -266,6 +267,8 @@ namespace Mimenia.Host
 				output.WriteLine("  [" + window.GetType().Name + "]");
 			foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)))
 				output.WriteLine("  " + text.name + ": " + text.text);
+			foreach (RawImage image in UnityEngine.Object.FindObjectsOfType<RawImage>().Where(i => i.isActiveAndEnabled && i.texture != null))
+				output.WriteLine("  " + image.name + " shows " + image.texture.name);
 			if (UIDialog.Current != null)
 				output.WriteLine("  Dialog " + UIDialog.Current);
 			// The map objects a tap reaches (GameCamera's raycast on the clicker, clickable and area layers, the map's

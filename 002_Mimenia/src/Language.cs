@@ -3,7 +3,8 @@ using Mimenia.SDK;
 using UnityEngine;
 
 // The texts of the game by key, read from the language file Resources/Languages/<Code>
-// (a JSON object of key -> text). A key the file lacks gives the key itself.
+// (a JSON object of key -> text). A key the file lacks gives the key itself. Setting the code
+// loads its file and tells every enabled LanguageReciever.
 public static class Language
 {
 	public const string Folder = "Languages/";
@@ -19,6 +20,8 @@ public static class Language
 		{
 			code = value;
 			texts = null;
+			Texts();
+			LanguageReciever.OnChangedLanguage((LanguageCode)System.Enum.Parse(typeof(LanguageCode), value));
 		}
 	}
 

@@ -5,6 +5,7 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
+		[SerializeField]
 		Material[] m_Materials = new Material[0];
 
 		public bool enabled { get; set; } = true;
