@@ -284,6 +284,9 @@ namespace Mimenia.Host
 				if (OnScreen(world))
 					output.WriteLine("  " + go.name + " at " + ScreenPoint(world));
 			}
+			// The tutorial's pointers on show (FloatingGUI's arrow and hand), by what they point at.
+			foreach (FloatingElement pointer in UnityEngine.Object.FindObjectsOfType<FloatingElement>().Where(e => e.isActiveAndEnabled && e.Target != null))
+				output.WriteLine("  " + pointer.GetType().Name + " points at " + pointer.Target.name + " at " + ScreenPoint(pointer.Target.position));
 			if (SelectionHighlight.instance != null && SelectionHighlight.instance.IsShown)
 				output.WriteLine("  selected at " + ScreenPoint(SelectionHighlight.instance.Center) + ", " + SelectionHighlight.instance.Size.x + " x " + SelectionHighlight.instance.Size.y + " cells");
 			// The animators on show that play a state, by the object of the game that carries them.

@@ -17,9 +17,12 @@ namespace Mimenia.Tests
 		public readonly string PrefsFile;
 		public Host.Game Game { get; private set; }
 
-		// A start on a PlayerPrefs file of its own, or on the file an earlier start saved to.
-		public GameFixture(string prefsFile = null)
+		// A start on a PlayerPrefs file of its own, or on the file an earlier start saved to. The tutorial that a new
+		// profile plays (it holds the camera and the saves) is stopped as it begins, but for the tests of the tutorial.
+		public GameFixture(string prefsFile = null, bool tutorial = false)
 		{
+			if (!tutorial)
+				Mimenia.SDK.Tutorial.Tutorials.OnBegin += StopTutorial;
 			PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "mimenia-test-" + Guid.NewGuid().ToString("N") + ".prefs.json");
 			UnityEngine.Debug.Quiet = true;
 			UnityEngine.Debug.Logged.Clear();
@@ -45,6 +48,7 @@ namespace Mimenia.Tests
 		// scene objects' save keys are free again.
 		public void Dispose()
 		{
+			Mimenia.SDK.Tutorial.Tutorials.OnBegin -= StopTutorial;
 			Engine.Reset();
 			foreach (Type type in typeof(Mimenia.SDK.Player).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -55,6 +59,11 @@ namespace Mimenia.Tests
 				}
 			// The scene objects' save keys, which they keep for the whole run.
 			((System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		}
+
+		static void StopTutorial(Mimenia.SDK.Tutorial.Tutorial tutorial, int played)
+		{
+			tutorial.Stop();
 		}
 
 		static bool Dead(object target)

@@ -1,0 +1,85 @@
+// Job 36: the tutorial a new profile plays, answered through the host's commands, and the waits it rests on.
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Collections.Generic;
+using Newtonsoft.Json;
+using Mimenia.SDK.Tutorial;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Mimenia.Tests
+{
+	public class TutorialTests
+	{
+		static string Point(string screen, string name)
+		{
+			return Regex.Match(screen, name + @" at (\d+ \d+)").Groups[1].Value;
+		}
+
+		// The play counts the saved profile holds.
+		static JObject Played(string prefsFile)
+		{
+			Dictionary<string, string> prefs = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(prefsFile));
+			return (JObject)JObject.Parse(JObject.Parse(prefs["data_0"])["tut"].ToString())["pc"];
+		}
+
+		[Fact]
+		public void ANewProfilesTutorialRunsFromItsFirstDialogToItsEndAndSavesAsPlayed()
+		{
+			using (GameFixture game = new GameFixture(tutorial: true))
+			{
+				Assert.Contains("text: Welcome, mayor!", game.Run("wait 1", "screen"));
+				string screen = game.Run("click nextButton", "wait 0.5", "screen");
+				Assert.Contains("text: This is your farm. Tap it!", screen);
+				screen = game.Run("click nextButton", "wait 0.5", "tap " + Point(screen, "farm"), "wait 1", "screen");
+				Assert.Contains("TutorialArrow points at farm", screen);
+				Assert.Contains("text: Tap the settings button.", game.Run("wait 61", "screen"));
+				Assert.Contains("[UITraningAnim]", game.Run("click nextButton", "click settingsButton", "wait 0.5", "screen"));
+				Assert.Contains("text: Visit your friends", game.Run("click okButton", "wait 0.5", "screen"));
+				Assert.Contains("text: Well done!", game.Run("click nextButton", "click friendsButton", "wait 2", "screen"));
+				Assert.DoesNotContain("[UITutorialInterface]", game.Run("click nextButton", "wait 1", "screen"));
+				game.Run("quit");
+				Assert.Equal(1, (int)Played(game.PrefsFile)["Tutorial"]);
+				Assert.Empty(game.Errors);
+				File.Delete(game.PrefsFile);
+			}
+		}
+	
+
+		static T Stage<T>(Tutorial tutorial) where T : TutorialStage
+		{
+			T stage = new GameObject(tutorial.name + " " + typeof(T).Name).AddComponent<T>();
+			tutorial.Stages.Add(stage);
+			return stage;
+		}
+
+		[Fact]
+		public void APlayCountConditionWaitsWhileItsTutorialPlaysAndTheTutorialHoldsTheSavesWhileItPlays()
+		{
+			using (GameFixture game = new GameFixture(tutorial: true))
+			{
+				game.Run("wait 1");
+				Tutorial first = new GameObject("First").AddComponent<Tutorial>();
+				Stage<TutorialActionWait>(first).Seconds = 2f;
+				Tutorial second = new GameObject("Second").AddComponent<Tutorial>();
+				TutorialConditionPlayCount played = Stage<TutorialConditionPlayCount>(second);
+				played.Target = first;
+				played.Type = TutorialConditionPlayCount.ConditionType.Played;
+				first.Begin();
+				second.Begin();
+				game.Run("wait 1");
+				Assert.True(second.IsPlaying);
+				game.Run("wait 1.1");
+				Assert.False(first.IsPlaying);
+				Assert.False(second.IsPlaying);
+				Assert.Equal(1, Tutorials.PlayCount(second));
+				// The scene's tutorial still plays its first dialog: the quit does not save.
+				Assert.Contains("[UITutorialInterface]", game.Run("screen"));
+				game.Run("quit");
+				Assert.False(File.Exists(game.PrefsFile) && File.ReadAllText(game.PrefsFile).Contains("data_0"));
+				Assert.Empty(game.Errors);
+			}
+		}
+	}
+}
