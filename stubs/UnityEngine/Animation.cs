@@ -28,7 +28,15 @@ namespace UnityEngine
 		// The name of the state it plays, for the host to show; null until a play.
 		public string playing { get; private set; }
 
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		// The controller the view's data names ("m_Controller": its asset path), as Unity serializes it.
+		[SerializeField]
+		RuntimeAnimatorController m_Controller;
+
+		public RuntimeAnimatorController runtimeAnimatorController
+		{
+			get { return m_Controller; }
+			set { m_Controller = value; }
+		}
 		public float speed { get; set; } = 1f;
 
 		public bool isInitialized

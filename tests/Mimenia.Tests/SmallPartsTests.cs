@@ -1,4 +1,4 @@
-// Jobs 42 and 46: small visual parts and debug helpers, running in the started game.
+// Jobs 42 and 46: a farm's clips, small visual parts and debug helpers, running in the started game.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,6 +7,22 @@ namespace Mimenia.Tests
 {
 	public class SmallPartsTests
 	{
+		[Fact]
+		public void AFarmsCropsPlayTheirClipsFromItsViewDataAsItProduces()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Mimenia.SDK.Entities.EntityFarm farm = (Mimenia.SDK.Entities.EntityFarm)Mimenia.SDK.Player.Current.Entities.GetEntityByID(23);
+				farm.jobs.AddJob(ItemDatabase.instance[4]);
+				Assert.Contains("farm farm plays grow_wheat_1", game.Run("wait 1", "screen"));
+				Assert.Contains("farm farm plays grow_wheat_2", game.Run("wait 25", "screen"));
+				Assert.Contains("farm farm plays grow_wheat_3", game.Run("wait 25", "screen"));
+				Assert.Contains("farm farm plays ready_wheat", game.Run("wait 10", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
 		[Fact]
 		public void RotatorTurnsItsObjectAtItsSpeedUntilDisabled()
 		{
