@@ -30,9 +30,14 @@ namespace Mimenia.Host
 			this.output = output;
 		}
 
-		// Builds the main scene as it was saved in the editor and runs its first frame.
-		public static Game Start(TextWriter output)
+		// The scene loaded with the main one (Resources/Scenes/<name>.json), or null.
+		static string addedScene;
+
+		// Builds the main scene as it was saved in the editor, with the objects of the named scene added to it (the
+		// promo), and runs its first frame.
+		public static Game Start(TextWriter output, string scene = null)
 		{
+			addedScene = string.IsNullOrEmpty(scene) ? null : char.ToUpperInvariant(scene[0]) + scene.Substring(1);
 			Engine.Reset();
 			NativeTools.QuitRequested = false;
 			Game game = new Game(output);
@@ -52,6 +57,12 @@ namespace Mimenia.Host
 		{
 			SceneObject scene = new SceneObject();
 			SerializedFields.Fill(scene, JsonObject.FromJson(Resources.Load<TextAsset>("Scenes/Main").text));
+			if (addedScene != null)
+			{
+				SceneObject added = new SceneObject();
+				SerializedFields.Fill(added, JsonObject.FromJson(Resources.Load<TextAsset>("Scenes/" + addedScene).text));
+				scene.children.AddRange(added.children);
+			}
 			List<GameObject> roots = scene.children.Select(o => o.Make(null)).ToList();
 			GameObject players = roots.First(r => r.GetComponent<Players>() != null);
 			roots.Select(r => r.GetComponent<Camera>()).First(c => c != null).orthographic = true;
@@ -76,7 +87,7 @@ namespace Mimenia.Host
 				{
 					TextAsset settings = Resources.Load<TextAsset>("Settings/" + t.name);
 					if (settings != null)
-						foreach (MonoBehaviour part in t.GetComponents<MonoBehaviour>())
+						foreach (Behaviour part in t.GetComponents<Behaviour>())
 							SerializedFields.Fill(part, JsonObject.FromJson(settings.text));
 				}
 			// As the editor loads a scene, each object is validated with its values before it wakes.
@@ -284,6 +295,9 @@ namespace Mimenia.Host
 				if (OnScreen(world))
 					output.WriteLine("  " + go.name + " at " + ScreenPoint(world));
 			}
+			// The bubbles on show, by the object they stand over.
+			foreach (Bubble bubble in UnityEngine.Object.FindObjectsOfType<Bubble>().Where(b => b.isActiveAndEnabled && b.GetComponentInParent<BubbleNode>() != null))
+				output.WriteLine("  bubble over " + bubble.GetComponentInParent<BubbleNode>().transform.parent.name);
 			// The tutorial's pointers on show (FloatingGUI's arrow and hand), by what they point at.
 			foreach (FloatingElement pointer in UnityEngine.Object.FindObjectsOfType<FloatingElement>().Where(e => e.isActiveAndEnabled && e.Target != null))
 				output.WriteLine("  " + pointer.GetType().Name + " points at " + pointer.Target.name + " at " + ScreenPoint(pointer.Target.position));

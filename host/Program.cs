@@ -5,9 +5,10 @@ namespace Mimenia.Host
 {
 	static class Program
 	{
-		static int Main()
+		// An argument names a scene loaded with the main one (promo: Resources/Scenes/Promo.json).
+		static int Main(string[] args)
 		{
-			Game game = Game.Start(Console.Out);
+			Game game = Game.Start(Console.Out, args.Length > 0 ? args[0] : null);
 			string line;
 			while ((line = Console.ReadLine()) != null)
 				if (!game.Execute(line))

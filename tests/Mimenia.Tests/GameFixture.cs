@@ -19,7 +19,8 @@ namespace Mimenia.Tests
 
 		// A start on a PlayerPrefs file of its own, or on the file an earlier start saved to. The tutorial that a new
 		// profile plays (it holds the camera and the saves) is stopped as it begins, but for the tests of the tutorial.
-		public GameFixture(string prefsFile = null, bool tutorial = false)
+		// A scene named is loaded with the main one, as the host's argument does (promo).
+		public GameFixture(string prefsFile = null, bool tutorial = false, string scene = null)
 		{
 			if (!tutorial)
 				Mimenia.SDK.Tutorial.Tutorials.OnBegin += StopTutorial;
@@ -27,7 +28,7 @@ namespace Mimenia.Tests
 			UnityEngine.Debug.Quiet = true;
 			UnityEngine.Debug.Logged.Clear();
 			PlayerPrefs.FilePath = PrefsFile;
-			Game = Host.Game.Start(Output);
+			Game = Host.Game.Start(Output, scene);
 		}
 
 		public string Run(params string[] commands)
