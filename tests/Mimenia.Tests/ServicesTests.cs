@@ -23,6 +23,7 @@ namespace Mimenia.Tests
 				Assert.Equal(new[] { "google_play", null }, GA_Wrapper.BusinessEvents.ConvertAll(e => e.Store));
 				Assert.Equal(199, GA_Wrapper.BusinessEvents[1].Amount);
 
+				Assert.NotNull(UnityEngine.Object.FindObjectOfType<TapjoyUnityInit>());
 				new GameObject("Tapjoy", typeof(TapjoyUnityInit));
 				Assert.True(ApiBindingAndroid.Installed);
 				Assert.Equal("", new TapjoyCallbacksSample().GetFyberUserId());
