@@ -24,6 +24,24 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void TheViewsCarryTheirSmallPartsFromDataTheHousePopsInAndTheFarmsWindmillTurns()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 0.1");
+				Mimenia.SDK.Entities.EntityBase house = Mimenia.SDK.Player.Current.Entities.GetEntityByID(21);
+				Assert.NotNull(house.ViewGameObject.GetComponent<PopOnEnable>());
+				Assert.NotEqual(Vector3.one, house.ViewGameObject.transform.localScale);
+				Rotator windmill = Mimenia.SDK.Player.Current.Entities.GetEntityByID(23).ViewGameObject.GetComponentInChildren<Rotator>();
+				float angle = windmill.transform.localEulerAngles.z;
+				game.Run("wait 1");
+				Assert.Equal(Vector3.one, house.ViewGameObject.transform.localScale);
+				Assert.Equal(angle + 45f, windmill.transform.localEulerAngles.z, 0);
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void RotatorTurnsItsObjectAtItsSpeedUntilDisabled()
 		{
 			using (GameFixture game = new GameFixture())
