@@ -27,6 +27,7 @@ namespace Mimenia.Tests
 		[Fact]
 		public void ANewProfilesTutorialRunsFromItsFirstDialogToItsEndAndSavesAsPlayed()
 		{
+			string prefs;
 			using (GameFixture game = new GameFixture(tutorial: true))
 			{
 				Assert.Contains("text: Welcome, mayor!", game.Run("wait 1", "screen"));
@@ -42,8 +43,17 @@ namespace Mimenia.Tests
 				game.Run("quit");
 				Assert.Equal(1, (int)Played(game.PrefsFile)["Tutorial"]);
 				Assert.Empty(game.Errors);
-				File.Delete(game.PrefsFile);
+				prefs = game.PrefsFile;
 			}
+			// The played profile's next start does not play it again, and its quit saves.
+			using (GameFixture game = new GameFixture(prefs, tutorial: true))
+			{
+				Assert.DoesNotContain("[UITutorialInterface]", game.Run("wait 1", "screen"));
+				game.Run("quit");
+				Assert.Equal(2, (int)Played(prefs)["Tutorial Start"]);
+				Assert.Empty(game.Errors);
+			}
+			File.Delete(prefs);
 		}
 	
 
