@@ -34,9 +34,14 @@ namespace Mimenia.Host
 			this.output = output;
 		}
 
-		// Builds the main scene as it was saved in the editor and runs its first frame.
-		public static Game Start(TextWriter output)
+		// The scene loaded with the main one (Resources/Scenes/<name>.json), or null.
+		static string addedScene;
+
+		// Builds the main scene as it was saved in the editor, with the objects of the named scene added to it (the
+		// promo), and runs its first frame.
+		public static Game Start(TextWriter output, string scene = null)
 		{
+			addedScene = string.IsNullOrEmpty(scene) ? null : char.ToUpperInvariant(scene[0]) + scene.Substring(1);
 			Engine.Reset();
 			NativeTools.QuitRequested = false;
 			string server = Environment.GetEnvironmentVariable(ServerDataTransfer.ServerSetting);
@@ -58,6 +63,12 @@ namespace Mimenia.Host
 		{
 			SceneObject scene = new SceneObject();
 			SerializedFields.Fill(scene, JsonObject.FromJson(Resources.Load<TextAsset>("Scenes/Main").text));
+			if (addedScene != null)
+			{
+				SceneObject added = new SceneObject();
+				SerializedFields.Fill(added, JsonObject.FromJson(Resources.Load<TextAsset>("Scenes/" + addedScene).text));
+				scene.children.AddRange(added.children);
+			}
 			List<GameObject> roots = scene.children.Select(o => o.Make(null)).ToList();
 			GameObject players = roots.First(r => r.GetComponent<Players>() != null);
 			roots.Select(r => r.GetComponent<Camera>()).First(c => c != null).orthographic = true;
@@ -82,7 +93,7 @@ namespace Mimenia.Host
 				{
 					TextAsset settings = Resources.Load<TextAsset>("Settings/" + t.name);
 					if (settings != null)
-						foreach (MonoBehaviour part in t.GetComponents<MonoBehaviour>())
+						foreach (Behaviour part in t.GetComponents<Behaviour>())
 							SerializedFields.Fill(part, JsonObject.FromJson(settings.text));
 				}
 			// As the editor loads a scene, each object is validated with its values before it wakes.
@@ -104,12 +115,13 @@ namespace Mimenia.Host
 			return go;
 		}
 
-		// One object of the scene file: its name, tag, place, the components it carries (a type of the game, or of the
+		// One object of the scene file: its name, tag, whether it is switched on, place, the components it carries (a type of the game, or of the
 		// engine by its full or short name) and its children.
 		sealed class SceneObject
 		{
 			public string name;
 			public string tag;
+			public bool active = true;
 			public Vector3 position;
 			public Vector3 rotation;
 			public List<TypeSerialized> parts = new List<TypeSerialized>();
@@ -123,7 +135,7 @@ namespace Mimenia.Host
 				go.transform.localPosition = position;
 				go.transform.localRotation = Quaternion.Euler(rotation);
 				foreach (SceneObject child in children)
-					child.Make(go.transform);
+					child.Make(go.transform).SetActive(child.active);
 				return go;
 			}
 
@@ -293,6 +305,8 @@ namespace Mimenia.Host
 			// The items a panel lays out to be dragged onto the map (a recipe's good, a basket, a tool), by their item id.
 			foreach (DragItemPrefab item in UnityEngine.Object.FindObjectsOfType<DragItemPrefab>().Where(d => d.isActiveAndEnabled && d.transform.parent.GetComponent<GroupLayoutPool>() != null))
 				output.WriteLine("  drag item " + item.ItemId + " at " + Mathf.RoundToInt(item.transform.position.x) + " " + Mathf.RoundToInt(item.transform.position.y));
+			foreach (RawImage image in UnityEngine.Object.FindObjectsOfType<RawImage>().Where(i => i.isActiveAndEnabled && i.texture != null))
+				output.WriteLine("  " + image.name + " shows " + image.texture.name);
 			if (UIDialog.Current != null)
 				output.WriteLine("  Dialog " + UIDialog.Current);
 			// In another's city the shop button shows the way home.
@@ -316,6 +330,12 @@ namespace Mimenia.Host
 			// The buttons a dragged building is dropped on, while they show.
 			foreach (HousesButton button in UnityEngine.Object.FindObjectsOfType<HousesButton>().Where(b => b.isActiveAndEnabled))
 				output.WriteLine("  " + button.GetType().Name + " at " + Mathf.RoundToInt(button.transform.position.x) + " " + Mathf.RoundToInt(button.transform.position.y));
+			// The bubbles on show, by the object they stand over.
+			foreach (Bubble bubble in UnityEngine.Object.FindObjectsOfType<Bubble>().Where(b => b.isActiveAndEnabled && b.GetComponentInParent<BubbleNode>() != null))
+				output.WriteLine("  bubble over " + bubble.GetComponentInParent<BubbleNode>().transform.parent.name);
+			// The tutorial's pointers on show (FloatingGUI's arrow and hand), by what they point at.
+			foreach (FloatingElement pointer in UnityEngine.Object.FindObjectsOfType<FloatingElement>().Where(e => e.isActiveAndEnabled && e.Target != null))
+				output.WriteLine("  " + pointer.GetType().Name + " points at " + pointer.Target.name + " at " + ScreenPoint(pointer.Target.position));
 			if (SelectionHighlight.instance != null && SelectionHighlight.instance.IsShown)
 				output.WriteLine("  selected at " + ScreenPoint(SelectionHighlight.instance.Center) + ", " + SelectionHighlight.instance.Size.x + " x " + SelectionHighlight.instance.Size.y + " cells");
 			// The animators on show that play a state, by the object of the game that carries them.
