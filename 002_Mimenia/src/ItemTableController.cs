@@ -29,4 +29,56 @@ public class ItemTableController : MonoBehaviour
 			return View != null && View.Entity != null ? View.Entity.GetData<ComponentJobQueueData>() : null;
 		}
 	}
+
+	private TableItem[] items = new TableItem[0];
+
+	private void OnEnable()
+	{
+		items = GetComponentsInChildren<TableItem>(true);
+		foreach (TableItem item in items)
+		{
+			item.Owner = this;
+		}
+		ComponentJobQueueData.OnGlobalDropUpdate += OnDropUpdate;
+		TableItem.OnClick += OnClick;
+		if (Data != null)
+		{
+			OnDropUpdate(Data);
+		}
+	}
+
+	private void OnDisable()
+	{
+		ComponentJobQueueData.OnGlobalDropUpdate -= OnDropUpdate;
+		TableItem.OnClick -= OnClick;
+	}
+
+	// Each drop lies on a table item of its own, in order; the items left over are hidden.
+	private void OnDropUpdate(ComponentJobQueueData _data)
+	{
+		if (_data != Data)
+		{
+			return;
+		}
+		EntityDrop[] drops = _data.GetDrop();
+		for (int i = 0; i < items.Length; i++)
+		{
+			if (i < drops.Length)
+			{
+				items[i].Set(drops[i]);
+			}
+			else
+			{
+				items[i].Reset();
+			}
+		}
+	}
+
+	private void OnClick(TableItem _item)
+	{
+		if (_item.Owner == this)
+		{
+			_item.TryClaim();
+		}
+	}
 }

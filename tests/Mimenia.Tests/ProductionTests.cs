@@ -182,5 +182,23 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 			}
 		}
+
+		[Fact]
+		public void TheFarmsFinishedWheatLiesOnItsTableAndATapOnItClaimsIt()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				StartWheat(game);
+				string table = game.Run("wait 61", "screen");
+				Assert.True(FarmJobs.GotDrop());
+				game.Run("tap " + At(table, "table item"), "wait 1");
+				Assert.False(FarmJobs.GotDrop());
+				Assert.Equal(6, Count(Wheat));
+				Assert.Equal(20, Count(ItemDatabase.instance.expId));
+				Assert.DoesNotContain("table item", game.Run("screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
 	}
 }
