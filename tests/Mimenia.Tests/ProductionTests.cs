@@ -200,5 +200,24 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 			}
 		}
+
+		[Fact]
+		public void ARecipeWithoutItsItemsStartsNothingUntilTheShortageIsBoughtWithGems()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				EntityProducer farm = (EntityProducer)FarmJobs.Entity;
+				Player.Current.Items.RemoveItem(Wheat, 5, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				farm.StartJob(ItemDatabase.instance[5]);
+				Assert.Contains("[UINeedResourcesInterface]", game.Run("wait 1", "screen"));
+				Assert.False(FarmJobs.GotJob());
+				game.Run("click buyButton", "wait 1");
+				Assert.True(FarmJobs.GotJob());
+				Assert.Equal(0, Count(Wheat));
+				Assert.True(Count(ItemDatabase.instance.bankCurrencyId) < 20);
+				Assert.Empty(game.Errors);
+			}
+		}
 	}
 }
