@@ -258,7 +258,7 @@ public class ClickerManager : MonoBehaviour, ISerializationCallbackReceiver
 		if (!OnClicked.Execute(_object.Group, _object.Info, _object.gameObject)) return false;
 		if (_object.name.StartsWith("bee"))
 		{
-			Mimenia.SDK.Quests.QuestManagerBasic.OnCompleteQuestType.Invoke(Mimenia.SDK.Quests.QuestType.RemindBee);
+			Mimenia.SDK.Quests.QuestManagerBasic.OnCompleteQuestType.Execute(Mimenia.SDK.Quests.QuestType.RemindBee);
 		}
 		Deactivate(_object.Group);
 		_object.Area.Deactivate(_object);

@@ -219,5 +219,19 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 			}
 		}
+
+		[Fact]
+		public void ABeeTappedDropsWoodAndFliesBackToItsMeadowSecondsLater()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string bee = At(game.Run("wait 1", "screen"), "bee001");
+				Assert.NotEqual("", bee);
+				Assert.DoesNotContain("bee001 at", game.Run("tap " + bee, "wait 1", "screen"));
+				Assert.Equal(1, Count(Wood));
+				Assert.Contains("bee001 at", game.Run("wait 10", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
 	}
 }

@@ -5,8 +5,9 @@ namespace UnityEngine
 {
 	public struct Bounds : IEquatable<Bounds>
 	{
-		private Vector3 m_Center;
-		private Vector3 m_Extents;
+		// Serialized as Unity keeps them (a scene's data gives a zone by its centre and extents).
+		[SerializeField] private Vector3 m_Center;
+		[SerializeField] private Vector3 m_Extents;
 
 		public Bounds(Vector3 center, Vector3 size)
 		{
