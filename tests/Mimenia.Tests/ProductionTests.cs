@@ -182,5 +182,56 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 			}
 		}
+
+		[Fact]
+		public void TheFarmsFinishedWheatLiesOnItsTableAndATapOnItClaimsIt()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				StartWheat(game);
+				string table = game.Run("wait 61", "screen");
+				Assert.True(FarmJobs.GotDrop());
+				game.Run("tap " + At(table, "table item"), "wait 1");
+				Assert.False(FarmJobs.GotDrop());
+				Assert.Equal(6, Count(Wheat));
+				Assert.Equal(20, Count(ItemDatabase.instance.expId));
+				Assert.DoesNotContain("table item", game.Run("screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void ARecipeWithoutItsItemsStartsNothingUntilTheShortageIsBoughtWithGems()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				EntityProducer farm = (EntityProducer)FarmJobs.Entity;
+				Player.Current.Items.RemoveItem(Wheat, 5, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
+				farm.StartJob(ItemDatabase.instance[5]);
+				Assert.Contains("[UINeedResourcesInterface]", game.Run("wait 1", "screen"));
+				Assert.False(FarmJobs.GotJob());
+				game.Run("click buyButton", "wait 1");
+				Assert.True(FarmJobs.GotJob());
+				Assert.Equal(0, Count(Wheat));
+				Assert.True(Count(ItemDatabase.instance.bankCurrencyId) < 20);
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void ABeeTappedDropsWoodAndFliesBackToItsMeadowSecondsLater()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string bee = At(game.Run("wait 1", "screen"), "bee001");
+				Assert.NotEqual("", bee);
+				Assert.DoesNotContain("bee001 at", game.Run("tap " + bee, "wait 1", "screen"));
+				Assert.Equal(1, Count(Wood));
+				Assert.Contains("bee001 at", game.Run("wait 10", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
 	}
 }
