@@ -276,7 +276,7 @@ public class UIStorage : WindowBase
         this.closeButton.onClick.AddListener(delegate
         {
             ShopWindow.Close<ShopWindow>();
-            this.OnClose();
+            this.Close(false);
         });
         this.shopButton.onClick.RemoveAllListeners();
         this.shopButton.onClick.AddListener(new UnityAction(this.OpenShop));
@@ -307,6 +307,7 @@ public class UIStorage : WindowBase
         base.Awake();
         UIStorage.current = this;
     }
+    // The storage opens as a window of its own, which its close button closes.
     private void Init()
     {
         Open();
