@@ -44,10 +44,12 @@ public abstract class UIEntityConfirmWindow<TWindow> : WindowBase where TWindow 
 		base.OnOpen();
 	}
 
+	// Closed without the deed, the building dragged onto the button goes back to where its drag began.
 	public override void OnClose()
 	{
 		okButton.onClick.RemoveAllListeners();
 		closeButton.onClick.RemoveAllListeners();
+		UIMainInterface.MainInterface.StartCoroutine(UIMainInterface.MainInterface.ResetObject(entity != null));
 		entity = null;
 		base.OnClose();
 	}
@@ -55,6 +57,7 @@ public abstract class UIEntityConfirmWindow<TWindow> : WindowBase where TWindow 
 	private void Confirm()
 	{
 		EntityBase confirmed = entity;
+		entity = null;
 		Close(false);
 		if (confirmed != null)
 		{

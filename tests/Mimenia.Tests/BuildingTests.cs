@@ -124,13 +124,17 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void ABuildingDroppedOnTheSaleButtonIsSoldForItsPrice()
+		public void ABuildingDroppedOnTheSaleButtonIsSoldForItsPriceOrGoesBackWhenTheSaleIsClosed()
 		{
 			using (GameFixture game = new GameFixture())
 			{
 				string screen = game.Run("wait 1", "press " + At(game.Run("wait 1", "screen"), "flowerbed"), "wait 2", "move 400 300", "screen");
-				game.Run("move " + At(screen, "SaleHousesButton"), "release", "wait 1");
+				string sale = At(screen, "SaleHousesButton");
+				game.Run("move " + sale, "release", "wait 1");
 				Assert.Contains("priceText: 50", game.Run("screen"));
+				game.Run("click closeButton", "wait 1");
+				Assert.Equal(new Vector3(4f, 0f, 10f), Entities("flowerbed").Single().ViewObjectTransform.position);
+				Drag(game, "flowerbed", sale);
 				game.Run("click okButton", "wait 1");
 				Assert.Empty(Entities("flowerbed"));
 				Assert.Equal(550, Coins);
