@@ -81,12 +81,14 @@ namespace Mimenia.Tests
 		{
 			using (GameFixture game = new GameFixture())
 			{
-				game.Run("wait 1", "click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "wait 1", "tap 100 600", "wait 1");
+				game.Run("wait 1");
+				int city = Player.Current.Entities.GetEntities().Count(e => e.EntityData.Category != EntityCategory.Customer);
+				game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "wait 1", "tap 100 600", "wait 1");
 				Assert.Contains("text: " + Language.Get("FailLimitReached"), game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "screen"));
 				Assert.Contains("text: " + Language.Get("Level_needed", 2), game.Run("click production", "wait 1", "click bakery", "screen"));
 				Player.Current.Population.Value = Player.Current.Population.Limit;
 				Assert.Contains("text: " + Language.Get("FailPopulationLimit"), game.Run("click houses", "wait 1", "click house", "screen"));
-				Assert.Equal(4, Player.Current.Entities.GetEntities().Count(e => e.EntityData.Category != EntityCategory.Customer));
+				Assert.Equal(city + 1, Player.Current.Entities.GetEntities().Count(e => e.EntityData.Category != EntityCategory.Customer));
 				Player.Current.Items.RemoveItems(new List<Item> { new Item(ItemDatabase.instance.basicCurrencyId, 400) }, null, StatisticTag.NONE);
 				game.Run("click decorations", "wait 1", "click flowerbed", "wait 1", "tap 100 600", "wait 1");
 				Assert.Contains(WindowBase.OpenedWindows, w => w is UINeedResourcesInterface);
