@@ -315,7 +315,6 @@ public class UIStorage : WindowBase
     }
     public static void Show()
     {
-        UIStorage.current.Open();
         UIStorage.current.Init();
     }
 }

@@ -46,7 +46,7 @@ namespace Mimenia.Tests
 				game.Run("wait 1");
 				if (withPlanks)
 					Player.Current.Items.AddItem(9, 2, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
-				string storage = game.Run("click shopButton", "wait 1", "click storageButton", "wait 1", "screen");
+				string storage = game.Run("click shopButton", "wait 1", "click storageButton", "wait 1", "click Resources", "wait 1", "screen");
 				Assert.Contains("[UIStorage]", storage);
 				Assert.Contains("nameText: wheat", storage);
 				Assert.Contains("count: " + (withPlanks ? 7 : 5) + "/60", storage);
