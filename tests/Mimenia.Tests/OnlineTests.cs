@@ -109,7 +109,10 @@ namespace Mimenia.Tests
 					using (GameFixture game = new GameFixture())
 					{
 						prefs = game.PrefsFile;
-						game.Run("wait 1", "quit");
+						game.Run("wait 1");
+						// Saved surely later than the server's copy, whose times are whole seconds.
+						System.Threading.Thread.Sleep(1100);
+						game.Run("quit");
 					}
 					GameServerFixture.User(user);
 					using (GameFixture game = new GameFixture(prefs))
