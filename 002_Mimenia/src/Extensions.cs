@@ -258,7 +258,7 @@ public static partial class Extensions
 
 	public static Ray MouseRay(this Camera _camera)
 	{
-		return _camera.ScreenPointToRay(Input.mousePosition);
+		return _camera.ScreenPointToRay(Mimenia.SDK.Input.mousePosition);
 	}
 
 	public static Vector3 MouseViewport(this Camera _camera)

@@ -86,7 +86,9 @@ namespace Mimenia.Tests
 			using (GameFixture game = new GameFixture(prefs))
 			{
 				Assert.Contains("No replay 3; saved: 1", game.Run("wait 1", "replay 3"));
-				game.Run("replay 0", "wait 3");
+				Assert.DoesNotContain("selected at ", game.Run("screen"));
+				// The recorded tap selects the house again.
+				Assert.Contains("selected at ", game.Run("replay 0", "wait 3", "screen"));
 				Assert.True(Logged("Loading replay savegame") && Logged("Mouse state: Down") && Logged("Mouse state: Up"));
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 				game.Run("quit");
