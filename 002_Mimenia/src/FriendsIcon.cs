@@ -56,11 +56,11 @@ public class FriendsIcon : GUIItem
             {
                 myFriend.CheckSaves();
                 RefreshStatus();
-                SoaringText.instance.Init("friendUnavailable");
+                SoaringText.instance.Init("friendUnavailable".Localize());
             }
             else if (myFriend.Status == SocialManager.SocialData.SaveStatus.WaitingForResponse)
             {
-                SoaringText.instance.Init("friendLoading");
+                SoaringText.instance.Init("friendLoading".Localize());
             }
         });
 

@@ -47,7 +47,7 @@ namespace Mimenia.Tests
 					game.Run("wait 1");
 					Assert.Contains("name: Bob", SignIn(game));
 					// The first press asks the server whether Bob has a city; the next one goes there.
-					Assert.Contains("text: friendUnavailable", game.Run("click inviteButton", "screen"));
+					Assert.Contains("text: Your friend's city is not available yet.", game.Run("click inviteButton", "screen"));
 					Assert.Contains("In the city of Bob", game.Run("wait 1", "click inviteButton", "wait 2", "screen"));
 					Assert.DoesNotContain("In the city of", game.Run("click shopButton", "wait 2", "screen"));
 					Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
