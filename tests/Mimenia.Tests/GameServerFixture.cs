@@ -26,7 +26,10 @@ namespace Mimenia.Tests
 			process = Process.Start(start);
 			string line = process.StandardOutput.ReadLine();
 			if (line == null || !line.StartsWith("Listening"))
+			{
+				process.Kill();
 				throw new InvalidOperationException("The game server did not start: " + line);
+			}
 			// What it prints after, read so that it never waits on a full pipe.
 			process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
 			Environment.SetEnvironmentVariable("MIMENIA_SERVER", "http://127.0.0.1:" + port + "/");
