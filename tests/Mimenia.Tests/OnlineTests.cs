@@ -47,7 +47,7 @@ namespace Mimenia.Tests
 					game.Run("wait 1");
 					Assert.Contains("name: Bob", SignIn(game));
 					// The first press asks the server whether Bob has a city; the next one goes there.
-					Assert.Contains("text: friendUnavailable", game.Run("click inviteButton", "screen"));
+					Assert.Contains("text: Your friend's city is not available yet.", game.Run("click inviteButton", "screen"));
 					Assert.Contains("In the city of Bob", game.Run("wait 1", "click inviteButton", "wait 2", "screen"));
 					Assert.DoesNotContain("In the city of", game.Run("click shopButton", "wait 2", "screen"));
 					Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
@@ -109,7 +109,10 @@ namespace Mimenia.Tests
 					using (GameFixture game = new GameFixture())
 					{
 						prefs = game.PrefsFile;
-						game.Run("wait 1", "quit");
+						game.Run("wait 1");
+						// Saved surely later than the server's copy, whose times are whole seconds.
+						System.Threading.Thread.Sleep(1100);
+						game.Run("quit");
 					}
 					GameServerFixture.User(user);
 					using (GameFixture game = new GameFixture(prefs))
