@@ -80,14 +80,14 @@ namespace Mimenia.Tests
 			using (GameFixture game = new GameFixture())
 			{
 				prefs = game.PrefsFile;
-				string house = Regex.Match(game.Run("wait 1", "screen"), @"house at (\d+ \d+)").Groups[1].Value;
-				game.Run("tap " + house, "wait 1", "quit");
+				string flowerbed = Regex.Match(game.Run("wait 1", "screen"), @"flowerbed at (\d+ \d+)").Groups[1].Value;
+				game.Run("tap " + flowerbed, "wait 1", "quit");
 			}
 			using (GameFixture game = new GameFixture(prefs))
 			{
 				Assert.Contains("No replay 3; saved: 1", game.Run("wait 1", "replay 3"));
 				Assert.DoesNotContain("selected at ", game.Run("screen"));
-				// The recorded tap selects the house again.
+				// The recorded tap selects the flowerbed again.
 				Assert.Contains("selected at ", game.Run("replay 0", "wait 3", "screen"));
 				Assert.True(Logged("Loading replay savegame") && Logged("Mouse state: Down") && Logged("Mouse state: Up"));
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));

@@ -19,7 +19,8 @@ namespace Mimenia.Tests
 
 		// A start on a PlayerPrefs file of its own, or on the file an earlier start saved to. The tutorial that a new
 		// profile plays (it holds the camera and the saves) is stopped as it begins, but for the tests of the tutorial.
-		// A scene named is loaded with the main one, as the host's argument does (promo).
+		// A scene named is loaded with the main one, as the host's argument does (promo). Each start draws the same
+		// random numbers, so a run gives the same city and the same drops.
 		public GameFixture(string prefsFile = null, bool tutorial = false, string scene = null)
 		{
 			if (!tutorial)
@@ -28,6 +29,7 @@ namespace Mimenia.Tests
 			UnityEngine.Debug.Quiet = true;
 			UnityEngine.Debug.Logged.Clear();
 			PlayerPrefs.FilePath = PrefsFile;
+			UnityEngine.Random.seed = 1;
 			Game = Host.Game.Start(Output, scene);
 		}
 
