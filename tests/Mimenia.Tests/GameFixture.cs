@@ -64,6 +64,8 @@ namespace Mimenia.Tests
 			Mimenia.SDK.SocialPlatforms.SocialManager.SignOut();
 			// The scene objects' save keys, which they keep for the whole run.
 			((System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			// The profile's keys the player gathers for its saves and replays.
+			((System.Collections.IDictionary)typeof(Mimenia.SDK.Player).GetField("param", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		}
 
 		static void StopTutorial(Mimenia.SDK.Tutorial.Tutorial tutorial, int played)
