@@ -98,14 +98,16 @@ namespace Mimenia.Host
 			return go;
 		}
 
-		// One object of the scene file: its name, tag, place, the components it carries (a type of the game, or of the
+		// One object of the scene file: its name, tag, layer, place (and size on the canvas), the components it carries (a type of the game, or of the
 		// engine by its full or short name) and its children.
 		sealed class SceneObject
 		{
 			public string name;
 			public string tag;
+			public int layer;
 			public Vector3 position;
 			public Vector3 rotation;
+			public Vector2 size;
 			public List<TypeSerialized> parts = new List<TypeSerialized>();
 			public List<SceneObject> children = new List<SceneObject>();
 
@@ -114,6 +116,9 @@ namespace Mimenia.Host
 				GameObject go = Root(name, parent, parts.Select(Part).ToArray());
 				if (tag != null)
 					go.tag = tag;
+				go.layer = layer;
+				if (go.transform is RectTransform && size != Vector2.zero)
+					((RectTransform)go.transform).sizeDelta = size;
 				go.transform.localPosition = position;
 				go.transform.localRotation = Quaternion.Euler(rotation);
 				foreach (SceneObject child in children)

@@ -537,6 +537,7 @@ public partial class Map : MonoBehaviour {
         // The object is kept here because DeselectCurrentMapObject below clears currentMapObject
         // before OnDragFinalize runs.
         var actioningObject = currentMapObject;
+        EntityBase handedFence = null;
 
         if (currentMapObject != null) {
             HideBubble();
@@ -549,6 +550,18 @@ public partial class Map : MonoBehaviour {
 
                 if (curCategory != EntityCategory.Fence) {
                     ApplyNavArea(currentMapObject.BoundingBoxCeiled, currentMapObject, true, false);
+                } else if (allow) {
+                    // A fence put down by a house (on its cells or its safety ring) is handed to
+                    // the fence builder, which draws and keeps it; the placed object then goes.
+                    var node = AstarPath.active.astarData.gridGraph.GetNodesInArea(currentMapObject.BoundingBoxCeiled).First();
+                    var house = node.mapObject;
+                    if (house == null || house.data.Entity.EntityData.Category != EntityCategory.House) {
+                        house = node.GetMapObjectBySafetyNode();
+                    }
+                    if (house != null) {
+                        HouseFenceBuilder.Instance.AddFence(curBuilder != null ? curBuilder.Entity : currentMapObject.data.Entity.EntityData, house.data.Entity.ID);
+                        handedFence = currentMapObject.data.Entity;
+                    }
                 }
             }
 
@@ -589,6 +602,10 @@ public partial class Map : MonoBehaviour {
 
         if (OnDragFinalize != null) {
             OnDragFinalize(actioningObject);
+        }
+
+        if (handedFence != null) {
+            handedFence.Destroy();
         }
     }
 

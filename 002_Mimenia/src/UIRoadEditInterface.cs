@@ -29,6 +29,8 @@ public class UIRoadEditInterface : WindowBase
   public override void OnOpen()
   {
     UIRoadEditInterface.Instance.gameObject.SetActive(true);
+    // The map's taps reach the editor through the clear back under its panel.
+    WindowBackground.ShowTransparent(this);
   }
 
   public void UpdateText(int payment)

@@ -87,10 +87,9 @@ namespace UnityEngine
 					continue;
 				}
 				waitingOn = current;
+				// A coroutine waited on resumes on a later frame, even one that ended before it was waited on.
 				if (current is WaitForSeconds)
 					resumeAt = Time.time + ((WaitForSeconds)current).seconds;
-				else if (current is Coroutine && ((Coroutine)current).done)
-					continue;
 				return;
 			}
 			done = true;

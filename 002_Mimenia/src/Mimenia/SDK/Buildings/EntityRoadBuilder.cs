@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Road;
 
 namespace Mimenia.SDK.Buildings
 {
@@ -9,6 +10,22 @@ namespace Mimenia.SDK.Buildings
 	// TheRoad and Path charge new tiles through it.
 	public class EntityRoadBuilder : EntityBase
 	{
+		// Hands itself to the road it lays ("path" lays the footpath) as the builder that prices its tiles. The city's
+		// own builder (a default entity) only does that; a bought one then starts the edit where it was put and leaves
+		// the city, as what it buys are the tiles.
+		public override void Start()
+		{
+			RoadBase road = EntityData.name == "path" ? (RoadBase)Path.Instance : TheRoad.Instance;
+			road.RoadBuilder = this;
+			if (IsDefault)
+				return;
+			if (road is Path)
+				((Path)road).AddPoint(ViewObjectWorldPosition);
+			else
+				((TheRoad)road).AddPoint(ViewObjectWorldPosition);
+			Destroy();
+		}
+
 		// The price tier for the player now.
 		public EntityBuildData Pack
 		{

@@ -34,6 +34,8 @@ namespace Mimenia.SDK.GUI
 			{
 				darkColor = image.color;
 			}
+			// Hidden until a window shows it.
+			gameObject.SetActive(false);
 		}
 
 		private void OnDestroy()
