@@ -286,6 +286,9 @@ namespace Mimenia.Host
 				if (OnScreen(world))
 					output.WriteLine("  " + go.name + " at " + ScreenPoint(world));
 			}
+			// The units walking or driving the town, where they are now.
+			foreach (Unit unit in UnityEngine.Object.FindObjectsOfType<Unit>().Where(u => u.isActiveAndEnabled && OnScreen(u.transform.position)))
+				output.WriteLine("  unit " + unit.name + " at " + ScreenPoint(unit.transform.position));
 			if (SelectionHighlight.instance != null && SelectionHighlight.instance.IsShown)
 				output.WriteLine("  selected at " + ScreenPoint(SelectionHighlight.instance.Center) + ", " + SelectionHighlight.instance.Size.x + " x " + SelectionHighlight.instance.Size.y + " cells");
 			// The animators on show that play a state, by the object of the game that carries them.

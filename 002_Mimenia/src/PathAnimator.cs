@@ -33,13 +33,13 @@ public class PathAnimator : BatchAnimatorBase
         {
             foreach (var point in forcedPoints)
             {
-                Target.ForceAddText(point.Pos);
+                Target.ForceAddText(point.Point);
             }
             forcedPoints.Clear();
             foreach (var point in step.Points)
             {
                 forcedPoints.Add(point);
-                Target.ForceAddText(point.Pos);
+                Target.ForceAddText(point.Point);
             }
             yield return new WaitForSeconds(MidstepPause);
             forcedPoints.Clear();

@@ -206,6 +206,22 @@ namespace Mimenia.SDK.Road
             // address; 1.9 and 1.2 both give 1.
             return ((int)pPoint.x).ToString() + '_' + ((int)pPoint.y).ToString();
         }
+        /// <summary>
+        /// Shows a tile at the point at once, as a reveal lays the road wave by wave.
+        /// </summary>
+        public void ForceAddText(Vector2 pPoint)
+        {
+            AddPoint(new RoadPoint(pPoint, this));
+            ReBuild();
+        }
+        /// <summary>
+        /// Redraws the road with the tiles it holds; false when it holds none, which ends a reveal.
+        /// </summary>
+        public bool InitText()
+        {
+            ReBuild();
+            return Points.Count > 0;
+        }
         public bool HavePoint(Vector2 pPoint)
         {
             return Points.ContainsKey(PointAddress(pPoint));
