@@ -790,7 +790,7 @@ namespace Mimenia.SDK.Fences
 			// not under another entity unless it is a decoration. Note that CheckNodeHasFence
 			// overwrites houseId through ref, so the last test compares against the owner of the
 			// fence already on that node.
-			if (node == null || (node.Tag != (uint)(int)TagManager.TagTypes.Base && node.Tag != (uint)(int)TagManager.TagTypes.BaseExpandBlock) || node.area == -1 || !AreaManager.GetUnlocked(node.area) || (node.mapObject && node.mapObject.data.Entity.ID != houseId && node.mapObject.data.Entity.EntityData.Category != EntityCategory.Decoration) || (CheckNodeHasFence(node, ref houseId) && node.mapObject && node.mapObject.data.Entity.ID != houseId))
+			if (node == null || (node.Tag != (uint)(int)TagManager.TagTypes.Base && node.Tag != (uint)(int)TagManager.TagTypes.BaseExpandBlock) || node.area == -1 || !AreaManager.GetUnlocked(node.area) || (node.mapObject != null && node.mapObject.data.Entity.ID != houseId && node.mapObject.data.Entity.EntityData.Category != EntityCategory.Decoration) || (CheckNodeHasFence(node, ref houseId) && node.mapObject != null && node.mapObject.data.Entity.ID != houseId))
 			{
 				return false;
 			}
