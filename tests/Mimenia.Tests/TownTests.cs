@@ -53,5 +53,74 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 			}
 		}
+
+		[Fact]
+		public void AFootpathIsLaidPricedConfirmedAndDeletedAndAMovedHouseGetsOne()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				EntityBase.Create(EntityDatabase.instance[31], new Vector3(16.5f, 0f, 4.5f));
+				game.Run("wait 1", "tap " + At(16.5f, 2.5f), "wait 1");
+				string screen = game.Run("screen");
+				// Five coins a tile, but for the tiles on the road's own cells.
+				int tiles = RoadPath.Instance.UnconfirmedPoints.Count(p => !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(p)));
+				Assert.Contains("PaymentText: " + tiles * 5, screen);
+				game.Run("click ConfirmButton", "wait 1");
+				Assert.Equal(500 - tiles * 5, Coins());
+				Assert.True(RoadPath.Instance.HavePoint(new Vector2(16f, 2f)));
+				game.Run("tap " + At(16.5f, 2.5f), "wait 1");
+				game.Run("tap " + At(RoadPath.Instance.DeleteButton.transform.position), "wait 1", "click ConfirmButton", "wait 1");
+				Assert.False(RoadPath.Instance.HavePoint(new Vector2(16f, 2f)));
+				// The house dragged two cells along gets a free footpath from its door to the road.
+				int before = RoadPath.Instance.Points.Count;
+				game.Run("press " + At(4f, 4f), "wait 1.5", "move " + At(5f, 4f), "move " + At(6f, 4f), "release", "wait 1", "tap " + At(18.5f, 14.5f), "wait 1");
+				Assert.True(RoadPath.Instance.Points.Count > before);
+				Assert.Equal(500 - tiles * 5, Coins());
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void AFenceByAHouseIsBuiltWithItsBonusAndDeletedAfterConfirming()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				EntityBuilder fence = EntityBuilder.CreateStatic(EntityDatabase.instance[32], new Vector3(2.5f, 0f, 4.5f), false);
+				game.Run("wait 1");
+				fence.GetData<ComponentMapObjectData>().mapObject.StartDrag();
+				game.Run("wait 0.5", "tap 1100 150", "wait 1");
+				ushort house = Player.Current.Entities.GetEntities(EntityCategory.House)[0].ID;
+				string screen = game.Run("screen");
+				Assert.Equal(24, Regex.Matches(screen, "fence\\(Clone\\) at").Count);
+				Assert.Equal(1.5f, HouseFenceBuilder.Instance.GetCoinBonus(house));
+				string tile = Regex.Match(screen, "fence\\(Clone\\) at (\\d+ \\d+)").Groups[1].Value;
+				game.Run("tap " + tile, "wait 1");
+				game.Run("tap " + At(HouseFenceBuilder.Instance.DeleteButton.transform.position), "wait 1");
+				Assert.Contains("Question: Remove this fence?", game.Run("screen"));
+				game.Run("click ConfirmButton", "wait 1");
+				Assert.DoesNotContain("fence(Clone)", game.Run("screen"));
+				Assert.False(HouseFenceBuilder.Instance.FenceExists(house));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void CitizensTheGirlAndTheCatWalkAndCarsDriveTheRoad()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string first = game.Run("wait 8", "screen");
+				string later = game.Run("wait 3", "screen");
+				string[] units = Regex.Matches(first, "unit (\\S+) at \\d+ \\d+").Select(m => m.Value).ToArray();
+				Assert.Contains(units, u => u.StartsWith("unit TownUnitCar"));
+				Assert.Contains(units, u => u.StartsWith("unit citizen"));
+				Assert.Contains(units, u => u.StartsWith("unit girl"));
+				Assert.Contains(units, u => u.StartsWith("unit cat"));
+				Assert.Contains(units, u => !later.Contains(u));
+				Assert.Empty(game.Errors);
+			}
+		}
 	}
 }
