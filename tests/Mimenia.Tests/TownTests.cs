@@ -8,6 +8,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.Fences;
 using Mimenia.SDK.Road;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 using RoadPath = Mimenia.SDK.Road.Path;
 
@@ -116,8 +117,8 @@ namespace Mimenia.Tests
 				string[] units = Regex.Matches(first, "unit (\\S+) at \\d+ \\d+").Select(m => m.Value).ToArray();
 				Assert.Contains(units, u => u.StartsWith("unit TownUnitCar"));
 				Assert.Contains(units, u => u.StartsWith("unit citizen"));
-				Assert.Contains(units, u => u.StartsWith("unit girl"));
-				Assert.Contains(units, u => u.StartsWith("unit cat"));
+				// The girl and the cat walk where they like, on the screen or off it.
+				Assert.Equal(new[] { "cat", "girl" }, Object.FindObjectsOfType<Unit>().Select(u => u.name).Where(n => n == "girl" || n == "cat").OrderBy(n => n));
 				Assert.Contains(units, u => !later.Contains(u));
 				Assert.Empty(game.Errors);
 			}
