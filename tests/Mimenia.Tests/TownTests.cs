@@ -1,11 +1,14 @@
 // Jobs 13 and 15-17: a fence by a house, roads and footpaths laid, priced, confirmed and deleted, and the units that
 // walk and drive the town. A road, path or fence is put where the shop puts what it sells (EntityBase.Create,
 // EntityBuilder.CreateStatic and MapObject.StartDrag); the rest is typed.
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Fences;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Road;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -116,10 +119,29 @@ namespace Mimenia.Tests
 				string later = game.Run("wait 3", "screen");
 				string[] units = Regex.Matches(first, "unit (\\S+) at \\d+ \\d+").Select(m => m.Value).ToArray();
 				Assert.Contains(units, u => u.StartsWith("unit TownUnitCar"));
-				Assert.Contains(units, u => u.StartsWith("unit citizen"));
-				// The girl and the cat walk where they like, on the screen or off it.
-				Assert.Equal(new[] { "cat", "girl" }, Object.FindObjectsOfType<Unit>().Select(u => u.name).Where(n => n == "girl" || n == "cat").OrderBy(n => n));
+				// The citizens, the girl and the cat walk where they like, on the screen or off it.
+				string[] walkers = Object.FindObjectsOfType<Unit>().Select(u => u.name).Where(n => !n.StartsWith("TownUnitCar")).Distinct().OrderBy(n => n).ToArray();
+				Assert.Equal(new[] { "cat", "citizen", "girl" }, walkers);
 				Assert.Contains(units, u => !later.Contains(u));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void ARoadDearerThanTheCoinsAsksForTheShortageAndDecliningTakesTheNewTilesAway()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player.Current.Items.RemoveItems(new List<Item> { new Item(0, 480) }, null, StatisticTag.SHOP);
+				EntityBase.Create(EntityDatabase.instance[30], new Vector3(14.5f, 0f, 6.5f));
+				game.Run("wait 1", "tap " + At(14.5f, 2.5f), "wait 1");
+				Assert.Contains("PaymentText: 30", game.Run("screen"));
+				Assert.Contains("[UINeedResourcesInterface]", game.Run("click ConfirmButton", "wait 1", "screen"));
+				game.Run("click closeButton", "wait 1");
+				Assert.DoesNotContain("[UIRoadEditInterface]", game.Run("screen"));
+				Assert.False(TheRoad.Instance.HavePoint(new Vector2(14f, 2f)));
+				Assert.Equal(20, Coins());
 				Assert.Empty(game.Errors);
 			}
 		}
