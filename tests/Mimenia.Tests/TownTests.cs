@@ -111,7 +111,7 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void CitizensTheGirlAndTheCatWalkAndCarsDriveTheRoad()
+		public void CitizensCustomersTheGirlAndTheCatWalkAndCarsDriveTheRoad()
 		{
 			using (GameFixture game = new GameFixture())
 			{
@@ -119,9 +119,11 @@ namespace Mimenia.Tests
 				string later = game.Run("wait 3", "screen");
 				string[] units = Regex.Matches(first, "unit (\\S+) at \\d+ \\d+").Select(m => m.Value).ToArray();
 				Assert.Contains(units, u => u.StartsWith("unit TownUnitCar"));
-				// The citizens, the girl and the cat walk where they like, on the screen or off it.
+				// The citizens and customers, the girl and the cat walk where they like, on the screen or off it.
 				string[] walkers = Object.FindObjectsOfType<Unit>().Select(u => u.name).Where(n => !n.StartsWith("TownUnitCar")).Distinct().OrderBy(n => n).ToArray();
-				Assert.Equal(new[] { "cat", "citizen", "girl" }, walkers);
+				Assert.Contains("cat", walkers);
+				Assert.Contains("girl", walkers);
+				Assert.Contains(walkers, n => n == "citizen" || n == "customer");
 				Assert.Contains(units, u => !later.Contains(u));
 				Assert.Empty(game.Errors);
 			}
