@@ -53,7 +53,10 @@ namespace Mimenia.Tests
 				game.Run("click ConfirmButton", "wait 1");
 				Assert.False(TheRoad.Instance.HavePoint(new Vector2(14f, 0f)));
 				Assert.True(TheRoad.Instance.HavePoint(new Vector2(14f, 8f)));
-				Assert.Contains("roadPoints", game.Run("quit") + System.IO.File.ReadAllText(game.PrefsFile));
+				game.Run("quit");
+				string saved = System.IO.File.ReadAllText(game.PrefsFile);
+				Assert.Contains("roadPoints", saved);
+				Assert.DoesNotContain("[14.0,0.0,", saved);
 				Assert.Empty(game.Errors);
 			}
 		}
