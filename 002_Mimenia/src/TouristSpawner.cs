@@ -3,6 +3,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tools;
 using Pathfinding;
+using Path = Mimenia.SDK.Road.Path;
 using System;
 using System.Collections;
 using System.Collections.Generic;
