@@ -98,13 +98,14 @@ namespace Mimenia.Host
 			return go;
 		}
 
-		// One object of the scene file: its name, tag, layer, place (and size on the canvas), the components it carries (a type of the game, or of the
+		// One object of the scene file: its name, tag, layer, whether it is switched on, place (and size on the canvas), the components it carries (a type of the game, or of the
 		// engine by its full or short name) and its children.
 		sealed class SceneObject
 		{
 			public string name;
 			public string tag;
 			public int layer;
+			public bool active = true;
 			public Vector3 position;
 			public Vector3 rotation;
 			public Vector2 size;
@@ -123,6 +124,8 @@ namespace Mimenia.Host
 				go.transform.localRotation = Quaternion.Euler(rotation);
 				foreach (SceneObject child in children)
 					child.Make(go.transform);
+				if (!active)
+					go.SetActive(false);
 				return go;
 			}
 

@@ -68,7 +68,8 @@ namespace Mimenia.Tests
 			{
 				game.Run("wait 1");
 				EntityBase.Create(EntityDatabase.instance[31], new Vector3(16.5f, 0f, 4.5f));
-				game.Run("wait 1", "tap " + At(16.5f, 2.5f), "wait 1");
+				game.Run("wait 1", "tap " + At(16.5f, 2.5f), "wait 1", "press " + At(16.5f, 2.5f), "move " + At(15.5f, 2.5f), "move " + At(14.5f, 2.5f), "release", "wait 1");
+				Assert.True(RoadPath.Instance.HavePoint(new Vector2(14f, 2f)));
 				string screen = game.Run("screen");
 				// Five coins a tile, but for the tiles on the road's own cells.
 				int tiles = RoadPath.Instance.UnconfirmedPoints.Count(p => !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(p)));
