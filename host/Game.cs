@@ -115,15 +115,17 @@ namespace Mimenia.Host
 			return go;
 		}
 
-		// One object of the scene file: its name, tag, whether it is switched on, place, the components it carries (a type of the game, or of the
+		// One object of the scene file: its name, tag, layer, whether it is switched on, place (and size on the canvas), the components it carries (a type of the game, or of the
 		// engine by its full or short name) and its children.
 		sealed class SceneObject
 		{
 			public string name;
 			public string tag;
+			public int layer;
 			public bool active = true;
 			public Vector3 position;
 			public Vector3 rotation;
+			public Vector2 size;
 			public List<TypeSerialized> parts = new List<TypeSerialized>();
 			public List<SceneObject> children = new List<SceneObject>();
 
@@ -132,6 +134,9 @@ namespace Mimenia.Host
 				GameObject go = Root(name, parent, parts.Select(Part).ToArray());
 				if (tag != null)
 					go.tag = tag;
+				go.layer = layer;
+				if (go.transform is RectTransform && size != Vector2.zero)
+					((RectTransform)go.transform).sizeDelta = size;
 				go.transform.localPosition = position;
 				go.transform.localRotation = Quaternion.Euler(rotation);
 				foreach (SceneObject child in children)
@@ -336,6 +341,9 @@ namespace Mimenia.Host
 			// The tutorial's pointers on show (FloatingGUI's arrow and hand), by what they point at.
 			foreach (FloatingElement pointer in UnityEngine.Object.FindObjectsOfType<FloatingElement>().Where(e => e.isActiveAndEnabled && e.Target != null))
 				output.WriteLine("  " + pointer.GetType().Name + " points at " + pointer.Target.name + " at " + ScreenPoint(pointer.Target.position));
+			// The units walking or driving the town, where they are now.
+			foreach (Unit unit in UnityEngine.Object.FindObjectsOfType<Unit>().Where(u => u.isActiveAndEnabled && OnScreen(u.transform.position)))
+				output.WriteLine("  unit " + unit.name + " at " + ScreenPoint(unit.transform.position));
 			if (SelectionHighlight.instance != null && SelectionHighlight.instance.IsShown)
 				output.WriteLine("  selected at " + ScreenPoint(SelectionHighlight.instance.Center) + ", " + SelectionHighlight.instance.Size.x + " x " + SelectionHighlight.instance.Size.y + " cells");
 			// The animators on show that play a state, by the object of the game that carries them.

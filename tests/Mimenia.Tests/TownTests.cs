@@ -1,0 +1,155 @@
+// Jobs 13 and 15-17: a fence by a house, roads and footpaths laid, priced, confirmed and deleted, and the units that
+// walk and drive the town. A road, path or fence is put where the shop puts what it sells (EntityBase.Create,
+// EntityBuilder.CreateStatic and MapObject.StartDrag); the rest is typed.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Fences;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Road;
+using UnityEngine;
+using Object = UnityEngine.Object;
+using Xunit;
+using RoadPath = Mimenia.SDK.Road.Path;
+
+namespace Mimenia.Tests
+{
+	public class TownTests
+	{
+		static string At(Vector3 world)
+		{
+			Vector3 p = Camera.main.WorldToScreenPoint(world);
+			return Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(p.y);
+		}
+
+		static string At(float x, float z)
+		{
+			return At(new Vector3(x, 0f, z));
+		}
+
+		static int Coins()
+		{
+			return Player.Current.Items.Coins.Count;
+		}
+
+		[Fact]
+		public void ARoadIsLaidByTapsAndTheFlagPricedConfirmedAndARunDeleted()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				EntityBase.Create(EntityDatabase.instance[30], new Vector3(14.5f, 0f, 6.5f));
+				game.Run("wait 1", "tap " + At(14.5f, 2.5f), "wait 1", "press " + At(14.5f, 2.5f), "move " + At(14.5f, 0.5f), "release");
+				Assert.Contains("PaymentText: 40", game.Run("wait 1", "screen"));
+				game.Run("click ConfirmButton", "wait 1");
+				Assert.Equal(460, Coins());
+				Assert.True(TheRoad.Instance.HavePoint(new Vector2(14f, 0f)));
+				game.Run("tap " + At(14.5f, 0.5f), "wait 1");
+				game.Run("tap " + At(TheRoad.Instance.DeleteButton.transform.position), "wait 1");
+				Assert.Contains("Question: Remove this stretch?", game.Run("screen"));
+				game.Run("click ConfirmButton", "wait 1");
+				Assert.False(TheRoad.Instance.HavePoint(new Vector2(14f, 0f)));
+				Assert.True(TheRoad.Instance.HavePoint(new Vector2(14f, 8f)));
+				game.Run("quit");
+				string saved = System.IO.File.ReadAllText(game.PrefsFile);
+				Assert.Contains("roadPoints", saved);
+				Assert.DoesNotContain("[14.0,0.0,", saved);
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void AFootpathIsLaidPricedConfirmedAndDeletedAndAMovedHouseGetsOne()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				EntityBase.Create(EntityDatabase.instance[31], new Vector3(16.5f, 0f, 4.5f));
+				game.Run("wait 1", "tap " + At(16.5f, 2.5f), "wait 1", "press " + At(16.5f, 2.5f), "move " + At(15.5f, 2.5f), "move " + At(14.5f, 2.5f), "release", "wait 1");
+				Assert.True(RoadPath.Instance.HavePoint(new Vector2(14f, 2f)));
+				string screen = game.Run("screen");
+				// Five coins a tile, but for the tiles on the road's own cells.
+				int tiles = RoadPath.Instance.UnconfirmedPoints.Count(p => !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(p)));
+				Assert.Contains("PaymentText: " + tiles * 5, screen);
+				game.Run("click ConfirmButton", "wait 1");
+				Assert.Equal(500 - tiles * 5, Coins());
+				Assert.True(RoadPath.Instance.HavePoint(new Vector2(16f, 2f)));
+				game.Run("tap " + At(16.5f, 2.5f), "wait 1");
+				game.Run("tap " + At(RoadPath.Instance.DeleteButton.transform.position), "wait 1", "click ConfirmButton", "wait 1");
+				Assert.False(RoadPath.Instance.HavePoint(new Vector2(16f, 2f)));
+				// The house dragged two cells along gets a free footpath from its door to the road.
+				int before = RoadPath.Instance.Points.Count;
+				game.Run("press " + At(4f, 4f), "wait 1.5", "move " + At(5f, 4f), "move " + At(6f, 4f), "release", "wait 1", "tap " + At(18.5f, 14.5f), "wait 1");
+				Assert.True(RoadPath.Instance.Points.Count > before);
+				Assert.Equal(500 - tiles * 5, Coins());
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void AFenceByAHouseIsBuiltWithItsBonusAndDeletedAfterConfirming()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				EntityBuilder fence = EntityBuilder.CreateStatic(EntityDatabase.instance[32], new Vector3(2.5f, 0f, 4.5f), false);
+				game.Run("wait 1");
+				fence.GetData<ComponentMapObjectData>().mapObject.StartDrag();
+				game.Run("wait 0.5", "tap 1100 150", "wait 1");
+				ushort house = Player.Current.Entities.GetEntities(EntityCategory.House)[0].ID;
+				string screen = game.Run("screen");
+				Assert.Equal(24, Regex.Matches(screen, "fence\\(Clone\\) at").Count);
+				Assert.Equal(1.5f, HouseFenceBuilder.Instance.GetCoinBonus(house));
+				string tile = Regex.Match(screen, "fence\\(Clone\\) at (\\d+ \\d+)").Groups[1].Value;
+				game.Run("tap " + tile, "wait 1");
+				game.Run("tap " + At(HouseFenceBuilder.Instance.DeleteButton.transform.position), "wait 1");
+				Assert.Contains("Question: Remove this fence?", game.Run("screen"));
+				game.Run("click ConfirmButton", "wait 1");
+				Assert.DoesNotContain("fence(Clone)", game.Run("screen"));
+				Assert.False(HouseFenceBuilder.Instance.FenceExists(house));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void CitizensCustomersTheGirlAndTheCatWalkAndCarsDriveTheRoad()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string first = game.Run("wait 8", "screen");
+				string later = game.Run("wait 3", "screen");
+				string[] units = Regex.Matches(first, "unit (\\S+) at \\d+ \\d+").Select(m => m.Value).ToArray();
+				Assert.Contains(units, u => u.StartsWith("unit TownUnitCar"));
+				// The citizens and customers, the girl and the cat walk where they like, on the screen or off it.
+				string[] walkers = Object.FindObjectsOfType<Unit>().Select(u => u.name).Where(n => !n.StartsWith("TownUnitCar")).Distinct().OrderBy(n => n).ToArray();
+				Assert.Contains("cat", walkers);
+				Assert.Contains("girl", walkers);
+				Assert.Contains(walkers, n => n == "citizen" || n == "customer");
+				Assert.Contains(units, u => !later.Contains(u));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void ARoadDearerThanTheCoinsAsksForTheShortageAndDecliningTakesTheNewTilesAway()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player.Current.Items.RemoveItems(new List<Item> { new Item(0, 480) }, null, StatisticTag.SHOP);
+				EntityBase.Create(EntityDatabase.instance[30], new Vector3(14.5f, 0f, 6.5f));
+				game.Run("wait 1", "tap " + At(14.5f, 2.5f), "wait 1");
+				Assert.Contains("PaymentText: 30", game.Run("screen"));
+				Assert.Contains("[UINeedResourcesInterface]", game.Run("click ConfirmButton", "wait 1", "screen"));
+				game.Run("click closeButton", "wait 1");
+				Assert.DoesNotContain("[UIRoadEditInterface]", game.Run("screen"));
+				Assert.False(TheRoad.Instance.HavePoint(new Vector2(14f, 2f)));
+				Assert.Equal(20, Coins());
+				Assert.Empty(game.Errors);
+			}
+		}
+	}
+}
