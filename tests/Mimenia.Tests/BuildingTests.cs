@@ -47,7 +47,11 @@ namespace Mimenia.Tests
 		static string Drag(GameFixture game, string name, string to)
 		{
 			string from = At(game.Run("screen"), name);
-			game.Run("press " + from, "wait 2", "move " + to);
+			game.Run("press " + from, "wait 2");
+			// A target named is found where it shows once the press has settled the camera.
+			if (!char.IsDigit(to[0]))
+				to = At(game.Run("screen"), to);
+			game.Run("move " + to);
 			string screen = game.Run("screen");
 			game.Run("release", "wait 1");
 			return screen;
@@ -82,13 +86,13 @@ namespace Mimenia.Tests
 			using (GameFixture game = new GameFixture())
 			{
 				game.Run("wait 1");
-				int city = Player.Current.Entities.GetEntities().Count(e => e.EntityData.Category != EntityCategory.Customer);
+				int city = Player.Current.Entities.GetEntities().Count(e => e.EntityData.Category != EntityCategory.Customer && e.EntityData.Category != EntityCategory.Citizen);
 				game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "wait 1", "tap 100 600", "wait 1");
 				Assert.Contains("text: " + Language.Get("FailLimitReached"), game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "screen"));
 				Assert.Contains("text: " + Language.Get("Level_needed", 2), game.Run("click production", "wait 1", "click bakery", "screen"));
 				Player.Current.Population.Value = Player.Current.Population.Limit;
 				Assert.Contains("text: " + Language.Get("FailPopulationLimit"), game.Run("click houses", "wait 1", "click house", "screen"));
-				Assert.Equal(city + 1, Player.Current.Entities.GetEntities().Count(e => e.EntityData.Category != EntityCategory.Customer));
+				Assert.Equal(city + 1, Player.Current.Entities.GetEntities().Count(e => e.EntityData.Category != EntityCategory.Customer && e.EntityData.Category != EntityCategory.Citizen));
 				Player.Current.Items.RemoveItems(new List<Item> { new Item(ItemDatabase.instance.basicCurrencyId, 400) }, null, StatisticTag.NONE);
 				game.Run("click decorations", "wait 1", "click flowerbed", "wait 1", "tap 100 600", "wait 1");
 				Assert.Contains(WindowBase.OpenedWindows, w => w is UINeedResourcesInterface);
@@ -117,8 +121,8 @@ namespace Mimenia.Tests
 		{
 			using (GameFixture game = new GameFixture())
 			{
-				string screen = game.Run("wait 1", "screen");
-				Assert.Contains("text: " + Language.Get("DragNotAllowed"), Drag(game, "flowerbed", At(screen, "house")));
+				game.Run("wait 1");
+				Assert.Contains("text: " + Language.Get("DragNotAllowed"), Drag(game, "flowerbed", "house"));
 				EntityBase flowerbed = Entities("flowerbed").Single();
 				Assert.True(Map.CheckFreeSpace(flowerbed.GetData<ComponentMapObjectData>().mapObject, flowerbed.ViewObjectTransform.position));
 				Assert.Empty(game.Errors);
