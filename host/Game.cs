@@ -98,12 +98,13 @@ namespace Mimenia.Host
 			return go;
 		}
 
-		// One object of the scene file: its name, tag, place, the components it carries (a type of the game, or of the
-		// engine by its full or short name) and its children.
+		// One object of the scene file: its name, tag, whether it is switched on, place, the components it carries (a type
+		// of the game, or of the engine by its full or short name) and its children.
 		sealed class SceneObject
 		{
 			public string name;
 			public string tag;
+			public bool active = true;
 			public Vector3 position;
 			public Vector3 rotation;
 			public List<TypeSerialized> parts = new List<TypeSerialized>();
@@ -118,6 +119,8 @@ namespace Mimenia.Host
 				go.transform.localRotation = Quaternion.Euler(rotation);
 				foreach (SceneObject child in children)
 					child.Make(go.transform);
+				if (!active)
+					go.SetActive(false);
 				return go;
 			}
 

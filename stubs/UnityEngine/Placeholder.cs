@@ -100,9 +100,11 @@ namespace UnityEngine
 			return result;
 		}
 
+		// A child of a UI object is a UI object too, with a RectTransform.
 		static GameObject NewChild(string name, Transform parent, bool inScene)
 		{
-			GameObject child = inScene ? new GameObject(name) : new GameObject(name, true, typeof(Transform));
+			Type transform = parent is RectTransform ? typeof(RectTransform) : typeof(Transform);
+			GameObject child = inScene ? new GameObject(name, transform) : new GameObject(name, true, transform);
 			child.transform.SetParent(parent, false);
 			return child;
 		}

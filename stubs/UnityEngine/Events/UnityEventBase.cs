@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events.UnityEventBase: the runtime listeners of an event, called in the order they were added.
+// Stand-in for UnityEngine.Events.UnityEventBase: the calls the scene stored (m_PersistentCalls), then the runtime
+// listeners of an event, called in the order they were added.
 // As in Unity they are not serialized (an Instantiate copy starts without them), a listener whose target is a destroyed
 // Object is skipped, and a null listener throws when the event is invoked.
 using System;
@@ -10,6 +11,7 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		[NonSerialized] readonly List<Delegate> calls = new List<Delegate>();
+		[SerializeField] PersistentCallGroup m_PersistentCalls = new PersistentCallGroup();
 
 		protected void AddCall(Delegate call)
 		{
@@ -27,8 +29,10 @@ namespace UnityEngine.Events
 		}
 
 		// The listeners to call now: a listener added or removed while the event runs takes effect from the next Invoke.
+		// The calls the scene stored come first, as Unity invokes them.
 		protected IEnumerable<Delegate> PrepareInvoke()
 		{
+			m_PersistentCalls.Invoke();
 			foreach (Delegate d in calls.ToArray())
 			{
 				if (d == null)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Mimenia.SDK.Plugins;
 using UnityEngine;
 
 namespace Mimenia.SDK.Quests
@@ -32,6 +33,25 @@ namespace Mimenia.SDK.Quests
 		public Achievement Get(string _name)
 		{
 			return Achivements.Find(t => t.name == _name);
+		}
+
+		private void Awake()
+		{
+			Statistics.OnTracked += Count;
+		}
+
+		private void OnDestroy()
+		{
+			Statistics.OnTracked -= Count;
+		}
+
+		// What the game counts for its statistics (an order done, a building sold...) raises the
+		// current player's achievement of that name by one.
+		private void Count(Statistics.Event _event)
+		{
+			var achievement = Player != null && Player.IsCurrent() ? Get(_event.Name) : null;
+			if (achievement != null)
+				achievement.AddProgress(1);
 		}
 
 		public override void BeforeDeserialize()

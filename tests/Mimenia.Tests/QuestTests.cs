@@ -1,0 +1,52 @@
+// Jobs 28-35: story quests, orders, the ship, the train, the delivery station, achievements and the festival, through
+// the host's start and commands.
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using Xunit;
+
+namespace Mimenia.Tests
+{
+	public class QuestTests
+	{
+		static void ReachLevel(GameFixture game, int level)
+		{
+			while (Player.Current.level < level)
+				Player.Current.Items.AddItem(ItemDatabase.instance.expId, 500, null, StatisticTag.NONE);
+			game.Run("wait 1");
+			GUIManager.Instance.CloseAllWindows(true);
+		}
+
+		[Fact]
+		public void BelowLevelFiveTheAchievementsButtonFloatsTheLevelNeeded()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string screen = game.Run("wait 1", "click AchievementsButton", "screen");
+				Assert.Contains("LevelNeededText: Opens at level 5", screen);
+				Assert.DoesNotContain("[UIAchievementInterface]", screen);
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void AnOrderDoneProgressesItsAchievementWhoseRewardIsClaimedInTheWindow()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				ReachLevel(game, 5);
+				int gems = Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId);
+				Statistics.OrderDone("car");
+				string screen = game.Run("click AchievementsButton", "wait 1", "screen");
+				Assert.Contains("[UIAchievementInterface]", screen);
+				game.Run("click takeRewardButton", "wait 1");
+				Assert.Equal(gems + 5, Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+				Assert.Equal(1, Player.Current.Achievements.Get("OrderDone").level);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+	}
+}
