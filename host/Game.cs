@@ -98,8 +98,8 @@ namespace Mimenia.Host
 			return go;
 		}
 
-		// One object of the scene file: its name, tag, whether it is switched on, place, the components it carries (a type
-		// of the game, or of the engine by its full or short name) and its children.
+		// One object of the scene file: its name, tag, whether it is switched on, place, the components it carries (a type of the game, or of the
+		// engine by its full or short name) and its children.
 		sealed class SceneObject
 		{
 			public string name;
@@ -118,9 +118,7 @@ namespace Mimenia.Host
 				go.transform.localPosition = position;
 				go.transform.localRotation = Quaternion.Euler(rotation);
 				foreach (SceneObject child in children)
-					child.Make(go.transform);
-				if (!active)
-					go.SetActive(false);
+					child.Make(go.transform).SetActive(child.active);
 				return go;
 			}
 

@@ -5,6 +5,7 @@ using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Quests;
 using Xunit;
 
 namespace Mimenia.Tests
@@ -45,6 +46,45 @@ namespace Mimenia.Tests
 				game.Run("click takeRewardButton", "wait 1");
 				Assert.Equal(gems + 5, Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
 				Assert.Equal(1, Player.Current.Achievements.Get("OrderDone").level);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+	
+		static string Point(string screen, string name)
+		{
+			return System.Text.RegularExpressions.Regex.Match(screen, name + @" at (\d+ \d+)").Groups[1].Value;
+		}
+
+		[Fact]
+		public void ADeliveryOrderIsSentWithItsItemsAndTheHelicopterBringsItsReward()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string station = Point(game.Run("wait 1", "screen"), "delivery");
+				Assert.Contains("[UICarQuests]", game.Run("tap " + station, "wait 1", "screen"));
+				CarQuestInfo order = UICarQuests.Instance.SelectedQuest.QuestInfo;
+				int wheat = Player.Current.Items.ItemCount(4);
+				int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+				game.Run("click SendButton", "wait 30");
+				Assert.Equal(wheat - (int)order.tasks[0].Item.Count, Player.Current.Items.ItemCount(4));
+				game.Run("tap " + Point(game.Run("screen"), "delivery"), "wait 3");
+				Assert.Equal(coins + order.GetCoinReward(), Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+				Assert.Null(Player.Current.Quests.ActiveCarQuest);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void ADeletedDeliveryOrderIsReplacedAfterItsCooldown()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("tap " + Point(game.Run("wait 1", "screen"), "delivery"), "wait 1");
+				CarQuestInfo order = Player.Current.Quests.CarQuests[0];
+				Assert.Contains("timerText", game.Run("click DeleteButton", "wait 1", "screen"));
+				game.Run("wait 901");
+				Assert.NotSame(order, Player.Current.Quests.CarQuests[0]);
+				Assert.Empty(Player.Current.Quests.DeletedCarQuestsManager);
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
