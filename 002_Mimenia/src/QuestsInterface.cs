@@ -143,6 +143,7 @@ public class QuestsInterface : WindowBase
         // Stops any half-done load and the running mob animation loops before a new quest is
         // drawn.
         StopAllCoroutines();
+        _questActionsOrder = questActionsOrder;
         _isSkip = isSkip;
         StartCoroutine(IenumeratorLoad(questActionsOrder));
 

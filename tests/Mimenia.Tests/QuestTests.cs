@@ -88,5 +88,36 @@ namespace Mimenia.Tests
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
+	
+		[Fact]
+		public void TheFirstStoryQuestIsOnTheHudItsSpendingIsMetByADeliveryAndItsRewardClaimedInItsWindow()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string screen = game.Run("wait 1", "screen");
+				Assert.Contains("titleText: The first order", screen);
+				int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+				game.Run("tap " + Point(screen, "delivery"), "wait 1", "click SendButton", "wait 1");
+				Assert.Contains("itemProgress: 1/1", game.Run("click button", "wait 1", "screen"));
+				game.Run("click takeRewardButton", "wait 1");
+				Assert.Equal(coins + 50, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+				Assert.Contains(1, Player.Current.Quests.QuestsMain.Completed);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void AQuestRewardIsNotClaimedBeforeItsObjectiveIsMet()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1", "click button", "wait 1");
+				Assert.Contains(WindowBase.OpenedWindows, w => w is QuestsInterface);
+				game.Run("click takeRewardButton", "wait 1");
+				Assert.Empty(Player.Current.Quests.QuestsMain.Completed);
+				Assert.Empty(Player.Current.Quests.GetRewardsPending());
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
 	}
 }

@@ -30,7 +30,7 @@ namespace Mimenia.Tests
 				Assert.True(player.IsNewProfile);
 				Assert.Equal(1, player.level);
 				Assert.Equal(500, Count(player.Items.Coins));
-				Assert.Equal(new[] { "delivery", "farm", "flowerbed", "house" }, player.Entities.GetEntities().Select(e => e.EntityData.name).OrderBy(n => n));
+				Assert.Equal(new[] { "delivery", "farm", "flowerbed", "house", "old_mill" }, player.Entities.GetEntities().Select(e => e.EntityData.name).OrderBy(n => n));
 				Assert.Empty(game.Errors);
 			}
 		}
@@ -97,7 +97,7 @@ namespace Mimenia.Tests
 				Player player = Player.Current;
 				Assert.False(player.IsNewProfile);
 				Assert.Equal(542, Count(player.Items.Coins));
-				Assert.Equal(4, player.Entities.GetEntities().Count);
+				Assert.Equal(5, player.Entities.GetEntities().Count);
 				Assert.Empty(game.Errors);
 			}
 			File.Delete(prefs);

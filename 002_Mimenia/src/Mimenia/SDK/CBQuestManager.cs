@@ -793,17 +793,27 @@ namespace Mimenia.SDK
 		private void Start()
 		{
 			Player.OnLevelUp += OnLevelUp;
+			Player.OnLoaded += OnLoaded;
+		}
+
+		private void OnDestroy()
+		{
+			Player.OnLevelUp -= OnLevelUp;
+			Player.OnLoaded -= OnLoaded;
+		}
+
+		// Once the profile is loaded, the quests it was playing go on and those whose level is
+		// reached start.
+		private void OnLoaded(Player _player, bool _switched)
+		{
+			if (_player != Player)
+				return;
 			foreach (var list in AllQuests)
 			{
 				foreach (var pair in new List<KeyValuePair<QuestData, int>>(list.Active))
 					pair.Key.Orders[pair.Value].Begin();
 			}
 			StartAvailable();
-		}
-
-		private void OnDestroy()
-		{
-			Player.OnLevelUp -= OnLevelUp;
 		}
 
 		private void OnLevelUp(Player _player)
