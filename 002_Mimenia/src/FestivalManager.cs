@@ -46,6 +46,19 @@ public class FestivalManager : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+		Player.OnAfterLoaded += OnAfterLoaded;
+	}
+
+	private void OnDestroy()
+	{
+		Player.OnAfterLoaded -= OnAfterLoaded;
+	}
+
+	// The market is stocked once the player's profile is there.
+	private void OnAfterLoaded(Player _player, bool _switched)
+	{
+		if (_player.IsCurrent() && Items.Count == 0)
+			GenerateItems();
 	}
 
 	// A new stock of StockCount items the player can produce.

@@ -119,5 +119,28 @@ namespace Mimenia.Tests
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
+	
+		[Fact]
+		public void TheFestivalIsRepairedOnceThenABoxOfItsMarketIsBought()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				ReachLevel(game, 8);
+				Assert.Contains("[UIRepairFestival]", game.Run("click FestivalButton", "wait 1", "screen"));
+				int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+				game.Run("click repairButton", "wait 1");
+				Assert.True(Player.Current.Quests.FestivalIsRepaired);
+				Assert.Contains("[UINewFestivalInterface]", game.Run("click FestivalButton", "wait 1", "screen"));
+				FestivalManager.ItemFlagged box = FestivalManager.Instance.Items[0];
+				int price = (int)FestivalManager.Instance.GetBuyPrice(box).Count;
+				int held = Player.Current.Items.ItemCount(box.id);
+				game.Run("click FestivalSellBox(Clone)", "wait 1");
+				Assert.True(box.IsBought);
+				Assert.Equal(held + (int)box.Count, Player.Current.Items.ItemCount(box.id));
+				Assert.Equal(coins - 100 - price, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
 	}
 }
