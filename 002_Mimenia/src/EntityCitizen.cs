@@ -1,6 +1,7 @@
 using System;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Quests;
@@ -54,6 +55,19 @@ public class EntityCitizen : EntityBase
 			return mainGenerator;
 		}
 		set { mainGenerator = value; }
+	}
+
+	protected override void Init()
+	{
+		base.Init();
+		ComponentMapObjectData mapData = GetData<ComponentMapObjectData>();
+		if (mapData != null) mapData.OnSelectFirst += OnTap;
+	}
+
+	// A tap on the citizen opens its request.
+	public bool OnTap(bool _isCurrent)
+	{
+		return _isCurrent && GUIManager.Instance.GetWindow<UIMobsInterface>().Open(this);
 	}
 
 	protected override void OnViewEnable()
@@ -177,10 +191,11 @@ public class EntityCitizen : EntityBase
 		PlayHello("joy");
 	}
 
-	// Once the walk ends, the citizen stands waiting for a quest and asks for one.
+	// At each stop of its walk (the pauses of a wander too), the citizen stands waiting for a
+	// quest and asks for one.
 	protected virtual void OnStop(Unit _unit)
 	{
-		if (unit == null || unit.IsMoving) return;
+		if (unit == null) return;
 
 		Target = null;
 		IsWaitingForQuest = true;

@@ -550,6 +550,8 @@ public class UIMobsInterface : WindowBase
             StopAllCoroutines();
             // Restarts all coroutines, which also ends any idle animation loop from a previous
             // customer.
+            // The goods asked, which the drop pays and the show-item button looks for.
+            _needs = entity.Quest.tasks.Select(t => t.Item).ToList();
             StartCoroutine(InitTask(entity.Quest.tasks, _showItemButton));
             if (entity.Quest.time > 0)
             {

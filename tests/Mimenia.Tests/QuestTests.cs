@@ -6,6 +6,7 @@ using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Quests;
+using Mimenia.SDK.Entities;
 using Xunit;
 
 namespace Mimenia.Tests
@@ -139,6 +140,54 @@ namespace Mimenia.Tests
 				Assert.True(box.IsBought);
 				Assert.Equal(held + (int)box.Count, Player.Current.Items.ItemCount(box.id));
 				Assert.Equal(coins - 100 - price, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+	
+		// Taps the first citizen that asks for something, where it walks now, until its window opens.
+		static EntityCitizen TapAskingCitizen(GameFixture game)
+		{
+			game.Run("wait 20");
+			EntityCitizen citizen = Player.Current.Entities.GetEntities<EntityCitizen>().First(c => c.Quest != null);
+			for (int i = 0; i < 5 && !WindowBase.OpenedWindows.Any(w => w is UIMobsInterface); i++)
+			{
+				MapObject view = citizen.ViewGameObject.GetComponentInChildren<MapObject>();
+				UnityEngine.Collider collider = view.GetComponent<UnityEngine.Collider>();
+				UnityEngine.Vector3 point = UnityEngine.Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : view.transform.position);
+				game.Run("tap " + (int)point.x + " " + (int)point.y, "wait 1");
+			}
+			return citizen;
+		}
+
+		[Fact]
+		public void ACitizenAsksForItemsAndGivesItsRewardWhenTheyAreDraggedToIt()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				EntityCitizen citizen = TapAskingCitizen(game);
+				Assert.Contains(WindowBase.OpenedWindows, w => w is UIMobsInterface);
+				QuestInfo quest = citizen.Quest;
+				int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+				Assert.Contains("countText: 5/" + quest.tasks[0].itemCount, game.Run("screen"));
+				game.Run("press 640 360", "move 700 420", "move 760 480", "release", "wait 1");
+				Assert.Null(citizen.Quest);
+				Assert.Equal(coins + quest.rewards.First(r => r.itemID == ItemDatabase.instance.basicCurrencyId).itemCount, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+	
+		[Fact]
+		public void ACitizenRefusesADeliveryWithoutItsItemsAndOffersToBuyTheShortage()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player.Current.Items.RemoveItem(4, Player.Current.Items.ItemCount(4), null, StatisticTag.NONE);
+				EntityCitizen citizen = TapAskingCitizen(game);
+				QuestInfo quest = citizen.Quest;
+				game.Run("press 640 360", "move 700 420", "move 760 480", "release", "wait 1");
+				Assert.Same(quest, citizen.Quest);
+				Assert.Contains(WindowBase.OpenedWindows, w => w is UINeedResourcesInterface);
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}

@@ -53,10 +53,12 @@ namespace Mimenia.SDK.GUI
 			return element;
 		}
 
-		// The component T of each element in use, in order.
+		// The component T of each element the group holds, in order; all of them come into use.
 		public List<T> PopulateTexts<T>() where T : Component
 		{
 			Collect();
+			while (used < elements.Count)
+				getElement(used);
 			var result = new List<T>();
 			for (int i = 0; i < used; i++)
 			{
