@@ -196,7 +196,7 @@ public class Train : Vehicle {
 
 	public void OnTap(){
         if(Player.Active.IsCurrent())
-            GUIManager.Instance.GetWindow<UITrainInterface>().Open();
+            GUIManager.Instance.GetWindow<UITrainInterface>().Open(null);
 	}
 
     protected override void OnDisable() {
