@@ -34,14 +34,15 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void AnOrderDoneProgressesItsAchievementWhoseRewardIsClaimedInTheWindow()
+		public void ADeliveryOrderSentProgressesItsAchievementWhoseRewardIsClaimedInTheWindow()
 		{
 			using (GameFixture game = new GameFixture())
 			{
-				game.Run("wait 1");
+				string station = Point(game.Run("wait 1", "screen"), "delivery");
 				ReachLevel(game, 5);
 				int gems = Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId);
-				Statistics.OrderDone("car");
+				game.Run("tap " + station, "wait 1", "click SendButton", "wait 1");
+				Assert.Equal(1f, Player.Current.Achievements.Get("OrderDone").progress);
 				string screen = game.Run("click AchievementsButton", "wait 1", "screen");
 				Assert.Contains("[UIAchievementInterface]", screen);
 				game.Run("click takeRewardButton", "wait 1");
