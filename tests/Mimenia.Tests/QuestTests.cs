@@ -145,19 +145,26 @@ namespace Mimenia.Tests
 			}
 		}
 	
-		// Taps the first citizen that asks for something, where it walks now, until its window opens.
+		// Taps a citizen that asks for something where it walks now, on the screen, until its window opens.
 		static EntityCitizen TapAskingCitizen(GameFixture game)
 		{
 			game.Run("wait 20");
-			EntityCitizen citizen = Player.Current.Entities.GetEntities<EntityCitizen>().First(c => c.Quest != null);
-			for (int i = 0; i < 5 && !WindowBase.OpenedWindows.Any(w => w is UIMobsInterface); i++)
+			for (int i = 0; i < 20; i++)
 			{
-				MapObject view = citizen.ViewGameObject.GetComponentInChildren<MapObject>();
-				UnityEngine.Collider collider = view.GetComponent<UnityEngine.Collider>();
-				UnityEngine.Vector3 point = UnityEngine.Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : view.transform.position);
-				game.Run("tap " + (int)point.x + " " + (int)point.y, "wait 1");
+				foreach (EntityCitizen citizen in Player.Current.Entities.GetEntities<EntityCitizen>().Where(c => c.Quest != null))
+				{
+					MapObject view = citizen.ViewGameObject.GetComponentInChildren<MapObject>();
+					UnityEngine.Collider collider = view.GetComponent<UnityEngine.Collider>();
+					UnityEngine.Vector3 point = UnityEngine.Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : view.transform.position);
+					if (point.x < 50 || point.x > 1230 || point.y < 50 || point.y > 670)
+						continue;
+					game.Run("tap " + (int)point.x + " " + (int)point.y, "wait 1");
+					if (WindowBase.OpenedWindows.Any(w => w is UIMobsInterface))
+						return citizen;
+				}
+				game.Run("wait 2");
 			}
-			return citizen;
+			throw new Xunit.Sdk.XunitException("No citizen asking for something could be tapped");
 		}
 
 		[Fact]
