@@ -199,5 +199,22 @@ namespace Mimenia.Tests
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
+	
+		[Fact]
+		public void TheBoardHoldsOrdersFromItsGeneratorAndTheProfileKeepsThem()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 2");
+				QuestManagerBoard board = Player.Current.GetComponent<QuestManagerBoard>();
+				Assert.Equal(2, board.ActiveQuests.Count);
+				Assert.All(board.ActiveQuests, q => Assert.Equal(72, q.OwnerID));
+				game.Run("quit");
+				var prefs = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, object>>(System.IO.File.ReadAllText(game.PrefsFile));
+				var profile = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>((string)prefs["data_0"]);
+				Assert.Contains("\"ow\":72", profile["pq"]);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
 	}
 }
