@@ -197,9 +197,8 @@ public class EntityDelivery : EntityStatic
 		}
 
 		int count = 0;
-		// Unlike the loops above, this one reads every marker without a null check.
 		foreach (var order in orders)
-			if (order.Ready)
+			if (order != null && order.Ready)
 				count++;
 
 		// The animator only switches on a change between none ready and some ready, so repeated

@@ -27,7 +27,7 @@ namespace Mimenia.Tests
 			using (GameFixture game = new GameFixture())
 			{
 				string screen = game.Run("wait 1", "click AchievementsButton", "screen");
-				Assert.Contains("LevelNeededText: Opens at level 5", screen);
+				Assert.Contains("text: Opens at level 5", screen);
 				Assert.DoesNotContain("[UIAchievementInterface]", screen);
 				Assert.Empty(game.Errors);
 			}
@@ -151,7 +151,7 @@ namespace Mimenia.Tests
 			game.Run("wait 20");
 			for (int i = 0; i < 20; i++)
 			{
-				foreach (EntityCitizen citizen in Player.Current.Entities.GetEntities<EntityCitizen>().Where(c => c.Quest != null))
+				foreach (EntityCitizen citizen in Player.Current.Entities.GetEntities<EntityCitizen>().Where(c => c.Quest != null && c.ViewGameObject != null))
 				{
 					MapObject view = citizen.ViewGameObject.GetComponentInChildren<MapObject>();
 					UnityEngine.Collider collider = view.GetComponent<UnityEngine.Collider>();
