@@ -58,10 +58,12 @@ namespace Mimenia.Tests
 				{
 					Delegate handlers = typeof(Delegate).IsAssignableFrom(field.FieldType) ? (Delegate)field.GetValue(null) : null;
 					if (handlers != null)
-						field.SetValue(null, handlers.GetInvocationList().Where(h => !Dead(h.Target)).Aggregate((Delegate)null, Delegate.Combine));
+						field.SetValue(null, handlers.GetInvocationList().Where(h => !Dead(h.Target, h.Method)).Aggregate((Delegate)null, Delegate.Combine));
 				}
 			// Nobody is signed in, as at a new process's start.
 			Mimenia.SDK.SocialPlatforms.SocialManager.SignOut();
+			// Nobody is quitting, as at a new process's start.
+			Mimenia.SDK.Player.IsQuitting = false;
 			// The scene objects' save keys, which they keep for the whole run.
 			((System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 			// The profile's keys the player gathers for its saves and replays.
@@ -73,11 +75,15 @@ namespace Mimenia.Tests
 			tutorial.Stop();
 		}
 
-		static bool Dead(object target)
+		static bool Dead(object target, MethodInfo method)
 		{
 			UnityEngine.Object obj = target as UnityEngine.Object;
 			if (obj is object)
 				return obj == null;
+			// A lambda that captures nothing is bound to its class's shared instance; unless a static constructor (run
+			// once a process) added it, a scene object of this run did.
+			if (target != null && target.GetType().Name == "<>c")
+				return !method.Name.StartsWith("<.cctor>");
 			return target != null && target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)
 				&& target.GetType().GetFields().Any(f => { UnityEngine.Object o = f.GetValue(target) as UnityEngine.Object; return o is object && o == null; });
 		}
