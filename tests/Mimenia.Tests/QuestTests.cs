@@ -151,7 +151,7 @@ namespace Mimenia.Tests
 			game.Run("wait 20");
 			for (int i = 0; i < 20; i++)
 			{
-				foreach (EntityCitizen citizen in Player.Current.Entities.GetEntities<EntityCitizen>().Where(c => c.Quest != null && c.ViewGameObject != null))
+				foreach (EntityCitizen citizen in Player.Current.Entities.GetEntities<EntityCitizen>().Where(c => c.Quest != null && c.ViewGameObject != null && c.ViewGameObject.GetComponentInChildren<MapObject>() != null))
 				{
 					MapObject view = citizen.ViewGameObject.GetComponentInChildren<MapObject>();
 					UnityEngine.Collider collider = view.GetComponent<UnityEngine.Collider>();
