@@ -68,6 +68,10 @@ namespace Mimenia.Tests
 			((System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 			// The profile's keys the player gathers for its saves and replays.
 			((System.Collections.IDictionary)typeof(Mimenia.SDK.Player).GetField("param", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			// The map objects waiting for their colliders, and the coroutine of the gone map that gave them out: a run that
+			// ends while objects still wait leaves it set, and no object of the next start would be put on the map.
+			((System.Collections.IList)typeof(MapObject).GetField("ActivationQueue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			typeof(MapObject).GetField("routine", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		static void StopTutorial(Mimenia.SDK.Tutorial.Tutorial tutorial, int played)
