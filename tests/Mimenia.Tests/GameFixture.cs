@@ -66,6 +66,8 @@ namespace Mimenia.Tests
 			Mimenia.SDK.Player.IsQuitting = false;
 			// The scene objects' save keys, which they keep for the whole run.
 			((System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			// The items' effects held back by a collect whose claim failed (it never ends the delay).
+			typeof(Mimenia.SDK.Items.PlayerItems).GetField("delayEffects", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			// The profile's keys the player gathers for its saves and replays.
 			((System.Collections.IDictionary)typeof(Mimenia.SDK.Player).GetField("param", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		}
