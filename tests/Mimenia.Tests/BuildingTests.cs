@@ -122,7 +122,7 @@ namespace Mimenia.Tests
 			using (GameFixture game = new GameFixture())
 			{
 				game.Run("wait 1");
-				Assert.Contains("text: " + Language.Get("DragNotAllowed"), Drag(game, "flowerbed", "house"));
+				Assert.Contains("text: " + Language.Get("DragNotAllowed"), Drag(game, "flowerbed", "farm"));
 				EntityBase flowerbed = Entities("flowerbed").Single();
 				Assert.True(Map.CheckFreeSpace(flowerbed.GetData<ComponentMapObjectData>().mapObject, flowerbed.ViewObjectTransform.position));
 				Assert.Empty(game.Errors);
