@@ -36,6 +36,17 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void TheShopsRoadStartsTheEditBesideTheRoadAtTheViewsCentre()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1", "press " + At(14.5f, 6.5f), "move 900 570", "move 800 500", "move 700 400", "move 640 360", "release", "wait 1");
+				Assert.Contains("PaymentText: 10", game.Run("click shopButton", "wait 1", "click roads", "wait 1", "click road", "wait 1", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void ARoadIsLaidByTapsAndTheFlagPricedConfirmedAndARunDeleted()
 		{
 			using (GameFixture game = new GameFixture())

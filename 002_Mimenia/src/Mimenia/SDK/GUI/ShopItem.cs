@@ -115,6 +115,12 @@ namespace Mimenia.SDK.GUI
 			}
 			GetComponentInParent<WindowBase>().Close(false);
 			Vector3 centre = GameCamera.instance.GetPivot();
+			// Roads and paths are paid by the tile: their builder starts the edit where it is put.
+			if (data.Category == EntityCategory.Road)
+			{
+				EntityBase.Create(data, centre);
+				return;
+			}
 			if (info.FromStorage)
 			{
 				EntityBase stored = EntityBase.Create(data, centre);
