@@ -61,14 +61,9 @@ namespace Mimenia.Host
 		// and it loads the profile a frame later.
 		static void BuildScene()
 		{
-			SceneObject scene = new SceneObject();
-			SerializedFields.Fill(scene, JsonObject.FromJson(Resources.Load<TextAsset>("Scenes/Main").text));
+			SceneObject scene = SceneFile("Main");
 			if (addedScene != null)
-			{
-				SceneObject added = new SceneObject();
-				SerializedFields.Fill(added, JsonObject.FromJson(Resources.Load<TextAsset>("Scenes/" + addedScene).text));
-				scene.children.AddRange(added.children);
-			}
+				scene.children.AddRange(SceneFile(addedScene).children);
 			List<GameObject> roots = scene.children.Select(o => o.Make(null)).ToList();
 			GameObject players = roots.First(r => r.GetComponent<Players>() != null);
 			roots.Select(r => r.GetComponent<Camera>()).First(c => c != null).orthographic = true;
@@ -102,6 +97,13 @@ namespace Mimenia.Host
 					t.gameObject.SendMessage("OnValidate", SendMessageOptions.DontRequireReceiver);
 			foreach (GameObject root in roots)
 				root.SetActive(true);
+		}
+
+		static SceneObject SceneFile(string name)
+		{
+			SceneObject scene = new SceneObject();
+			SerializedFields.Fill(scene, JsonObject.FromJson(Resources.Load<TextAsset>("Scenes/" + name).text));
+			return scene;
 		}
 
 		static GameObject Root(string name, Transform parent, params Type[] parts)
@@ -309,7 +311,7 @@ namespace Mimenia.Host
 				output.WriteLine("  " + text.name + ": " + text.text);
 			// The items a panel lays out to be dragged onto the map (a recipe's good, a basket, a tool), by their item id.
 			foreach (DragItemPrefab item in UnityEngine.Object.FindObjectsOfType<DragItemPrefab>().Where(d => d.isActiveAndEnabled && d.transform.parent.GetComponent<GroupLayoutPool>() != null))
-				output.WriteLine("  drag item " + item.ItemId + " at " + Mathf.RoundToInt(item.transform.position.x) + " " + Mathf.RoundToInt(item.transform.position.y));
+				output.WriteLine("  drag item " + item.ItemId + " at " + UiPoint(item.transform));
 			foreach (RawImage image in UnityEngine.Object.FindObjectsOfType<RawImage>().Where(i => i.isActiveAndEnabled && i.texture != null))
 				output.WriteLine("  " + image.name + " shows " + image.texture.name);
 			if (UIDialog.Current != null)
@@ -334,7 +336,7 @@ namespace Mimenia.Host
 				output.WriteLine("  area selected at " + ScreenPoint(AreaHighlight.instance.transform.position) + ", " + AreaHighlight.instance.Nodes.Count + " cells");
 			// The buttons a dragged building is dropped on, while they show.
 			foreach (HousesButton button in UnityEngine.Object.FindObjectsOfType<HousesButton>().Where(b => b.isActiveAndEnabled))
-				output.WriteLine("  " + button.GetType().Name + " at " + Mathf.RoundToInt(button.transform.position.x) + " " + Mathf.RoundToInt(button.transform.position.y));
+				output.WriteLine("  " + button.GetType().Name + " at " + UiPoint(button.transform));
 			// The bubbles on show, by the object they stand over.
 			foreach (Bubble bubble in UnityEngine.Object.FindObjectsOfType<Bubble>().Where(b => b.isActiveAndEnabled && b.GetComponentInParent<BubbleNode>() != null))
 				output.WriteLine("  bubble over " + bubble.GetComponentInParent<BubbleNode>().transform.parent.name);
@@ -360,6 +362,12 @@ namespace Mimenia.Host
 		{
 			Vector3 point = Camera.main.WorldToScreenPoint(world);
 			return Mathf.RoundToInt(point.x) + " " + Mathf.RoundToInt(point.y);
+		}
+
+		// A part of the canvas, whose place is its screen point.
+		static string UiPoint(Transform part)
+		{
+			return Mathf.RoundToInt(part.position.x) + " " + Mathf.RoundToInt(part.position.y);
 		}
 
 		static bool OnScreen(Vector3 world)

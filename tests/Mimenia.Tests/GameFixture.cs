@@ -65,15 +65,21 @@ namespace Mimenia.Tests
 			// Nobody is quitting, as at a new process's start.
 			Mimenia.SDK.Player.IsQuitting = false;
 			// The scene objects' save keys, which they keep for the whole run.
-			((System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			((System.Collections.IDictionary)Static(typeof(PlayerData), "CustomSerializers").GetValue(null)).Clear();
 			// The items' effects held back by a collect whose claim failed (it never ends the delay).
-			typeof(Mimenia.SDK.Items.PlayerItems).GetField("delayEffects", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+			Static(typeof(Mimenia.SDK.Items.PlayerItems), "delayEffects").SetValue(null, false);
 			// The profile's keys the player gathers for its saves and replays.
-			((System.Collections.IDictionary)typeof(Mimenia.SDK.Player).GetField("param", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+			((System.Collections.IDictionary)Static(typeof(Mimenia.SDK.Player), "param").GetValue(null)).Clear();
 			// The map objects waiting for their colliders, and the coroutine of the gone map that gave them out: a run that
 			// ends while objects still wait leaves it set, and no object of the next start would be put on the map.
-			((System.Collections.IList)typeof(MapObject).GetField("ActivationQueue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-			typeof(MapObject).GetField("routine", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			((System.Collections.IList)Static(typeof(MapObject), "ActivationQueue").GetValue(null)).Clear();
+			Static(typeof(MapObject), "routine").SetValue(null, null);
+		}
+
+		// A private static field of the game, which the run leaves set.
+		static FieldInfo Static(Type type, string name)
+		{
+			return type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic);
 		}
 
 		static void StopTutorial(Mimenia.SDK.Tutorial.Tutorial tutorial, int played)
