@@ -81,6 +81,20 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void ATapOnTheConfirmBubbleOfABoughtBuildingCancelsItUnpaid()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string screen = game.Run("wait 1", "click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "wait 1", "screen");
+				Assert.Contains("bubble over fountain", screen);
+				game.Run("tap " + At(screen, @"BubbleButton\(Clone\)"), "wait 1");
+				Assert.Empty(Entities("fountain"));
+				Assert.Equal(500, Coins);
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void ABuyOverTheLimitUnderTheLevelOrPastThePeopleLimitIsRefusedWithTheReasonAndTooFewCoinsAskForTheShortage()
 		{
 			using (GameFixture game = new GameFixture())
