@@ -348,8 +348,8 @@ namespace Mimenia.Host
 				output.WriteLine("  unit " + unit.name + " at " + ScreenPoint(unit.transform.position));
 			if (SelectionHighlight.instance != null && SelectionHighlight.instance.IsShown)
 				output.WriteLine("  selected at " + ScreenPoint(SelectionHighlight.instance.Center) + ", " + SelectionHighlight.instance.Size.x + " x " + SelectionHighlight.instance.Size.y + " cells");
-			// The animators on show that play a state, by the object of the game that carries them.
-			foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.isActiveAndEnabled && a.playing != null && OnScreen(a.transform.position)))
+			// The animators on show that play a state (on the map or on an open window), by the object of the game that carries them.
+			foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.isActiveAndEnabled && a.playing != null && (a.transform is RectTransform || OnScreen(a.transform.position))))
 			{
 				Transform owner = animator.transform;
 				while (owner.parent != null && !owner.GetComponents<MonoBehaviour>().Any(m => m.GetType().Assembly == typeof(Player).Assembly))

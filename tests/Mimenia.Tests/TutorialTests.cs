@@ -36,8 +36,17 @@ namespace Mimenia.Tests
 				screen = game.Run("click nextButton", "wait 0.5", "tap " + Point(screen, "farm"), "wait 1", "screen");
 				Assert.Contains("TutorialArrow points at farm", screen);
 				Assert.Contains("text: Tap the settings button.", game.Run("wait 61", "screen"));
-				Assert.Contains("[UITraningAnim]", game.Run("click nextButton", "click settingsButton", "wait 0.5", "screen"));
-				Assert.Contains("text: Visit your friends", game.Run("click okButton", "wait 0.5", "screen"));
+				Assert.Contains("UITraningAnim lessonAnimator plays Settings", game.Run("click nextButton", "click settingsButton", "wait 0.5", "screen"));
+				// It waits for a citizen to be given the goods it asks for: tapped where the zoomed-out map shows it.
+				screen = game.Run("click okButton", "wait 5", "pinch 640 360 400 100", "wait 1", "screen");
+				Assert.DoesNotContain("text: Visit your friends", screen);
+				foreach (Match citizen in Regex.Matches(screen, @"  citizen at (\d+ \d+)"))
+					if ((screen = game.Run("tap " + citizen.Groups[1].Value, "wait 0.5", "screen")).Contains("[UIMobsInterface]"))
+						break;
+				string[] item = Point(screen, "drag item \\d+").Split(' ');
+				int x = int.Parse(item[0]), y = int.Parse(item[1]);
+				screen = game.Run($"press {x} {y}", $"move {x + 60} {y + 60}", $"move {x + 120} {y + 120}", "release", "wait 0.5", "screen");
+				Assert.Contains("text: Visit your friends", screen);
 				Assert.Contains("text: Well done!", game.Run("click nextButton", "click friendsButton", "wait 2", "screen"));
 				Assert.DoesNotContain("[UITutorialInterface]", game.Run("click nextButton", "wait 1", "screen"));
 				game.Run("quit");

@@ -2,5 +2,6 @@ namespace Mimenia.SDK.Tutorial
 {
 	public enum TraningAnimationEnum
 	{
+		Settings
 	}
 }
