@@ -9,7 +9,7 @@ using UnityEngine;
 /// <summary>
 /// Класс паравоз.
 /// </summary>
-public class Train : Vehicle {
+public class Train : Vehicle, IClickable {
 
     #region Fields
 
@@ -70,10 +70,11 @@ public class Train : Vehicle {
     void OnLoad(Player player, bool first) {
         ToggleWiggle(false);
 		LoadCarriages();
-        // A train still on cooldown waits at the end of the return path; the return callback is
-        // not restored.
+        // A train whose trip is over stands at home, the end of its main path, ready for taps; one
+        // still away waits at the start of that path until it is called back.
         if (unlocked && cooldown > 0L) {
             transform.position = path[path.count - 1];
+            PathDone();
             return;
         }
         if (!unlocked) {
@@ -166,6 +167,8 @@ public class Train : Vehicle {
 		myAnimator.CrossFade("On", 0.0f);		
 		SetCarriegesCollider(false);
 		base.PathBegin();
+		// The train itself stays tappable on its way: its window tells it comes, or offers the speed-up.
+		collider.enabled = true;
 	}
 
     #endregion

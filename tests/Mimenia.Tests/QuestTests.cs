@@ -13,7 +13,7 @@ namespace Mimenia.Tests
 {
 	public class QuestTests
 	{
-		static void ReachLevel(GameFixture game, int level)
+		internal static void ReachLevel(GameFixture game, int level)
 		{
 			while (Player.Current.level < level)
 				Player.Current.Items.AddItem(ItemDatabase.instance.expId, 500, null, StatisticTag.NONE);
@@ -52,7 +52,7 @@ namespace Mimenia.Tests
 			}
 		}
 	
-		static string Point(string screen, string name)
+		internal static string Point(string screen, string name)
 		{
 			return System.Text.RegularExpressions.Regex.Match(screen, name + @" at (\d+ \d+)").Groups[1].Value;
 		}

@@ -224,12 +224,14 @@ namespace Mimenia.SDK
 			get { return TrainIsRepaired; }
 		}
 
-		// Seconds until the train is back; 0 when it is at the station.
+		// Negative while the train is away (minus the seconds left of its trip), positive once the
+		// trip is over: it comes back, or is home.
 		public long currentTrainTimer
 		{
-			get { return Math.Max(0L, trainReturnTime - Clocks.time); }
+			get { return Clocks.time - trainReturnTime; }
 		}
 
+		// The clock time the trip ends at.
 		public long AbsTrainTimer
 		{
 			get { return trainReturnTime; }
@@ -237,7 +239,7 @@ namespace Mimenia.SDK
 
 		public string GetTrainTime()
 		{
-			return currentTrainTimer.SecToTime();
+			return Math.Max(0L, -currentTrainTimer).SecToTime();
 		}
 
 		public bool TryRepairTrain(bool _free)
@@ -252,6 +254,8 @@ namespace Mimenia.SDK
 			}
 			TrainIsRepaired = true;
 			NewTrainQuest();
+			if (Train.instance != null)
+				Train.instance.InitCarriages();
 			OnTrainRepaired.Execute();
 			return true;
 		}
@@ -325,11 +329,27 @@ namespace Mimenia.SDK
 			trainReturnTime = Clocks.time + TrainTripTime;
 			OnTrainReturn.Execute();
 			NewTrainQuest();
+			if (Train.instance != null)
+				Train.instance.SendTrain();
+		}
+
+		// The trip is over, or sped up: the train comes back and its carriages show the rewards.
+		private void SummonTrain(bool _speedUp)
+		{
+			trainReturnTime = 0;
+			if (Train.instance != null)
+				Train.instance.SummonTrain(Train.instance.InitCarriages, _speedUp);
+		}
+
+		private void Update()
+		{
+			if (trainReturnTime > 0 && trainReturnTime <= Clocks.time)
+				SummonTrain(false);
 		}
 
 		public void SpeedUpTrain()
 		{
-			trainReturnTime = Clocks.time;
+			SummonTrain(true);
 		}
 
 		public bool CheckTrainReward()
@@ -359,6 +379,9 @@ namespace Mimenia.SDK
 			Player.Items.AddItems(Rewards(TrainBonus), null, StatisticTag.Train, ProcessMethod.NoCheck);
 			TrainBonus.Clear();
 			OnTrainReward.Execute();
+			// All taken: the carriages ask for the next order's items, as Carriage.Open has them.
+			if (Train.instance != null)
+				Train.instance.InitCarriages();
 		}
 
 		#endregion

@@ -111,11 +111,9 @@ namespace Mimenia.SDK.Quests
             var max = MaxTasks;
 
             // Generate new quests
+            // GenerateQuest itself adds the new order and tells its listeners.
             while (ActiveQuests.Count < max)
-            {
-                ActiveQuests.Add(GenerateQuest(TaskDatabase.instance[generators[Random.Range(0, generators.Count)]]));
-                onQuestNew.Execute(ActiveQuests[ActiveQuests.Count - 1]);
-            }
+                GenerateQuest(TaskDatabase.instance[generators[Random.Range(0, generators.Count)]]);
 
             // Regenerate rejected quests
             for (var i = 0; i < ActiveQuests.Count; i++)
