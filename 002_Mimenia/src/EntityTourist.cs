@@ -80,6 +80,7 @@ public class EntityTourist : EntityCitizen
 
         Target = null;
         PlayHello(unit.appearance.IdleAnimationStates.GetRandom());
+        TakeQuest();
     }
 
     //===============================================================================

@@ -38,6 +38,11 @@ public class FestivalManager : MonoBehaviour
 	private Item pendingCoins;
 	private long pendingTime;
 
+	public Item PendingCoins
+	{
+		get { return pendingCoins; }
+	}
+
 	public bool IsAvailable
 	{
 		get { return Player.Current != null && Player.Current.level >= Level && Player.Current.Quests.FestivalIsRepaired; }

@@ -1,5 +1,6 @@
 using System;
 using Mimenia.SDK;
+using Mimenia.SDK.Quests;
 using UnityEngine;
 
 /// <summary>
@@ -92,6 +93,16 @@ public class Steamship: Vehicle {
 		instance = this;
         // PathDone also runs when the wharf loads, so availability is checked again on load.
         Wharf.OnWharfLoad += PathDone;
+        // The ship's repair (the boat quests') repairs the steamship too.
+        QuestManagerBoat.OnRepaired += _boat => Player.Current.Quests.TryRepairShip(true);
+	}
+
+	// A repaired ship that is neither home nor under way comes back once its trip time is over,
+	// and the goods its tourists bought are paid.
+	protected override void Update() {
+		base.Update();
+		if (Player.Current != null && Player.Current.Loaded && unlocked && !available && !sailing && cooldown == 0L)
+			SummonShip(Player.Current.Quests.ShipReturn);
 	}
 
 	protected override void Start(){
@@ -154,6 +165,7 @@ public class Steamship: Vehicle {
 		myAnimator.CrossFade("Off", 0.0f);
 		// The ship counts as available only when it stops exactly on the final node of the main
 		// path.
+		sailing = false;
 		available = path.nodes[path.nodes.Length-1].transform.position == transform.position;
 		if(available){
 			OnReturn();
@@ -166,9 +178,12 @@ public class Steamship: Vehicle {
 	{
 		//Включаем дым
 		myAnimator.CrossFade("On", 0.0f);
+		sailing = true;
 		base.PathBegin();
 	}
     #endregion
+
+	private bool sailing;
 
 	#region Serialized fields
 

@@ -70,6 +70,9 @@ public class TouristSpawner : MonoBehaviour
         };
 
         AllOnTheBoat += Player.Current.Quests.SendShip;
+        // Each arrival of the steamship brings tourists ashore; a full load of the ship calls them aboard.
+        Steamship.instance.onReturn += SpawnTourist;
+        Player.Current.GetComponent<QuestManagerBoat>().onFullLoad += SendAllToShip;
     }
 
     void CleanupMobs()
@@ -142,6 +145,10 @@ public class TouristSpawner : MonoBehaviour
 
     public void SpawnTourist()
     {
+        // A ship with no saved tourists aboard brings as many of each kind as the map may hold.
+        if (serializedTourists.Count == 0)
+            foreach (MobKind m in mobs)
+                serializedTourists[m.Entity.id] = m.MaxCount;
         DoSpawn(Player.Active);
     }
 
@@ -164,19 +171,19 @@ public class TouristSpawner : MonoBehaviour
 
         var filteredMobs = new List<TouristSpawner.MobKind>(mobs.Length);
 
-        // For the current player the filtered list is built but nothing spawns here; saved
-        // tourists are restored only for another player with no mobs yet.
+        // For the current player the filtered list is built; the tourists aboard come ashore
+        // while no mobs are on the map.
         if (_player.IsCurrent())
         {
             filteredMobs = FilterMobs(_player, mobs);
         }
-        else if (existing.Count == 0)
+        if (existing.Count == 0)
         {
             // spawn mobs from saved data
 
             foreach (var idPair in serializedTourists)
             {
-                // filteredMobs is still empty on this branch, so mobType is null and CreateMob
+                // For another player filteredMobs is empty, so mobType is null and CreateMob
                 // returns null.
                 MobKind mobType = filteredMobs.Find(x => x.Entity.id == idPair.Key);
                 for (int itc = 0; itc < idPair.Value; ++itc)
@@ -196,7 +203,7 @@ public class TouristSpawner : MonoBehaviour
                     EntityBase entity = CreateMob(mobType, _player, _point);
                     if (entity)
                     {
-                        MonoBehaviour.Destroy(entity.ViewObject.gameObject);
+                        entity.ViewObjectDestroy();
                         entity.ViewObjectCreate(_player.Entities, entity.Model.Hex + 1);
                         EntityTourist tourist = entity as EntityTourist;
 

@@ -50,6 +50,12 @@ public class UILoadGoods : WindowBase
 		window.Open();
 	}
 
+	// The goods picked for the box being loaded.
+	public static void Show(Item _goods)
+	{
+		Show(_goods, GUIManager.Instance.GetWindow<UILoadGoods>().boxIndex);
+	}
+
 	public override void OnOpen()
 	{
 		okButton.onClick.AddListener(Load);

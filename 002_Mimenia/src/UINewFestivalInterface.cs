@@ -175,6 +175,7 @@ public class UINewFestivalInterface : WindowBase
     void Refresh()
     {
         int i = 0;
+        var coins = FestivalManager.Instance.PendingCoins;
         //выставляем что хотим продать
         for (int j = i; j < exportItemArray.Length; j++)
         {
@@ -190,6 +191,12 @@ public class UINewFestivalInterface : WindowBase
             {
                 zzz.ShowEmpty();
                 exportItemArray[j] = null;
+                // The coins of the last sale wait in the first empty box.
+                if (coins != null)
+                {
+                    zzz.ShowCoin(coins);
+                    coins = null;
+                }
             }
             else
             {

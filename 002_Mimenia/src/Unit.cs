@@ -508,8 +508,13 @@ public class Unit : MonoBehaviour
         }
     }
 
+    // The seconds left to the point it walks to now.
+    public float TimeToTarget => IsMoving ? Vector3.Distance(Trans.localPosition, destination) / GetSpeed() : 0f;
+    private Vector3 destination;
+
     protected virtual void MoveStart(Vector3 _destination)
     {
+        destination = _destination;
         MoveVector = Vector3.zero;
         // Adding the parent's position turns the local destination into an approximate world
         // position for the appearance, ignoring parent rotation and scale.

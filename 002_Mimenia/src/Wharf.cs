@@ -1,5 +1,8 @@
 using System;
+using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Quests;
 using UnityEngine;
 
 // The wharf, a part of its building's view: the steamship docks there, and tourists come ashore
@@ -35,13 +38,29 @@ public class Wharf : MonoBehaviour, IEntityView
 	{
 		Instance = this;
 		EntityWharf = _base;
+		_base.GetData<ComponentMapObjectData>().OnSelectFirst += OnTap;
 		OnWharfLoad.Execute();
 	}
 
 	#endregion
 
+	// A tap on the wharf: the ship is repaired first (the boat quests' repair), then the ship's
+	// next crate is loaded with its goods.
+	private bool OnTap(bool _isCurrent)
+	{
+		QuestManagerBoat boat = Player.Current.GetComponent<QuestManagerBoat>();
+		if (!_isCurrent || !boat.TryRepair() || !boat.isReady)
+			return _isCurrent;
+		QuestInfo crate = boat.ActiveQuests.Find(q => q != null && q.state != QuestState.Complete);
+		if (crate != null)
+			Payment.Pay(crate.tasks.ToItems(), StatisticTag.QUEST_SHIP, () => boat.complete(crate));
+		return true;
+	}
+
 	private void OnDestroy()
 	{
+		if (EntityWharf != null)
+			EntityWharf.GetData<ComponentMapObjectData>().OnSelectFirst -= OnTap;
 		if (Instance == this)
 			Instance = null;
 	}

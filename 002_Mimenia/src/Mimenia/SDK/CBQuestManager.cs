@@ -396,6 +396,7 @@ namespace Mimenia.SDK
 		public void SendShip()
 		{
 			shipReturnTime = Clocks.time + ShipTripTime;
+			Steamship.instance.SendShip();
 		}
 
 		// The ship is back: the goods the tourists bought are paid.

@@ -366,6 +366,21 @@ namespace Mimenia.SDK.Entities
 			return ViewObjectCreate();
 		}
 
+		// The entity as TouristSpawner names it: its model, whose Hex is its view's place among its
+		// controller's views, and its walking unit as its navigator.
+		public EntityBase Model => this;
+		public int Hex => ViewObject != null ? ViewObject.Transform.GetSiblingIndex() : 0;
+		public Unit Navigator => GetViewComponentInChildren<Unit>();
+
+		// A view under _controller's views at the place _hex.
+		public EntityView ViewObjectCreate(EntitiesController _controller, int _hex)
+		{
+			Controller = _controller;
+			EntityView view = ViewObjectCreate();
+			if (view != null) view.Transform.SetSiblingIndex(_hex);
+			return view;
+		}
+
 		protected bool IsInitializing { get; private set; }
 
 		public EntityView ViewObjectCreate()

@@ -1,4 +1,5 @@
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using UnityEngine;
 using UnityEngine.UI;
@@ -91,6 +92,12 @@ namespace Mimenia.SDK.GUI
 		private void Click()
 		{
 			var info = entry as Info;
+			// Goods picked in the storage while a festival box is loaded go to that box.
+			if (info != null && info.Data is ItemData && UIStorage.IsLoadItems)
+			{
+				UILoadGoods.Show(new Item(info.Data.id, info.Count));
+				return;
+			}
 			var data = info != null ? info.Data as EntityData : null;
 			if (data == null)
 			{

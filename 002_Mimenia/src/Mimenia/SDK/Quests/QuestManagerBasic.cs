@@ -165,6 +165,8 @@ namespace Mimenia.SDK.Quests {
                 requestList[i] = 0;
 
             foreach (var qInfo in ActiveQuests) {
+                // The boat's empty crate slots are null.
+                if (qInfo == null) continue;
                 foreach (var task in qInfo.tasks) {
                     // Counts add up across quests: two active tasks asking for 3 and 4 of the same
                     // item give 7.

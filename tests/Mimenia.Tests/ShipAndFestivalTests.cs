@@ -1,0 +1,86 @@
+// Jobs 30 and 35 and the tourists: the ship repaired at its wharf, its crates loaded, its tourists ashore and aboard,
+// the ship gone and back; a festival box loaded from the storage and sold; through the host's start and commands.
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Quests;
+using Xunit;
+
+namespace Mimenia.Tests
+{
+	public class ShipAndFestivalTests
+	{
+		static string Point(string screen, string name)
+		{
+			return System.Text.RegularExpressions.Regex.Match(screen, name + @" at (\d+ \d+)").Groups[1].Value;
+		}
+
+		static int Coins
+		{
+			get { return Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId); }
+		}
+
+		// Pans the view to the wharf and taps it.
+		static void TapWharf(GameFixture game)
+		{
+			string screen = game.Run("screen");
+			if (Point(screen, "Desk_ship") == "")
+				screen = game.Run("press 900 300", "move 700 300", "move 500 300", "release", "wait 1", "screen");
+			game.Run("tap " + Point(screen, "Desk_ship"), "wait 1");
+		}
+
+		[Fact]
+		public void TheRepairedShipBringsTouristsAshoreWhoWalkIntoTown()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Assert.Empty(Player.Current.Entities.GetEntities<EntityTourist>());
+				TapWharf(game);
+				game.Run("wait 10");
+				EntityTourist[] tourists = Player.Current.Entities.GetEntities<EntityTourist>().ToArray();
+				Assert.Equal(2, tourists.Length);
+				Assert.All(tourists, t => Assert.True(UnityEngine.Vector3.Distance(t.ViewObjectWorldPosition, Wharf.PointNavigateToWharf) > 2f));
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void TheShipIsRepairedItsCratesLoadedItLeavesWithItsTouristsAndComesBackWithWhatTheyBought()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				int coins = Coins;
+				TapWharf(game);
+				Assert.True(Player.Current.Quests.ShipIsRepaired);
+				Assert.Equal(coins - 150, Coins);
+				game.Run("wait 30");
+				Assert.True(Steamship.instance.available && Boat.instance.available);
+				// A tourist buys once, then the crates are loaded: the tourists go aboard and the ship sails.
+				foreach (int id in new[] { 4, 5, 8 })
+					Player.Current.Items.AddItem(id, 10, null, StatisticTag.NONE);
+				EntityTourist tourist = Player.Current.Entities.GetEntities<EntityTourist>().First(t => t.Quest != null);
+				UnityEngine.Vector3 point = UnityEngine.Camera.main.WorldToScreenPoint(tourist.ViewGameObject.GetComponent<UnityEngine.Collider>().bounds.center);
+				game.Run("tap " + (int)point.x + " " + (int)point.y, "wait 1", "press 640 360", "move 700 420", "move 760 480", "release", "wait 1");
+				Assert.Equal(1, (int)Player.Current.Quests.ShipRewardItem.Count);
+				GUIManager.Instance.CloseAllWindows(true);
+				QuestManagerBoat boat = Player.Current.GetComponent<QuestManagerBoat>();
+				for (int i = 0; i < 3; i++)
+					TapWharf(game);
+				Assert.False(Boat.instance.available);
+				game.Run("wait 30");
+				Assert.Empty(Player.Current.Entities.GetEntities<EntityTourist>());
+				Assert.False(Steamship.instance.available);
+				Assert.True(Player.Current.Quests.currentShipTimer > 0);
+				coins = Coins;
+				game.Run("wait 100");
+				Assert.True(Steamship.instance.available);
+				Assert.Equal(coins + 1, Coins);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+	}
+}
