@@ -82,5 +82,64 @@ namespace Mimenia.Tests
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
+
+		// A level-8 player's repaired festival market with 5 wheat sold from its first box: the coins of the sale wait.
+		static void SellWheatAtTheFestival(GameFixture game)
+		{
+			game.Run("wait 1");
+			while (Player.Current.level < 8)
+				Player.Current.Items.AddItem(ItemDatabase.instance.expId, 500, null, StatisticTag.NONE);
+			game.Run("wait 1");
+			GUIManager.Instance.CloseAllWindows(true);
+			game.Run("click FestivalButton", "wait 1", "click repairButton", "wait 1", "click FestivalButton", "wait 1");
+			Assert.Contains("[UIStorage]", game.Run("click FestivalBox(Clone)", "wait 1", "screen"));
+			Assert.Contains("[UILoadGoods]", game.Run("click Resources", "wait 1", "click wheat", "wait 1", "screen"));
+			Assert.Contains("itemCountText: x5", game.Run("click okButton", "wait 1", "screen"));
+			game.Run("click sendOrder", "wait 1");
+		}
+
+		[Fact]
+		public void AFestivalBoxIsLoadedFromTheStorageSoldAndItsCoinsTakenFromTheCoinBoxOnceExported()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				SellWheatAtTheFestival(game);
+				Assert.Equal(0, Player.Current.Items.ItemCount(4));
+				int coins = Coins;
+				game.Run("wait 150", "click FestivalButton", "wait 1", "click FestivalBox(Clone)", "wait 1");
+				Assert.Equal(coins + 30, Coins);
+				Assert.Null(FestivalManager.Instance.PendingCoins);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void TheFestivalPaysNothingBeforeTheExportTimeNorTakesASecondSaleMeanwhile()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				SellWheatAtTheFestival(game);
+				int coins = Coins;
+				game.Run("click FestivalButton", "wait 1", "click FestivalBox(Clone)", "wait 1");
+				Assert.Equal(coins, Coins);
+				Assert.False(FestivalManager.Instance.Sell(new System.Collections.Generic.List<Item> { new Item(ItemDatabase.instance.basicCurrencyId, 1) }));
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void AWharfTapWithoutTheRepairsPriceRepairsNothingAndOffersTheShortage()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player.Current.Items.RemoveItem(ItemDatabase.instance.basicCurrencyId, Coins - 100, null, StatisticTag.NONE);
+				TapWharf(game);
+				Assert.False(Player.Current.Quests.ShipIsRepaired);
+				Assert.Contains(WindowBase.OpenedWindows, w => w is UINeedResourcesInterface);
+				Assert.Empty(Player.Current.Entities.GetEntities<EntityTourist>());
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
 	}
 }
