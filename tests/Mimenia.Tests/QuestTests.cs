@@ -159,8 +159,10 @@ namespace Mimenia.Tests
 					if (point.x < 50 || point.x > 1230 || point.y < 50 || point.y > 670)
 						continue;
 					game.Run("tap " + (int)point.x + " " + (int)point.y, "wait 1");
-					if (WindowBase.OpenedWindows.Any(w => w is UIMobsInterface))
-						return citizen;
+					// Citizens may stand on one spot: the window names the one the tap reached.
+					WindowBase window = WindowBase.OpenedWindows.FirstOrDefault(w => w is UIMobsInterface);
+					if (window != null)
+						return (EntityCitizen)typeof(UIMobsInterface).GetField("_entityCustomer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(window);
 				}
 				game.Run("wait 2");
 			}
