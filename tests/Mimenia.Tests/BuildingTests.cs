@@ -223,8 +223,8 @@ namespace Mimenia.Tests
 				Assert.Equal(20, Player.Current.Population.Value);
 				Assert.Contains("titleText: " + Language.Get("maxPeopleLocale"), game.Run("click peopleButton", "wait 2", "screen"));
 				Assert.Contains("text: " + Language.Get("FailPopulationLimit"), game.Run("click okButton", "click shopButton", "wait 1", "click house", "screen"));
-				string screen = game.Run("click cottage", "wait 1", "tap 100 600", "wait 21", "screen");
-				game.Run("tap " + At(screen, "cottage"), "wait 1");
+				game.Run("click cottage", "wait 1", "tap 100 600", "wait 21");
+				game.Tap("cottage");
 				Assert.Equal(40, Player.Current.Population.Limit);
 				Assert.Contains("[UIHintInterface]", game.Run("click peopleButton", "wait 1", "screen"));
 				// The automatic footpath to a placed house is the road's work, not mended here yet.

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using Mimenia.Host;
 using UnityEngine;
 
@@ -39,6 +40,31 @@ namespace Mimenia.Tests
 			foreach (string c in commands)
 				Game.Execute(c);
 			return Output.ToString();
+		}
+
+		// The point screen gives for NAME or, where a walking unit stands in front (the game's pick takes a unit's collider
+		// before a building's cells), the nearest point within 40 pixels that the game's pick
+		// (GameCamera.GetScreenPointObject) finds NAME at, off the items a panel offers to drag.
+		public string PointOf(string name)
+		{
+			string screen = Run("screen");
+			Match at = Regex.Match(screen, Regex.Escape(name) + @" at (-?\d+) (-?\d+)");
+			MatchCollection items = Regex.Matches(screen, @"drag item \S+ at (-?\d+) (-?\d+)");
+			int x0 = int.Parse(at.Groups[1].Value), y0 = int.Parse(at.Groups[2].Value);
+			for (int r = 0; r <= 40; r += 10)
+				for (int x = x0 - r; x <= x0 + r; x += 10)
+					for (int y = y0 - r; y <= y0 + r; y += 10)
+					{
+						GameObject hit = GameCamera.instance.GetScreenPointObject(Camera.main.ScreenPointToRay(new Vector3(x, y)));
+						if (hit != null && hit.name == name && !items.Any(m => Math.Abs(int.Parse(m.Groups[1].Value) - x) < 30 && Math.Abs(int.Parse(m.Groups[2].Value) - y) < 30))
+							return x + " " + y;
+					}
+			return x0 + " " + y0;
+		}
+
+		public string Tap(string name)
+		{
+			return Run("tap " + PointOf(name), "wait 1");
 		}
 
 		public string[] Errors

@@ -34,9 +34,10 @@ namespace Mimenia.Tests
 		// Taps the farm and drags its wheat recipe onto it; the farm's screen point.
 		static string StartWheat(GameFixture game)
 		{
-			string window = game.Run("tap " + At(game.Run("screen"), "farm"), "wait 1", "screen");
+			game.Tap("farm");
+			string window = game.Run("screen");
 			Assert.Contains("[UIProduceInterface]", window);
-			game.Run(Drag(At(window, "drag item 4"), At(window, "farm")));
+			game.Run(Drag(At(window, "drag item 4"), game.PointOf("farm")));
 			Assert.True(FarmJobs.GotJob());
 			return At(window, "farm");
 		}
@@ -49,10 +50,10 @@ namespace Mimenia.Tests
 				game.Run("wait 1");
 				for (int i = 0; i < 5; i++)
 				{
-					string farm = StartWheat(game);
+					StartWheat(game);
 					game.Run("wait 61");
-					string window = game.Run("tap " + farm, "wait 1", "screen");
-					game.Run(Drag(At(window, "drag item -1"), At(window, "farm")));
+					game.Tap("farm");
+					game.Run(Drag(At(game.Run("screen"), "drag item -1"), game.PointOf("farm")));
 				}
 				Assert.Equal(5 + 5, Player.Current.Items.ItemCount(Wheat));
 				Assert.Equal(2, Player.Current.level);

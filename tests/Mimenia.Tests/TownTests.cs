@@ -140,6 +140,7 @@ namespace Mimenia.Tests
 				Assert.Contains("girl", walkers);
 				Assert.Contains(walkers, n => n == "citizen" || n == "customer");
 				Assert.Contains(units, u => !later.Contains(u));
+				Assert.Contains(units, u => u.StartsWith("unit citizen") && !later.Contains(u));
 				Assert.Empty(game.Errors);
 			}
 		}
