@@ -30,8 +30,10 @@ namespace Mimenia.Tests
 				int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
 				string screen = game.Run("click BoardButton", "wait 0.5", "screen");
 				Assert.Contains("[UIBoardInterface]", screen);
-				game.Run("click " + items + "/" + task.itemCount, "wait 0.5");
+				Assert.Contains("icon 0 shows order_ready", screen);
+				screen = game.Run("click " + items + "/" + task.itemCount, "wait 0.5", "screen");
 				Assert.DoesNotContain(order, Board.ActiveQuests);
+				Assert.Contains("icon 0 shows order_active", screen);
 				Assert.Equal(2, Board.ActiveQuests.Count);
 				Assert.Equal(items - task.itemCount, Player.Current.Items.ItemCount(task.itemID));
 				Assert.Equal(coins + order.rewards.First(r => r.itemID == ItemDatabase.instance.basicCurrencyId).itemCount, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
@@ -47,8 +49,9 @@ namespace Mimenia.Tests
 				game.Run("wait 1");
 				QuestInfo order = Board.ActiveQuests[0];
 				Player.Current.Items.RemoveItem(order.tasks[0].itemID, Player.Current.Items.ItemCount(order.tasks[0].itemID), null, StatisticTag.NONE);
-				game.Run("click BoardButton", "wait 0.5", "click 0/" + order.tasks[0].itemCount, "wait 0.5");
+				string screen = game.Run("click BoardButton", "wait 0.5", "click 0/" + order.tasks[0].itemCount, "wait 0.5", "screen");
 				Assert.Contains(order, Board.ActiveQuests);
+				Assert.Contains("icon 0 shows order_active", screen);
 				Assert.Contains(WindowBase.OpenedWindows, w => w is UINeedResourcesInterface);
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}

@@ -30,7 +30,7 @@ namespace Mimenia.Tests
 				Assert.True(player.IsNewProfile);
 				Assert.Equal(1, player.level);
 				Assert.Equal(500, Count(player.Items.Coins));
-				Assert.Equal(new[] { "bush", "bush", "delivery", "Desk_ship", "dog", "farm", "flowerbed", "garbage", "house", "old_mill", "path", "road" }, player.Entities.GetEntities().Select(e => e.EntityData.name).OrderBy(n => n));
+				Assert.Equal(new[] { "bush", "bush", "delivery", "Desk_plane", "Desk_ship", "dog", "farm", "flowerbed", "garbage", "house", "old_mill", "path", "Railway", "road" }, player.Entities.GetEntities().Select(e => e.EntityData.name).OrderBy(n => n));
 				Assert.Empty(game.Errors);
 			}
 		}
@@ -97,7 +97,7 @@ namespace Mimenia.Tests
 				Player player = Player.Current;
 				Assert.False(player.IsNewProfile);
 				Assert.Equal(542, Count(player.Items.Coins));
-				Assert.Equal(12, player.Entities.GetEntities().Count);
+				Assert.Equal(14, player.Entities.GetEntities().Count);
 				Assert.Empty(game.Errors);
 			}
 			File.Delete(prefs);

@@ -34,16 +34,19 @@ namespace Mimenia.Tests
 			{
 				string screen = RepairTrain(game);
 				Assert.True(Player.Current.Quests.TrainIsRepaired);
+				Assert.Contains("image shows gems", screen);
 				foreach (int id in new[] { 4, 5, 8 })
 					Player.Current.Items.AddItem(id, 5, null, StatisticTag.NONE);
-				foreach (string carriage in Carriages(screen))
+				string[] carriages = Carriages(screen);
+				Assert.Contains("mark 0 shows carriage_done", game.Run("tap " + carriages[0], "wait 0.5", "screen"));
+				foreach (string carriage in carriages.Skip(1))
 					game.Run("tap " + carriage, "wait 0.5");
 				Assert.Equal(3, Player.Current.Quests.TrainBonus.Count);
 				game.Run("wait 8");
 				Assert.False(Train.instance.available);
 				int gems = Player.Current.Items.ItemCount(1);
 				Assert.Contains("[UISpeedUpTrain]", game.Run("tap " + QuestTests.Point(game.Run("screen"), "Train"), "wait 0.5", "screen"));
-				game.Run("click couseNowButton", "wait 15");
+				Assert.Contains("present 0 shows present", game.Run("click couseNowButton", "wait 15", "screen"));
 				Assert.True(Train.instance.available);
 				Assert.True(Player.Current.Items.ItemCount(1) < gems);
 				gems = Player.Current.Items.ItemCount(1);
