@@ -12,11 +12,6 @@ namespace Mimenia.Tests
 {
 	public class ShipAndFestivalTests
 	{
-		static string Point(string screen, string name)
-		{
-			return System.Text.RegularExpressions.Regex.Match(screen, name + @" at (\d+ \d+)").Groups[1].Value;
-		}
-
 		static int Coins
 		{
 			get { return Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId); }
@@ -26,9 +21,9 @@ namespace Mimenia.Tests
 		static void TapWharf(GameFixture game)
 		{
 			string screen = game.Run("screen");
-			if (Point(screen, "Desk_ship") == "")
+			if (QuestTests.Point(screen, "Desk_ship") == "")
 				screen = game.Run("press 900 300", "move 700 300", "move 500 300", "release", "wait 1", "screen");
-			game.Run("tap " + Point(screen, "Desk_ship"), "wait 1");
+			game.Run("tap " + QuestTests.Point(screen, "Desk_ship"), "wait 1");
 		}
 
 		[Fact]
@@ -67,7 +62,6 @@ namespace Mimenia.Tests
 				game.Run("tap " + (int)point.x + " " + (int)point.y, "wait 1", "press 640 360", "move 700 420", "move 760 480", "release", "wait 1");
 				Assert.Equal(1, (int)Player.Current.Quests.ShipRewardItem.Count);
 				GUIManager.Instance.CloseAllWindows(true);
-				QuestManagerBoat boat = Player.Current.GetComponent<QuestManagerBoat>();
 				for (int i = 0; i < 3; i++)
 					TapWharf(game);
 				Assert.False(Boat.instance.available);

@@ -12,11 +12,6 @@ namespace Mimenia.Tests
 {
 	public class TutorialTests
 	{
-		static string Point(string screen, string name)
-		{
-			return Regex.Match(screen, name + @" at (\d+ \d+)").Groups[1].Value;
-		}
-
 		// The play counts the saved profile holds.
 		static JObject Played(string prefsFile)
 		{
@@ -33,7 +28,7 @@ namespace Mimenia.Tests
 				Assert.Contains("text: Welcome, mayor!", game.Run("wait 1", "screen"));
 				string screen = game.Run("click nextButton", "wait 0.5", "screen");
 				Assert.Contains("text: This is your farm. Tap it!", screen);
-				screen = game.Run("click nextButton", "wait 0.5", "tap " + Point(screen, "farm"), "wait 1", "screen");
+				screen = game.Run("click nextButton", "wait 0.5", "tap " + QuestTests.Point(screen, "farm"), "wait 1", "screen");
 				Assert.Contains("TutorialArrow points at farm", screen);
 				Assert.Contains("text: Tap the settings button.", game.Run("wait 61", "screen"));
 				Assert.Contains("UITraningAnim lessonAnimator plays Settings", game.Run("click nextButton", "click settingsButton", "wait 0.5", "screen"));
@@ -43,7 +38,7 @@ namespace Mimenia.Tests
 				foreach (Match citizen in Regex.Matches(screen, @"  citizen at (\d+ \d+)"))
 					if ((screen = game.Run("tap " + citizen.Groups[1].Value, "wait 0.5", "screen")).Contains("[UIMobsInterface]"))
 						break;
-				string[] item = Point(screen, "drag item \\d+").Split(' ');
+				string[] item = QuestTests.Point(screen, "drag item \\d+").Split(' ');
 				int x = int.Parse(item[0]), y = int.Parse(item[1]);
 				screen = game.Run($"press {x} {y}", $"move {x + 60} {y + 60}", $"move {x + 120} {y + 120}", "release", "wait 0.5", "screen");
 				Assert.Contains("text: Visit your friends", screen);
