@@ -84,18 +84,6 @@ public static class DataManager
 		}
 	}
 
-	// Drops what is loaded, so the next use reads the files again.
-	public static void Reset()
-	{
-		_items = null;
-		_entities = null;
-		_generators = null;
-		_tasks = null;
-		if (_levelData != null)
-			UnityEngine.Object.Destroy(_levelData.gameObject);
-		_levelData = null;
-	}
-
 	// The entry of the database that holds entries of _type (ItemData, EntityData, GeneratorData),
 	// or null.
 	public static DatabaseEntry FindEntry(Type _type, int _id)

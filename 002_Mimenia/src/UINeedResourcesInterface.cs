@@ -8,7 +8,8 @@ using UnityEngine.UI;
 
 // The shortage offer: lists what the player lacks and the gems that make up for it (the tag is
 // the payment's; the confirm given by Payment already carries it). Buy runs the
-// payment's confirm (which pays and closes the window); closing it any other way declines.
+// payment's confirm (which pays and closes the window); closing it any other way declines, but
+// the game's quitting, which answers nothing.
 public class UINeedResourcesInterface : WindowBase
 {
 	[SerializeField]
@@ -63,7 +64,7 @@ public class UINeedResourcesInterface : WindowBase
 	{
 		buyButton.onClick.RemoveAllListeners();
 		closeButton.onClick.RemoveAllListeners();
-		if (!answered)
+		if (!answered && !Player.IsQuitting)
 		{
 			answered = true;
 			if (onDecline != null)

@@ -20,11 +20,6 @@ public class UIProgressInterface : WindowBase
     private Text priceText;
     [SerializeField]
     private ExpSlider slider;
-    // Buys the queue's next slot for gems; its price, -1 when no slot is left to buy.
-    [SerializeField]
-    private Button slotButton;
-    [SerializeField]
-    private Text slotPriceText;
     private ComponentJobQueueData jobData;
     private int max = 60;
     public void SetMax(int _max)
@@ -42,7 +37,6 @@ public class UIProgressInterface : WindowBase
             // The price is recomputed on every tick because it depends on the current job's
             // remaining time.
             priceText.text = GamePricing.SpeedUpPrice(jobData.GetCurrentJob()).ToString();
-            ShowSlotPrice();
         }
     }
     public void Subscribe(ComponentJobQueueData _jobData)
@@ -148,21 +142,10 @@ public class UIProgressInterface : WindowBase
     {
         // Removes the listener OnOpen added, so reopening never leaves SpeedUp attached twice.
         speedUpButton.onClick.RemoveAllListeners();
-        slotButton.onClick.RemoveAllListeners();
         Unsubscribe();
     }
     public override void OnOpen()
     {
         speedUpButton.onClick.AddListener(SpeedUp);
-        slotButton.onClick.AddListener(BuySlot);
-    }
-    private void BuySlot()
-    {
-        jobData.SlotPurchase();
-        ShowSlotPrice();
-    }
-    private void ShowSlotPrice()
-    {
-        slotPriceText.text = jobData.SlotPrice(jobData.GetQueueSlots() + 1).ToString();
     }
 }

@@ -227,8 +227,7 @@ namespace Mimenia.Tests
 				game.Tap("cottage");
 				Assert.Equal(40, Player.Current.Population.Limit);
 				Assert.Contains("[UIHintInterface]", game.Run("click peopleButton", "wait 1", "screen"));
-				// The automatic footpath to a placed house is the road's work, not mended here yet.
-				Assert.DoesNotContain(game.Errors, e => !e.Contains("Road.Path.ConfirmChanges"));
+				Assert.Empty(game.Errors);
 			}
 		}
 	}

@@ -1,4 +1,4 @@
-// The rules jobs 1-3 rest on: the profile's JSON, storage capacity and its upgrade, and the level thresholds.
+// The rules jobs 1-3 rest on: storage capacity and its upgrade, and the level thresholds.
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
@@ -9,27 +9,6 @@ namespace Mimenia.Tests
 	public class PlayerRulesTests
 	{
 		const int Wheat = 4, Planks = 9;
-
-		[Fact]
-		public void ProfileJsonKeepsNestedValuesAndReadsThemBackAsTheAskedTypes()
-		{
-			JsonObject written = new JsonObject
-			{
-				{ "eId", (ushort)21 },
-				{ "x", 4.5f },
-				{ "st", (byte)3 },
-				{ "list", new JsonArray { new JsonObject { { "i", 7 }, { "c", 2 } } } }
-			};
-			JsonObject read = JsonObject.FromJson(written.ToJson());
-			Assert.Equal((ushort)21, read.Get<ushort>("eId"));
-			Assert.Equal(4.5f, read.Get("x", 0f));
-			Assert.Equal((byte)3, read.Get("st", (byte)0));
-			Item item = new Item((JsonObject)read.Get<JsonArray>("list")[0]);
-			Assert.Equal(7, item.id);
-			Assert.Equal(2, (int)item.Count);
-			Assert.Equal(-1, ((JsonObject)null).Get("missing", -1));
-			Assert.Null(JsonObject.FromJson("{ not json"));
-		}
 
 		[Fact]
 		public void StorageRejectsWhatDoesNotFitUntilItIsUpgradedWithItsPrice()

@@ -1,4 +1,4 @@
-// Jobs 18-23: production, its speed-up and queue slots, garbage, clickers, table drops and pets, through the host's commands.
+// Jobs 18-23: production, its speed-up, garbage, clickers, table drops and pets, through the host's commands.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Mimenia.SDK;
@@ -62,7 +62,7 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void TheProgressWindowSpeedsAJobUpAndBuysAQueueSlotWithGemsUntilTheyAreTooFew()
+		public void TheProgressWindowSpeedsAJobUpWithGems()
 		{
 			using (GameFixture game = new GameFixture())
 			{
@@ -70,16 +70,10 @@ namespace Mimenia.Tests
 				string farm = StartWheat(game);
 				string window = game.Run("tap " + farm, "wait 1", "screen");
 				Assert.Contains("[UIProgressInterface]", window);
-				Assert.Contains("slotPriceText: 10", window);
-				game.Run("click slotButton");
-				Assert.Equal(2, FarmJobs.GetQueueSlots());
-				Assert.Contains("slotPriceText: 20", game.Run("click slotButton", "screen"));
-				Assert.Equal(2, FarmJobs.GetQueueSlots());
-				Assert.Equal(10, Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
 				game.Run("click speedUpButton");
 				Assert.False(FarmJobs.GotJob());
 				Assert.True(FarmJobs.GotDrop());
-				Assert.Equal(9, Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
+				Assert.Equal(19, Player.Current.Items.ItemCount(ItemDatabase.instance.bankCurrencyId));
 				Assert.Empty(game.Errors);
 			}
 		}

@@ -1,5 +1,4 @@
 // Jobs 24-27: storage and its upgrade, the shortage bought with gems, the bank and special offers, through the host's commands.
-using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Monetization;
@@ -15,7 +14,7 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void ABankPackClickedIsAskedOfTheStoreWhichAnswersUnpaidSoNoGemsAreCredited()
+		public void ABankPackClickedIsAskedOfTheStoreWhichAnswersUnpaidSoNoGemsAreCreditedUnlessPaid()
 		{
 			using (GameFixture game = new GameFixture())
 			{
@@ -26,14 +25,12 @@ namespace Mimenia.Tests
 				game.Run("click prefab(Clone)", "wait 1");
 				Assert.Equal(new[] { "gems_small.com.mimenia.citybuilder" }, Store.Requests);
 				Assert.Equal(20, Gems);
+				Store.AnswerPaid = true;
+				game.Run("click prefab(Clone)", "wait 1");
+				Store.AnswerPaid = false;
+				Assert.Equal(40, Gems);
 				Assert.Empty(game.Errors);
 			}
-		}
-
-		// The errors of the run but the shop window's own (its tabs' rows, issue 7), which the way to the storage passes.
-		static string[] ErrorsButTheShops(GameFixture game)
-		{
-			return game.Errors.Where(e => !e.Contains("at ShopWindow.")).ToArray();
 		}
 
 		[Theory]
@@ -57,7 +54,9 @@ namespace Mimenia.Tests
 				Assert.Equal(300, Player.Current.Items.ItemCount(0));
 				Assert.Equal(withPlanks ? 20 : 18, Gems);
 				Assert.Equal(0, Player.Current.Items.ItemCount(9));
-				Assert.Empty(ErrorsButTheShops(game));
+				// A quit with the next upgrade's shortage on show declines nothing.
+				Assert.Contains("[UINeedResourcesInterface]", game.Run("click shopButton", "wait 1", "click storageButton", "wait 1", "click extendStorageButton", "wait 1", "click extendButton", "wait 1", "screen", "quit"));
+				Assert.Empty(game.Errors);
 			}
 		}
 

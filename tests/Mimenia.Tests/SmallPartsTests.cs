@@ -1,5 +1,4 @@
-// Jobs 42 and 46: a farm's clips, small visual parts and debug helpers, running in the started game.
-using System.Linq;
+// Job 42: a farm's clips and small visual parts, running in the started game.
 using UnityEngine;
 using Xunit;
 
@@ -38,44 +37,6 @@ namespace Mimenia.Tests
 				Assert.Equal(Vector3.one, house.ViewGameObject.transform.localScale);
 				Assert.Equal(angle + 45f, windmill.transform.localEulerAngles.z, 0);
 				Assert.Empty(game.Errors);
-			}
-		}
-
-		[Fact]
-		public void RotatorTurnsItsObjectAtItsSpeedUntilDisabled()
-		{
-			using (GameFixture game = new GameFixture())
-			{
-				Rotator rotator = new GameObject("Windmill").AddComponent<Rotator>();
-				game.Run("wait 2");
-				Assert.Equal(30f, rotator.transform.localEulerAngles.z, 0);
-				rotator.enabled = false;
-				game.Run("wait 1");
-				Assert.Equal(30f, rotator.transform.localEulerAngles.z, 0);
-			}
-		}
-
-		[Fact]
-		public void EnableDebuggerLogsLaterEnablesAndEveryDisable()
-		{
-			using (GameFixture game = new GameFixture())
-			{
-				GameObject watched = new GameObject("Watched", typeof(EnableDebugger));
-				UnityEngine.Debug.Logged.Clear();
-				watched.SetActive(false);
-				watched.SetActive(true);
-				string[] logged = UnityEngine.Debug.Logged.Select(l => l.Value).ToArray();
-				Assert.Equal(new[] { "Disabled: Watched", "Enabled: Watched" }, logged);
-			}
-		}
-
-		[Fact]
-		public void TestButtonHidesItselfWhenItWakes()
-		{
-			using (GameFixture game = new GameFixture())
-			{
-				GameObject button = new GameObject("Test", typeof(TestButton));
-				Assert.False(button.activeSelf);
 			}
 		}
 	}

@@ -1,4 +1,4 @@
-// Jobs 43, 44 and 46: the banner window's weighted pick, a language set reaching its receivers, the debug keys.
+// Jobs 43, 44 and 46: the banner window's weighted pick, a language set reaching its receivers, the debug keys and helpers.
 using System.Collections.Generic;
 using System.Linq;
 using Mimenia.SDK;
@@ -86,7 +86,7 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void TheDebugKeysSendResourceParticlesAndKeyZeroStartsAFreshProfile()
+		public void TheDebugKeysSendParticlesAndStartAFreshProfileTheTestButtonHidesAndTheDebugObjectLogsItsDisable()
 		{
 			using (GameFixture game = new GameFixture())
 			{
@@ -94,11 +94,13 @@ namespace Mimenia.Tests
 				int before = Object.FindObjectsOfType<AttractedParticles>().Length;
 				game.Run("key Alpha3", "key Alpha4");
 				Assert.Equal(before + 2, Object.FindObjectsOfType<AttractedParticles>().Length);
+				Assert.Contains("No active button named TestButton", game.Run("click TestButton"));
 				Assert.Empty(game.Errors);
 				Player.Current.Items.AddItem(0, 100, null, Mimenia.SDK.Plugins.StatisticTag.Test);
 				game.Run("key Alpha0", "wait 1");
 				Assert.True(Player.Current.IsNewProfile);
 				Assert.Equal(500, (int)Player.Current.Items.Coins.Count);
+				Assert.Equal(new[] { "Disabled: Debug" }, UnityEngine.Debug.Logged.Select(l => l.Value).Where(l => l.EndsWith(": Debug")));
 			}
 		}
 	}

@@ -79,11 +79,5 @@ namespace Mimenia.SDK
 		{
 			manualAxes[_axis] = _value;
 		}
-
-		public static float GetAxis(string _axis)
-		{
-			float value;
-			return manualInputMode && manualAxes.TryGetValue(_axis, out value) ? value : 0f;
-		}
 	}
 }

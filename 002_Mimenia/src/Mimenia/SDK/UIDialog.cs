@@ -60,11 +60,6 @@ namespace Mimenia.SDK
 		// The dialog on show, or null.
 		public static Dialog Current { get; private set; }
 
-		public static int QueuedCount
-		{
-			get { return Queue.Count; }
-		}
-
 		public static void Show(string _title, string _text, params ButtonInfo[] _buttons)
 		{
 			Display(Make(_title, _text, _buttons));
@@ -98,14 +93,6 @@ namespace Mimenia.SDK
 			if (Current == null)
 				return false;
 			return Press(Array.FindIndex(Current.Buttons, _b => _b.Text == _text));
-		}
-
-		// Answers with the cancel button; a dialog without one stays on show.
-		public static bool Dismiss()
-		{
-			if (Current == null)
-				return false;
-			return Press(Array.FindIndex(Current.Buttons, _b => _b.IsCancel));
 		}
 
 		private static Dialog Make(string _title, string _text, ButtonInfo[] _buttons)

@@ -86,12 +86,6 @@ namespace Mimenia.SDK.Entities
 			Job.AddJob(RepairInfo);
 		}
 
-		protected void FinalClick()
-		{
-			if (OnFinalClick != null)
-				OnFinalClick();
-		}
-
 		public override JsonObject Serialize()
 		{
 			JsonObject data = base.Serialize();

@@ -22,12 +22,6 @@ namespace Mimenia.SDK.IAP
 			}
 		}
 
-		// Drops the loaded list, so the next use reads the file again.
-		public static void Reset()
-		{
-			_list = null;
-		}
-
 		private static List<virtualGood> Load()
 		{
 			var result = new List<virtualGood>();

@@ -90,8 +90,7 @@ namespace Mimenia.SDK.Tutorial
 			return GetType().Name;
 		}
 
-		// Starts the stage; it does nothing while the stage is already running. A stage whose Begin
-		// throws is logged and counted as complete, so that the tutorial does not stall on it.
+		// Starts the stage; it does nothing while the stage is already running.
 		public void Activate()
 		{
 			if (IsActive)
@@ -105,12 +104,6 @@ namespace Mimenia.SDK.Tutorial
 			try
 			{
 				Begin();
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
-				IsComplete = true;
-				completedInBegin = true;
 			}
 			finally
 			{
