@@ -1,9 +1,12 @@
 using Mimenia.SDK;
+using Mimenia.SDK.Items;
 using UnityEngine;
 
 // Where the resources that change hands are shown: a drop flies from an object of the map into
 // its HUD counter, a use flies out of the counter to this container's place on the HUD. It only
-// shows them; the items are added or taken by whoever pays.
+// shows them; the items are added or taken by whoever pays. The current player's gains are shown as their end
+// effects ask (PlayerItems.ItemUpdatedEventEnd): from the object they come from (Normal, Drop), from that object's
+// place with no projection to the screen (DropNoProject), or not at all (Hidden, Special).
 public class DropContainer : MonoBehaviour
 {
 	public static DropContainer Instance;
@@ -11,13 +14,31 @@ public class DropContainer : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+		PlayerItems.ItemUpdatedEventEndGlobal += OnItemUpdated;
 	}
 
 	private void OnDestroy()
 	{
+		PlayerItems.ItemUpdatedEventEndGlobal -= OnItemUpdated;
 		if (Instance == this)
 		{
 			Instance = null;
+		}
+	}
+
+	private void OnItemUpdated(Player _player, int _id, int _count, GameObject _object, DisplayType _type, bool _isFirstItem)
+	{
+		if (!_player.IsCurrent() || _count <= 0 || _type == DisplayType.Hidden || _type == DisplayType.Special)
+		{
+			return;
+		}
+		if (_object != null && _type != DisplayType.DropNoProject)
+		{
+			Drop(_id, _count, _object);
+		}
+		else if (HUD.instance != null)
+		{
+			HUD.instance.SetupResourceParticles(_id, (_object != null ? _object.transform : transform).position, _count, _player.Items.ItemCount(_id));
 		}
 	}
 

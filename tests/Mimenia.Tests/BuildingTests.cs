@@ -144,7 +144,7 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void ABuildingDroppedOnTheSaleButtonIsSoldForItsPriceOrGoesBackWhenTheSaleIsClosed()
+		public void ABuildingDroppedOnTheSaleButtonIsSoldForItsPriceThatTheCoinCounterShowsOrGoesBackWhenTheSaleIsClosed()
 		{
 			using (GameFixture game = new GameFixture())
 			{
@@ -155,7 +155,7 @@ namespace Mimenia.Tests
 				game.Run("click closeButton", "wait 1");
 				Assert.Equal(new Vector3(4f, 0f, 10f), Entities("flowerbed").Single().ViewObjectTransform.position);
 				Drag(game, "flowerbed", sale);
-				game.Run("click okButton", "wait 1");
+				Assert.Contains("coinsCountText: 550", game.Run("click okButton", "wait 1", "screen"));
 				Assert.Empty(Entities("flowerbed"));
 				Assert.Equal(550, Coins);
 				Assert.Empty(game.Errors);
