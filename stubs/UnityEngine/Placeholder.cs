@@ -1,8 +1,8 @@
 // Blank placeholders for the art, prefabs and scene links that the project does not have. An asset (sprite, texture,
 // material...) is an empty one of its type. A prefab is a GameObject outside the scene carrying the asked component,
 // whose serialized links to parts are filled as a saved prefab holds them: each part is a child object of its own,
-// in a holder of its own, filled in turn. FillScene does the same for an object the host puts in the scene, where a
-// link to a scene manager points at the scene's root object of that type.
+// in a holder of its own, filled in turn; a linked prefab is an asset of its own. FillScene does the same for an
+// object the host puts in the scene, where a link to a scene manager points at the scene's root object of that type.
 using System;
 using System.Reflection;
 
@@ -82,30 +82,35 @@ namespace UnityEngine
 				}
 			if (type.IsAbstract || type.IsInterface)
 				return null;
-			GameObject child = NewChild(name, owner, inScene);
+			// A prefab (a link so named, such as a list's row) is an asset, as in Unity: made outside the scene, not
+			// a child of its owner, which may clear its children.
+			bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+			GameObject child = NewChild(name, owner, inScene && !prefab, !prefab);
 			child.SetActive(false);
 			Object result = child;
 			if (type != typeof(GameObject))
 			{
 				// A part sits in a holder of its own (a badge, a panel), as the game may switch the part's parent.
-				child.transform.SetParent(NewChild(name, owner, inScene).transform, false);
+				if (!prefab)
+					child.transform.SetParent(NewChild(name, owner, inScene, true).transform, false);
 				Component c = child.GetComponent(type) ?? child.AddComponent(type);
 				// The layout that would give it a place and a size is not here: it takes up no room on the screen.
 				if (c.transform is RectTransform)
 					((RectTransform)c.transform).sizeDelta = Vector2.zero;
-				Fill(c, depth + 1, inScene);
+				Fill(c, depth + 1, inScene && !prefab);
 				result = c;
 			}
 			child.SetActive(true);
 			return result;
 		}
 
-		// A child of a UI object is a UI object too, with a RectTransform.
-		static GameObject NewChild(string name, Transform parent, bool inScene)
+		// A child of a UI object is a UI object too, with a RectTransform (and so is a prefab it links, left unparented).
+		static GameObject NewChild(string name, Transform parent, bool inScene, bool parented)
 		{
 			Type transform = parent is RectTransform ? typeof(RectTransform) : typeof(Transform);
 			GameObject child = inScene ? new GameObject(name, transform) : new GameObject(name, true, transform);
-			child.transform.SetParent(parent, false);
+			if (parented)
+				child.transform.SetParent(parent, false);
 			return child;
 		}
 	}
