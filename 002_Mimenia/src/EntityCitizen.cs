@@ -60,6 +60,8 @@ public class EntityCitizen : EntityBase
 	protected override void Init()
 	{
 		base.Init();
+		// A walker: its spawner brings it at each start, so it is not saved.
+		IsTemporary = true;
 		ComponentMapObjectData mapData = GetData<ComponentMapObjectData>();
 		if (mapData != null) mapData.OnSelectFirst += OnTap;
 	}

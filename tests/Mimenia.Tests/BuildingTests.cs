@@ -27,7 +27,7 @@ namespace Mimenia.Tests
 		}
 
 		// A part of the profile the run saved, by its key ("en" the entities, "zn" the areas).
-		static string Saved(GameFixture game, string key)
+		internal static string Saved(GameFixture game, string key)
 		{
 			var prefs = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(game.PrefsFile));
 			return JsonConvert.DeserializeObject<Dictionary<string, object>>(prefs["data_0"])[key].ToString();

@@ -146,6 +146,26 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void TheWalkersAreNotSavedSoARestartBringsOneGirlAndOneCatAgain()
+		{
+			string prefs;
+			using (GameFixture game = new GameFixture())
+			{
+				prefs = game.PrefsFile;
+				game.Run("wait 8", "quit");
+				string walkers = string.Join("|", EntityDatabase.instance.entries.Where(e => e.name == "girl" || e.name == "cat" || e.name == "citizen").Select(e => e.id));
+				Assert.DoesNotMatch("\"sId\":(" + walkers + ")\\b", BuildingTests.Saved(game, "en"));
+			}
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				game.Run("wait 8");
+				Assert.Single(Player.Current.Entities.GetEntities<EntityGirl>());
+				Assert.Single(Player.Current.Entities.GetEntities<EntityCat>());
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void ARoadDearerThanTheCoinsAsksForTheShortageAndDecliningTakesTheNewTilesAway()
 		{
 			using (GameFixture game = new GameFixture())

@@ -15,6 +15,13 @@ namespace Mimenia.SDK.Entities
 
 		public long TimeToRun { get; set; }
 
+		// A walker: the girl spawner brings it at each start, so it is not saved.
+		protected override void Init()
+		{
+			base.Init();
+			IsTemporary = true;
+		}
+
 		public void StartRunTimer()
 		{
 			TimeToRun = Clocks.time + RunDelay;
