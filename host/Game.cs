@@ -203,6 +203,11 @@ namespace Mimenia.Host
 				case "replay":
 					PlayReplay((int)Number(words, 1));
 					break;
+				case "pause":
+				case "resume":
+					// The app goes to the background or comes back: Unity's OnApplicationPause (the game saves).
+					Engine.ApplicationPause(words[0] == "pause");
+					break;
 				case "quit":
 					return Quit();
 				default:
