@@ -27,7 +27,7 @@ namespace Mimenia.Tests
 		}
 
 		// A part of the profile the run saved, by its key ("en" the entities, "zn" the areas).
-		static string Saved(GameFixture game, string key)
+		internal static string Saved(GameFixture game, string key)
 		{
 			var prefs = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(game.PrefsFile));
 			return JsonConvert.DeserializeObject<Dictionary<string, object>>(prefs["data_0"])[key].ToString();
@@ -144,7 +144,7 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void ABuildingDroppedOnTheSaleButtonIsSoldForItsPriceOrGoesBackWhenTheSaleIsClosed()
+		public void ABuildingDroppedOnTheSaleButtonIsSoldForItsPriceThatTheCoinCounterShowsOrGoesBackWhenTheSaleIsClosed()
 		{
 			using (GameFixture game = new GameFixture())
 			{
@@ -155,7 +155,7 @@ namespace Mimenia.Tests
 				game.Run("click closeButton", "wait 1");
 				Assert.Equal(new Vector3(4f, 0f, 10f), Entities("flowerbed").Single().ViewObjectTransform.position);
 				Drag(game, "flowerbed", sale);
-				game.Run("click okButton", "wait 1");
+				Assert.Contains("coinsCountText: 550", game.Run("click okButton", "wait 1", "screen"));
 				Assert.Empty(Entities("flowerbed"));
 				Assert.Equal(550, Coins);
 				Assert.Empty(game.Errors);
