@@ -79,10 +79,11 @@ public class QuestActions : TutorialBranch<TutorialStage>
 		get { return Orders != null ? Orders.OwnerQuest : null; }
 	}
 
-	// The player is waiting on a condition (not watching a dialog or an animation).
+	// The player is waiting on a condition or on claiming the reward (not watching a dialog or an
+	// animation).
 	public bool IsConditionalStage
 	{
-		get { return currentStage is TutorialCondition; }
+		get { return currentStage is TutorialCondition || currentStage is QuestActionPutReward; }
 	}
 
 	public IEnumerable<Objective> Objectives

@@ -102,14 +102,15 @@ public class QuestsInterface : WindowBase
         }
         questItem.Clear(0);
         int k = 0;
+        allDone = true;
 
         foreach (QuestActions.Objective objective in currentObjectives)
         {
             QuestLine item = questItem.getElement(k++) as QuestLine;
             QuestActions.Objective inner = objective;
             item.Init(inner);
-            // allDone is never set back to true in the shown code, so once one objective is
-            // incomplete it stays false for later loads.
+            // allDone is set back for each load, so one incomplete objective holds back only
+            // this load's claim.
             if (!inner.IsComplete)
                 allDone = false;
             yield return null;

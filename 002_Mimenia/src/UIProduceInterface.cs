@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>Интерфейс над постройкой, который открывается при нажатии на нее во время производства.
 /// Кроме того что окно показывает текущее состояние производства, можно
@@ -152,8 +153,12 @@ public class UIProduceInterface : UIFeedBase
 				//если на объект можно положить предмет
 				if (entity.IsIdle())
 				{
+					// The dragged tile is the recipe at its place (InitReciept lays them out in order): two
+					// recipes may show the same item, as milk and wheat do.
+					DragItemPrefab tile = Array.Find(RecieptItems.GetComponentsInChildren<DragItemPrefab>(), t => t.isDrug);
+					ItemCraftData recipe = targetJob.Settings.RecipeList[RecieptItems.IndexOf(tile.GetComponent<LayoutElement>())];
 					HidePanelAndItems();
-					entity.StartJob(entity.jobs.Settings.RecipeList.Find(r => (r.Components.Count > 0 ? r.Components[0].id : r.Item.id) == _reciepeId));
+					entity.StartJob(entity.jobs.Settings.RecipeList.Find(r => r.Item.id == recipe.Item.id));
 					AddInCollectedItem(entity);
 					return true;
 				}

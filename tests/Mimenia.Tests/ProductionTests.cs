@@ -62,6 +62,21 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void TheFarmsSecondTileMakesMilkThoughBothTilesShowWheat()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				game.Tap("farm");
+				MatchCollection tiles = Regex.Matches(game.Run("screen"), @"drag item 4 at (-?\d+ -?\d+)");
+				game.Run(Drag(tiles[1].Groups[1].Value, game.PointOf("farm")));
+				Assert.Equal(4, Count(Wheat));
+				Assert.Contains("table item shows milk", game.Run("wait 121", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void TheProgressWindowSpeedsAJobUpAndBuysAQueueSlotWithGemsUntilTheyAreTooFew()
 		{
 			using (GameFixture game = new GameFixture())

@@ -92,15 +92,25 @@ namespace Mimenia.Tests
 		}
 	
 		[Fact]
-		public void TheFirstStoryQuestIsOnTheHudItsSpendingIsMetByADeliveryAndItsRewardClaimedInItsWindow()
+		public void TheFirstStoryQuestIsOnTheHudItsSpendingIsMetByADeliveryAndItsRewardClaimedAfterARestart()
 		{
+			string prefs;
 			using (GameFixture game = new GameFixture())
 			{
+				prefs = game.PrefsFile;
 				string screen = game.Run("wait 1", "screen");
 				Assert.Contains("titleText: The first order", screen);
+				game.Run("tap " + Point(screen, "delivery"), "wait 1", "click SendButton", "wait 1", "quit");
+			}
+			// Waiting on its reward, the quest has its row from the start, as the tutorial leaves it; its claim pays after
+			// another quest's unmet objectives were viewed.
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				game.Run("wait 1");
+				ReachLevel(game, 2);
+				Assert.Contains("itemProgress: 1/2", game.Run("click A bigger town", "wait 1", "screen"));
 				int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
-				game.Run("tap " + Point(screen, "delivery"), "wait 1", "click SendButton", "wait 1");
-				Assert.Contains("itemProgress: 1/1", game.Run("click button", "wait 1", "screen"));
+				Assert.Contains("itemProgress: 1/1", game.Run("click closeButton", "wait 1", "click The first order", "wait 1", "screen"));
 				game.Run("click takeRewardButton", "wait 1");
 				Assert.Equal(coins + 50, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
 				Assert.Contains(1, Player.Current.Quests.QuestsMain.Completed);
@@ -113,11 +123,32 @@ namespace Mimenia.Tests
 		{
 			using (GameFixture game = new GameFixture())
 			{
-				game.Run("wait 1", "click button", "wait 1");
+				game.Run("wait 1", "click The first order", "wait 1");
 				Assert.Contains(WindowBase.OpenedWindows, w => w is QuestsInterface);
 				game.Run("click takeRewardButton", "wait 1");
 				Assert.Empty(Player.Current.Quests.QuestsMain.Completed);
 				Assert.Empty(Player.Current.Quests.GetRewardsPending());
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void TheOldMillIsRepairedByATapPayingItsPriceOnceTheLevelAllows()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1", "press 900 600", "move 880 580", "move 700 400", "move 500 200", "release", "wait 1");
+				Player.Current.Items.AddItem(8, 5, null, StatisticTag.NONE);
+				EntityRepairable mill = Player.Current.Entities.GetEntities().OfType<EntityRepairable>().Single(e => e.EntityData.name == "old_mill");
+				Assert.Contains("text: Opens at level 10", game.Run("tap " + game.PointOf("old_mill"), "screen"));
+				Assert.False(mill.IsRepairing);
+				ReachLevel(game, 10);
+				// The tap has centred the mill; it is tapped off the centre, where the main interface's offer button lies.
+				game.Run("press 300 300", "move 315 300", "move 500 300", "release", "wait 1");
+				game.Tap("old_mill");
+				Assert.Equal(0, Player.Current.Items.ItemCount(8));
+				game.Run("wait 61");
+				Assert.True(mill.IsRepaired);
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}

@@ -51,6 +51,21 @@ namespace Mimenia.SDK.Entities
 				if (Job.Settings.RecipeList.Count > 0)
 					RepairInfo = Job.Settings.RecipeList[0];
 			}
+			if (Map != null)
+				Map.OnSelectFirst += OnTap;
+		}
+
+		// The owner's tap pays the repair (a shortage is offered for gems) and starts it, once the
+		// level allows; the pet joins its own tap (EntityPet).
+		private bool OnTap(bool _isMine)
+		{
+			if (!_isMine || isRepaired || IsRepairing || RepairInfo == null)
+				return false;
+			if (Player.level < GetUnlockLevel())
+				SoaringText.instance.Init(GetUnlockLevel(), 1f);
+			else
+				TryRepair(true);
+			return true;
 		}
 
 		public int GetUnlockLevel()

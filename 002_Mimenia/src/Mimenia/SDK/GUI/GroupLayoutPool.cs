@@ -71,6 +71,13 @@ namespace Mimenia.SDK.GUI
 			return result;
 		}
 
+		// The place of an element the group handed out; -1 for another one.
+		public int IndexOf(LayoutElement _element)
+		{
+			Collect();
+			return elements.IndexOf(_element);
+		}
+
 		public int Count
 		{
 			get { return used; }
