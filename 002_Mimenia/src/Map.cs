@@ -550,18 +550,8 @@ public partial class Map : MonoBehaviour {
 
                 if (curCategory != EntityCategory.Fence) {
                     ApplyNavArea(currentMapObject.BoundingBoxCeiled, currentMapObject, true, false);
-                } else if (allow) {
-                    // A fence put down by a house (on its cells or its safety ring) is handed to
-                    // the fence builder, which draws and keeps it; the placed object then goes.
-                    var node = AstarPath.active.astarData.gridGraph.GetNodesInArea(currentMapObject.BoundingBoxCeiled).First();
-                    var house = node.mapObject;
-                    if (house == null || house.data.Entity.EntityData.Category != EntityCategory.House) {
-                        house = node.GetMapObjectBySafetyNode();
-                    }
-                    if (house != null) {
-                        HouseFenceBuilder.Instance.AddFence(curBuilder != null ? curBuilder.Entity : currentMapObject.data.Entity.EntityData, house.data.Entity.ID);
-                        handedFence = currentMapObject.data.Entity;
-                    }
+                } else if (allow && (curBuilder == null || curBuilder.IsConfirmed) && HandFence(currentMapObject)) {
+                    handedFence = currentMapObject.data.Entity;
                 }
             }
 
@@ -607,6 +597,25 @@ public partial class Map : MonoBehaviour {
         if (handedFence != null) {
             handedFence.Destroy();
         }
+    }
+
+    /// <summary>
+    /// A fence put down by a house (on its cells or its safety ring) is handed to the fence builder,
+    /// which draws and keeps it; the placed object then goes. A bought one is handed once it is paid
+    /// (EntityBuilder.Confirm).
+    /// </summary>
+    public bool HandFence(MapObject _fence) {
+        var node = AstarPath.active.astarData.gridGraph.GetNodesInArea(_fence.BoundingBoxCeiled).First();
+        var house = node.mapObject;
+        if (house == null || house.data.Entity.EntityData.Category != EntityCategory.House) {
+            house = node.GetMapObjectBySafetyNode();
+        }
+        if (house == null) {
+            return false;
+        }
+        var builder = _fence.data.Entity as EntityBuilder;
+        HouseFenceBuilder.Instance.AddFence(builder != null ? builder.Entity : _fence.data.Entity.EntityData, house.data.Entity.ID);
+        return true;
     }
 
     protected void OnObjectDragEnd() {

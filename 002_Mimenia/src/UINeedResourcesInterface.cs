@@ -46,7 +46,8 @@ public class UINeedResourcesInterface : WindowBase
 				ItemPrefab prefab = items.getElement(i) as ItemPrefab;
 				if (prefab != null)
 				{
-					prefab.Init(_shortage[i]);
+					// A row shows what is missing (Init(Item) would set it against what is held).
+					prefab.Init(_shortage[i].id, ((int)_shortage[i].Count).ToString());
 				}
 			}
 		}

@@ -58,11 +58,12 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void AShopTileBuysABuildingThatIsPlacedPaidOnConfirmBuiltByItsTimerAndFinishedByATap()
+		public void AShopTileBuysABuildingThatIsPlacedPaidOnConfirmBuiltByItsTimerAndFinishedByATapForItsExperience()
 		{
 			using (GameFixture game = new GameFixture())
 			{
 				string screen = game.Run("wait 1", "click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "wait 1", "screen");
+				int exp = (int)Player.Current.Items.Experience.Count;
 				Assert.DoesNotContain("[ShopWindow]", screen);
 				Assert.Equal("fountain", ShopItem.lastBought.name);
 				Assert.Equal(500, Coins);
@@ -76,6 +77,8 @@ namespace Mimenia.Tests
 				Assert.IsType<EntityDecoration>(Entities("fountain").Single());
 				game.Run("quit");
 				Assert.Contains("\"sId\":11", Saved(game, "en"));
+				// The fountain's expOnBuild (Entities.json).
+				Assert.Contains("{\"i\":3,\"c\":" + (exp + 5) + "}", Saved(game, "it"));
 				Assert.Empty(game.Errors);
 			}
 		}
@@ -95,7 +98,41 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void ABuyOverTheLimitUnderTheLevelOrPastThePeopleLimitIsRefusedWithTheReasonAndTooFewCoinsAskForTheShortage()
+		public void ABuildingStillBeingPlacedAtQuitIsNotSavedSoTheNextStartBuysItAgain()
+		{
+			string prefs;
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1", "click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "wait 1", "quit");
+				Assert.DoesNotContain("\"tg\":11", Saved(game, "en"));
+				prefs = game.PrefsFile;
+			}
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				Assert.Contains("bubble over fountain", game.Run("wait 1", "click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "wait 1", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void TheShopTabsNewCountGoesOnceItsNewBuildingHasBeenSeen()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				// Level 2 brings the bakery, new in the production tab.
+				game.Run("wait 1");
+				Player.Current.Items.AddItem(ItemDatabase.instance.expId, 100, null, StatisticTag.NONE);
+				game.Run("wait 3");
+				GUIManager.Instance.CloseAllWindows(true);
+				Assert.Contains("newCountText: 1", game.Run("click shopButton", "wait 1", "screen"));
+				Assert.DoesNotContain("newCountText", game.Run("click production", "wait 1", "click houses", "wait 1", "screen"));
+				Assert.DoesNotContain("newCountText", game.Run("click closeButton", "wait 1", "click shopButton", "wait 1", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void ABuyOverTheLimitUnderTheLevelOrShortOfWorkersIsRefusedWithTheReasonAndTooFewCoinsAskForWhatIsMissing()
 		{
 			using (GameFixture game = new GameFixture())
 			{
@@ -104,12 +141,18 @@ namespace Mimenia.Tests
 				game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "wait 1", "tap 100 600", "wait 1");
 				Assert.Contains("text: " + Language.Get("FailLimitReached"), game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fountain", "screen"));
 				Assert.Contains("text: " + Language.Get("Level_needed", 2), game.Run("click production", "wait 1", "click bakery", "screen"));
-				Player.Current.Population.Value = Player.Current.Population.Limit;
-				Assert.Contains("text: " + Language.Get("FailPopulationLimit"), game.Run("click houses", "wait 1", "click house", "screen"));
+				// The bakery needs ten people at work: the need-people message over the shop says so.
+				Player.Current.Population.Value = 0;
+				QuestTests.ReachLevel(game, 2);
+				string workers = game.Run("click shopButton", "wait 1", "click production", "wait 1", "click bakery", "wait 1", "screen");
+				Assert.Contains("[ShopWindow]", workers);
+				Assert.Contains("titleText: " + Language.Get("workPeopleLocale"), workers);
 				Assert.Equal(city + 1, Player.Current.Entities.GetEntities().Count(e => e.EntityData.Category != EntityCategory.Customer && e.EntityData.Category != EntityCategory.Citizen));
-				Player.Current.Items.RemoveItems(new List<Item> { new Item(ItemDatabase.instance.basicCurrencyId, 400) }, null, StatisticTag.NONE);
-				game.Run("click decorations", "wait 1", "click flowerbed", "wait 1", "tap 100 600", "wait 1");
-				Assert.Contains(WindowBase.OpenedWindows, w => w is UINeedResourcesInterface);
+				Player.Current.Items.RemoveItems(new List<Item> { new Item(ItemDatabase.instance.basicCurrencyId, Coins - 20) }, null, StatisticTag.NONE);
+				string shortage = game.Run("click okButton", "click decorations", "wait 1", "click flowerbed", "wait 1", "tap 100 600", "wait 1", "screen");
+				Assert.Contains("[UINeedResourcesInterface]", shortage);
+				// The row shows the 30 coins missing of the flowerbed's 50.
+				Assert.Matches(@"  countText: 30\s", shortage);
 				Assert.Equal(20, Coins);
 				Assert.Empty(game.Errors);
 			}
@@ -200,6 +243,21 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void ASecondTapOnALockedAreaShortOfCoinsOffersTheShortageWhichGemsBuy()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string area1 = At(game.Run("wait 1", "pinch 640 360 400 100", "wait 2", "press 1000 650", "move 800 450", "move 600 250", "release", "wait 3", "screen"), "Area 1");
+				Player.Current.Items.RemoveItems(new List<Item> { new Item(ItemDatabase.instance.basicCurrencyId, 400) }, null, StatisticTag.NONE);
+				Assert.Contains("[UINeedResourcesInterface]", game.Run("tap " + area1, "wait 1", "tap " + area1, "wait 1", "screen"));
+				game.Run("click buyButton", "wait 1");
+				Assert.True(AreaManager.instance[1].Unlocked);
+				Assert.Equal(0, Coins);
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void APinchSnapsTheZoomToALevelAndShowingATargetFliesTheCameraToIt()
 		{
 			using (GameFixture game = new GameFixture())
@@ -215,15 +273,17 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void AtThePeopleLimitThePeopleButtonAsksForHousesAHouseIsRefusedAndACottageRaisesTheLimit()
+		public void AtThePeopleLimitThePeopleButtonAndTheShopsHouseAskForHousesAndACottageRaisesTheLimit()
 		{
 			using (GameFixture game = new GameFixture())
 			{
 				game.Run("wait 1", "click shopButton", "wait 1", "click house", "wait 1", "tap 100 600", "wait 31", "tap 640 360", "wait 1");
 				Assert.Equal(20, Player.Current.Population.Value);
 				Assert.Contains("titleText: " + Language.Get("maxPeopleLocale"), game.Run("click peopleButton", "wait 2", "screen"));
-				Assert.Contains("text: " + Language.Get("FailPopulationLimit"), game.Run("click okButton", "click shopButton", "wait 1", "click house", "screen"));
-				game.Run("click cottage", "wait 1", "tap 100 600", "wait 21");
+				string full = game.Run("click okButton", "click shopButton", "wait 1", "click house", "wait 1", "screen");
+				Assert.Contains("[ShopWindow]", full);
+				Assert.Contains("titleText: " + Language.Get("maxPeopleLocale"), full);
+				game.Run("click okButton", "click cottage", "wait 1", "tap 100 600", "wait 21");
 				game.Tap("cottage");
 				Assert.Equal(40, Player.Current.Population.Limit);
 				Assert.Contains("[UIHintInterface]", game.Run("click peopleButton", "wait 1", "screen"));

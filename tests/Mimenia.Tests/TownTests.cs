@@ -1,6 +1,6 @@
 // Jobs 13 and 15-17: a fence by a house, roads and footpaths laid, priced, confirmed and deleted, and the units that
-// walk and drive the town. A road, path or fence is put where the shop puts what it sells (EntityBase.Create,
-// EntityBuilder.CreateStatic and MapObject.StartDrag); the rest is typed.
+// walk and drive the town. A road or path is put where the shop puts what it sells (EntityBase.Create); the rest is
+// typed.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -47,13 +47,14 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void ARoadIsLaidByTapsAndTheFlagPricedConfirmedAndARunDeleted()
+		public void ARoadIsLaidByTapsAndTheFlagButNotOffTheMapPricedConfirmedAndARunDeleted()
 		{
 			using (GameFixture game = new GameFixture())
 			{
 				game.Run("wait 1");
 				EntityBase.Create(EntityDatabase.instance[30], new Vector3(14.5f, 0f, 6.5f));
-				game.Run("wait 1", "tap " + At(14.5f, 2.5f), "wait 1", "press " + At(14.5f, 2.5f), "move " + At(14.5f, 0.5f), "release");
+				// The flag dragged on past the map's edge lays no tile there.
+				game.Run("wait 1", "tap " + At(14.5f, 2.5f), "wait 1", "press " + At(14.5f, 2.5f), "move " + At(14.5f, 0.5f), "move " + At(14.5f, -1.5f), "release");
 				Assert.Contains("PaymentText: 40", game.Run("wait 1", "screen"));
 				game.Run("click ConfirmButton", "wait 1");
 				Assert.Equal(460, Coins());
@@ -101,26 +102,41 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void AFenceByAHouseIsBuiltWithItsBonusAndDeletedAfterConfirming()
+		public void AFenceBoughtByAHouseIsDrawnOncePaidWithItsBonusAndDeletedAfterConfirmingNotCancelling()
 		{
 			using (GameFixture game = new GameFixture())
 			{
-				game.Run("wait 1");
-				EntityBuilder fence = EntityBuilder.CreateStatic(EntityDatabase.instance[32], new Vector3(2.5f, 0f, 4.5f), false);
-				game.Run("wait 1");
-				fence.GetData<ComponentMapObjectData>().mapObject.StartDrag();
-				game.Run("wait 0.5", "tap 1100 150", "wait 1");
+				string screen = game.Run("wait 1", "click shopButton", "wait 1", "click decorations", "wait 1", "click fence", "wait 1", "tap 1100 150", "wait 1", "screen");
 				ushort house = Player.Current.Entities.GetEntities(EntityCategory.House)[0].ID;
-				string screen = game.Run("screen");
 				Assert.Equal(24, Regex.Matches(screen, "fence\\(Clone\\) at").Count);
+				Assert.Equal(460, Coins());
 				Assert.Equal(1.5f, HouseFenceBuilder.Instance.GetCoinBonus(house));
 				string tile = Regex.Match(screen, "fence\\(Clone\\) at (\\d+ \\d+)").Groups[1].Value;
 				game.Run("tap " + tile, "wait 1");
 				game.Run("tap " + At(HouseFenceBuilder.Instance.DeleteButton.transform.position), "wait 1");
 				Assert.Contains("Question: Remove this fence?", game.Run("screen"));
-				game.Run("click ConfirmButton", "wait 1");
+				game.Run("click CancelButton", "wait 1");
+				Assert.True(HouseFenceBuilder.Instance.FenceExists(house));
+				game.Run("tap " + tile, "wait 1");
+				game.Run("tap " + At(HouseFenceBuilder.Instance.DeleteButton.transform.position), "wait 1", "click ConfirmButton", "wait 1");
 				Assert.DoesNotContain("fence(Clone)", game.Run("screen"));
 				Assert.False(HouseFenceBuilder.Instance.FenceExists(house));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void AFenceWhoseShortageIsDeclinedIsNotDrawn()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				Player.Current.Items.RemoveItems(new List<Item> { new Item(ItemDatabase.instance.basicCurrencyId, 480) }, null, StatisticTag.NONE);
+				game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fence", "wait 1", "tap 1100 150", "wait 1", "click closeButton", "wait 1");
+				Assert.DoesNotContain("fence", game.Run("screen"));
+				Assert.Equal(20, Coins());
+				game.Run("quit");
+				Assert.DoesNotContain("houseID", System.IO.File.ReadAllText(game.PrefsFile));
 				Assert.Empty(game.Errors);
 			}
 		}

@@ -1,4 +1,6 @@
 using System;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
 using UnityEngine;
 
 namespace Mimenia.SDK.Entities
@@ -15,7 +17,12 @@ namespace Mimenia.SDK.Entities
 		private ComponentJobQueueData jobs;
 		private ComponentMapObjectData map;
 
-		public bool IsConfirmed { get; private set; }
+		// What is not yet placed and paid is temporary: the profile does not save it.
+		public bool IsConfirmed
+		{
+			get { return !IsTemporary; }
+			private set { IsTemporary = !value; }
+		}
 		public bool IsComplete { get; private set; }
 
 		public EntityData Entity
@@ -59,6 +66,7 @@ namespace Mimenia.SDK.Entities
 		protected override void Init()
 		{
 			base.Init();
+			IsConfirmed = false;
 			jobs = GetData<ComponentJobQueueData>();
 			map = GetData<ComponentMapObjectData>();
 
@@ -85,6 +93,8 @@ namespace Mimenia.SDK.Entities
 				return;
 
 			IsConfirmed = true;
+			// A fence paid for by a house is drawn by the fence builder, and the builder goes.
+			bool handed = entity.Category == EntityCategory.Fence && Map.instance.HandFence(map.mapObject);
 			int time = entity.BuildTime();
 			if (time > 0 && jobs != null)
 				jobs.AddJob(time);
@@ -93,6 +103,8 @@ namespace Mimenia.SDK.Entities
 
 			if (OnGlobalConfirm != null)
 				OnGlobalConfirm(this, true);
+			if (handed)
+				Destroy();
 		}
 
 		public void BuildTimerComplete()
@@ -137,6 +149,9 @@ namespace Mimenia.SDK.Entities
 				result.Deserialize(json);
 			}
 			result.ViewObjectCreate();
+			// A new building pays its experience; a packed one was paid when it was built.
+			if (json == null)
+				result.Player.Items.AddItem(ItemDatabase.instance.expId, data.BuildReward(), result.ViewGameObject, StatisticTag.SHOP, ProcessMethod.Experience);
 
 			if (OnGlobalBuilt != null)
 				OnGlobalBuilt(result, _timed);

@@ -94,7 +94,7 @@ namespace Mimenia.SDK.Fences
 				DeleteButton.bubbles[0].GetComponent<BubbleButton>().onClick += () =>
 				{
 					UIConfirmAction.Instance.Open();
-					UIConfirmAction.Instance.Init(() => DeleteFence(), null, DeleteTag);
+					UIConfirmAction.Instance.Init(() => DeleteFence(), DeselectFence, DeleteTag);
 					DeleteButton.gameObject.SetActive(false);
 				};
 				float minX = float.MaxValue;

@@ -143,10 +143,11 @@ namespace Mimenia.SDK.GUI
 			}
 		}
 
-		// A tap on an area of the map: the windows give way to the area's selection.
+		// A tap on an area of the map: the windows give way to the area's selection. A tap on the
+		// selected one buys it (BuySelectedArea, before this call), and what its payment opens stays.
 		public void OnAreaSelect(Area _area)
 		{
-			if (_area != null)
+			if (_area != null && _area != selectedArea)
 			{
 				CloseAllWindows(false);
 				selectedArea = _area;

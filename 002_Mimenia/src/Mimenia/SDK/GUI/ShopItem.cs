@@ -112,6 +112,12 @@ namespace Mimenia.SDK.GUI
 					{
 						SoaringText.instance.Init(data.MinLevel(), 1f);
 					}
+					// Short of people: the need-people message over the shop, for the limit (Population's
+					// refusal) or for the people a building needs.
+					else if (canBuy.Message == "FailPopulationLimit" || canBuy.Type.CheckFlag(EntityData.CanBuyResult.FailPoplulationLimit))
+					{
+						NeedPeopleMessages.Instance.Show(canBuy.Message == "FailPopulationLimit");
+					}
 					else
 					{
 						SoaringText.instance.Init(Language.Get(canBuy.Message));

@@ -171,7 +171,8 @@ namespace Mimenia.SDK.Road
 
     public void AddPoint(RoadPoint roadPoint, bool _automaticBuild = true)
     {
-      if (!roadPoint.IsAvailible() || this.HavePoint(roadPoint.Point))
+      // A tile with no graph nodes (off the map) is dropped, as the path drops it.
+      if (roadPoint.GetPointNodes().Count == 0 || !roadPoint.IsAvailible() || this.HavePoint(roadPoint.Point))
         return;
       this.CurrentPoint = roadPoint;
       if (_automaticBuild)
