@@ -42,16 +42,28 @@ namespace Mimenia.Tests
 			{
 				Upload("bob:Bob");
 				GameServerFixture.User("alice:Alice", "bob:Bob");
+				string prefs;
 				using (GameFixture game = new GameFixture())
 				{
+					prefs = game.PrefsFile;
 					game.Run("wait 1");
+					// Level 2 starts Alice's special offer, which runs while she visits.
+					QuestTests.ReachLevel(game, 2);
 					Assert.Contains("name: Bob", SignIn(game));
-					// The first press asks the server whether Bob has a city; the next one goes there.
+					// The first press asks the server whether Bob has a city, and once it answers his row shows his reward
+					// ready; the next press goes there.
 					Assert.Contains("text: Your friend's city is not available yet.", game.Run("click inviteButton", "screen"));
-					Assert.Contains("In the city of Bob", game.Run("wait 1", "click inviteButton", "wait 2", "screen"));
-					Assert.DoesNotContain("In the city of", game.Run("click shopButton", "wait 2", "screen"));
+					Assert.Contains("reward shows reward", game.Run("wait 1", "screen"));
+					Assert.Contains("In the city of Bob", game.Run("click inviteButton", "wait 2", "screen"));
+					string home = game.Run("click shopButton", "wait 2", "screen");
+					Assert.DoesNotContain("In the city of", home);
+					Assert.Contains("specialOfferTime: ", home);
+					game.Run("quit");
 					Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 				}
+				// The quit saved her city with the offer running.
+				using (GameFixture game = new GameFixture(prefs))
+					Assert.Contains("specialOfferTime: ", game.Run("wait 2", "screen"));
 			}
 		}
 
