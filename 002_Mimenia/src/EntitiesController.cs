@@ -119,7 +119,9 @@ public class EntitiesController : PlayerStored
         // picked up because Count is re-read every pass.
         for (int i = 0; i < entitiesToShow.Count; i++)
         {
-            if (entitiesToShow[i] == null)
+            // An entity taken off the map while it waited (stored, cleared) gets no view: its destruction ends
+            // only with the frame.
+            if (entitiesToShow[i] == null || !entities.Contains(entitiesToShow[i]))
                 continue;
             entitiesToShow[i].ViewObjectCreate();
             // At most five view objects are created per frame to spread the load; for example 23

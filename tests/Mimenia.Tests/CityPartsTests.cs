@@ -111,13 +111,25 @@ namespace Mimenia.Tests
 				Assert.Contains("flowerbed at ", game.Run("wait 1", "screen"));
 				game.Run("quit");
 			}
-			EditProfile(prefs, p => p["ver"] = "0.9");
+			// Citizens were walking near the flowerbed and the dog when the older version saved.
+			EditProfile(prefs, p =>
+			{
+				p["ver"] = "0.9";
+				JObject entities = JObject.Parse((string)p["en"]);
+				for (int i = 0; i < 8; i++)
+					((JArray)entities["list"]).Add(new JObject { ["eId"] = 100 + 2 * i, ["x"] = 2.5 + 0.5 * i, ["z"] = 9, ["sId"] = 33 });
+				p["en"] = entities.ToString();
+			});
 			using (GameFixture game = new GameFixture(prefs))
 			{
-				string screen = game.Run("wait 1", "screen");
+				// The stored flowerbed leaves the map at once; the dog and the citizens stay.
+				string screen = game.Run("wait 0.2", "screen");
 				Assert.DoesNotContain("flowerbed at ", screen);
+				Assert.Contains("dog at ", screen);
 				Assert.Contains("house at ", screen);
+				Assert.Equal(8, Player.Current.Entities.GetEntities().Count(e => e.EntityData.name == "citizen"));
 				Assert.Single(Player.Current.Entities.GetEntitiesInStorage(4));
+				Assert.Equal(1, Player.Current.Entities.storageCount());
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
