@@ -94,6 +94,12 @@ public class CarSpawner : MonoBehaviour
 		Player.OnAfterLoaded += OnLoad;
 	}
 
+	void OnDestroy()
+	{
+		EntityBase.OnEntityVisibility -= OnVisible;
+		Player.OnAfterLoaded -= OnLoad;
+	}
+
 	void OnVisible(EntityView _entityView, bool _b)
 	{
 		if(PossibleTargets.IndexOf(_entityView.Entity.EntityData.Category) < 0)

@@ -66,15 +66,23 @@ public class CitizenSpawner : MonoBehaviour
 	void Awake()
 	{
 		Instance = this;
-		Player.OnAfterLoaded += (_player, _b) =>
-		{
-			// The existing list is created only after a load, so CreateMob needs a loaded player
-			// first.
-			existing = new List<EntityBase>(MaxMobsFinal(_player) + 1);	
-			DoSpawn(_player);
-		};
+		Player.OnAfterLoaded += OnAfterLoaded;
 		Player.OnLevelUp += DoSpawn;
 		Player.OnBeforeLoad += (_player, _b) => CleanupMobs();
+	}
+
+	void OnAfterLoaded(Player _player, bool _b)
+	{
+		// The existing list is created only after a load, so CreateMob needs a loaded player
+		// first.
+		existing = new List<EntityBase>(MaxMobsFinal(_player) + 1);	
+		DoSpawn(_player);
+	}
+
+	void OnDestroy()
+	{
+		Player.OnAfterLoaded -= OnAfterLoaded;
+		Player.OnLevelUp -= DoSpawn;
 	}
 
 	#endregion

@@ -30,13 +30,20 @@ public class GirlSpawner : MonoBehaviour
     {
         Instance = this;
 
-        Player.OnAfterLoaded += (_player, _b) =>
-        {
-            if (IsTutorial() || !Player.Active.IsCurrent())
-                return;
+        Player.OnAfterLoaded += OnAfterLoaded;
+    }
 
-            DoSpawn();
-        };
+    void OnAfterLoaded(Player _player, bool _b)
+    {
+        if (IsTutorial() || !Player.Active.IsCurrent())
+            return;
+
+        DoSpawn();
+    }
+
+    void OnDestroy()
+    {
+        Player.OnAfterLoaded -= OnAfterLoaded;
     }
 
     public bool IsTutorial()

@@ -51,7 +51,7 @@ public class SpecialOfferData : PlayerStored
 		Player.OnLevelUp += LevelUp;
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		Player.OnLevelUp -= LevelUp;
 	}

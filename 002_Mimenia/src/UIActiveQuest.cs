@@ -19,8 +19,7 @@ public class UIActiveQuest : MonoBehaviour
 
     void Awake()
     {
-        // Only the last awakened instance is kept; the static events are never unsubscribed in the
-        // shown code.
+        // Only the last awakened instance is kept; the handlers come off the static events in OnDestroy.
         instance = this;
         Player.OnAfterLoaded += Player_OnAfterLoaded;
         Player.OnActiveChanged += PlayerOnOnAfterLoaded;
@@ -30,6 +29,18 @@ public class UIActiveQuest : MonoBehaviour
         CBQuestManager.OnQuestBegin += CbQuestManagerOnOnQuestBegin;
         CBQuestManager.OnQuestComplete += CBQuestManager_OnQuestComplete;
         CBQuestManager.OnQuestStage += CBQuestManager_OnQuestStage;
+    }
+
+    void OnDestroy()
+    {
+        Player.OnAfterLoaded -= Player_OnAfterLoaded;
+        Player.OnActiveChanged -= PlayerOnOnAfterLoaded;
+        GUIManager.OnWindowOpened -= GUIManager_OnWindowOpened;
+        GUIManager.OnWindowClosed -= GUIManager_OnWindowClosed;
+        CBQuestManager.OnQuestPending -= CBQuestManager_OnQuestPending;
+        CBQuestManager.OnQuestBegin -= CbQuestManagerOnOnQuestBegin;
+        CBQuestManager.OnQuestComplete -= CBQuestManager_OnQuestComplete;
+        CBQuestManager.OnQuestStage -= CBQuestManager_OnQuestStage;
     }
 
     private void GUIManager_OnWindowClosed(WindowBase obj = null)

@@ -335,6 +335,16 @@ public class UIMainInterface : MonoBehaviour
 		PlayerData.SerializationSubscribe("vote", Serialize, Deserialize);
     }
 
+    private void OnDestroy()
+    {
+        UIEventManager.needShowMainUI -= NeedShowMainUi;
+        PlayerExperience.LevelUpEvent -= OpenLevelUpWindow;
+        Player.NewBuildingListUpdate -= SetCountOfNewInShop;
+        Player.OnActiveChanged -= PlayerOnOnActiveChanged;
+        Population.OnValuesDown -= SetPopulation;
+        PlayerData.SerializationUnsubscribe("vote");
+    }
+
     private void SetPopulation(int i)
     {
         // A drop of zero is ignored; any other change flashes the counter with the bad colour.

@@ -88,7 +88,7 @@ namespace Mimenia.Tests
 		[Fact]
 		public void TheDebugKeysSendResourceParticlesAndKeyZeroStartsAFreshProfile()
 		{
-			using (GameFixture game = new GameFixture())
+			using (GameFixture game = new GameFixture(tutorial: true))
 			{
 				game.Run("wait 1");
 				int before = Object.FindObjectsOfType<AttractedParticles>().Length;
@@ -96,9 +96,15 @@ namespace Mimenia.Tests
 				Assert.Equal(before + 2, Object.FindObjectsOfType<AttractedParticles>().Length);
 				Assert.Empty(game.Errors);
 				Player.Current.Items.AddItem(0, 100, null, Mimenia.SDK.Plugins.StatisticTag.Test);
-				game.Run("key Alpha0", "wait 1");
+				game.Run("click nextButton", "click nextButton");
+				// The reloaded scene starts as a first start does: its HUD shows the new profile, its tutorial begins, and
+				// the destroyed scene's objects answer no event.
+				string screen = game.Run("key Alpha0", "wait 3", "screen");
 				Assert.True(Player.Current.IsNewProfile);
 				Assert.Equal(500, (int)Player.Current.Items.Coins.Count);
+				Assert.Contains("coinsCountText: 500", screen);
+				Assert.Contains("text: " + Language.Get("tut_welcome"), screen);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
 	}

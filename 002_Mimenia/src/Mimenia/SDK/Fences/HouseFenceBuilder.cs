@@ -71,9 +71,10 @@ namespace Mimenia.SDK.Fences
 			GameCamera.OnEmptyClick -= OnEmptyClick;
 		}
 
-		private void Destroy()
+		private void OnDestroy()
 		{
 			UnSuscribe();
+			PlayerData.SerializationUnsubscribe("fence");
 		}
 
 

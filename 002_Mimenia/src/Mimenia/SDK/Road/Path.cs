@@ -34,6 +34,12 @@ namespace Mimenia.SDK.Road
             PlayerData.SerializationSubscribe("pathPoints", Serialize, Deserialize);
         }
 
+        private void OnDestroy()
+        {
+            GameCamera.OnClick -= MapClick;
+            PlayerData.SerializationUnsubscribe("pathPoints");
+        }
+
         /// <summary>
         /// Builds each path tile's neighbour mask: 1 for a tile at +CellWidth, 2 for -CellWidth, 4
         /// for -CellHeight, 8 for +CellHeight. A tile with path on its right and below

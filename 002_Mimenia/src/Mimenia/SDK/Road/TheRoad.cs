@@ -74,6 +74,12 @@ namespace Mimenia.SDK.Road
       PlayerData.SerializationSubscribe<JsonObject>("roadPoints", new PlayerData.SerializatorDelegate<JsonObject>(this.Serialize), new PlayerData.DeserializatorDelegate<JsonObject>(this.Deserialize));
     }
 
+    private void OnDestroy()
+    {
+      GameCamera.OnClick -= new Action<Transform>(this.MapClick);
+      PlayerData.SerializationUnsubscribe("roadPoints");
+    }
+
     private void PreClick()
     {
       Ray ray = GameCamera.instance.camera.MouseRay();
