@@ -71,10 +71,6 @@ public class TutorialActionMove : Mimenia.SDK.Tutorial.TutorialAction
 		if(unit == null)
 			return false;
 
-		// Если даже одного юнита будем ждать - только в StopChecker
-		unit.OnStop += StopChecker;
-		waitList.Add(unit);
-
 		bool result = true;
 
 		if(AreaSize != Vector2.zero)
@@ -85,6 +81,11 @@ public class TutorialActionMove : Mimenia.SDK.Tutorial.TutorialAction
 		{
 			result = unit.Move(Target);
 		}
+		// Subscribed once the move has begun: the move stops the unit's walk first, whose stop is
+		// not this one.
+		// Если даже одного юнита будем ждать - только в StopChecker
+		unit.OnStop += StopChecker;
+		waitList.Add(unit);
 		if (!result)
 		{
 			// A refused move is released at once without completing, leaving completion to

@@ -228,9 +228,8 @@ public class Unit : MonoBehaviour
         }
         float aunitspeed = GetSpeed();
         float length = 0;
-        // Sums segments up to the second-to-last node only; e.g. nodes at 0, 1, 3 give length 1,
-        // not 3, so iTween time is length / speed over that partial sum.
-        for (int k = 1; k < _path.count - 1; k++)
+        // The path's whole length over the speed is iTween's time.
+        for (int k = 1; k < _path.count; k++)
         {
             length += (Vector3.Distance(_path[k], _path[k - 1]));
         }

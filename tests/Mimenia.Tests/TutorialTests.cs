@@ -30,10 +30,17 @@ namespace Mimenia.Tests
 				Assert.Contains("text: This is your farm. Tap it!", screen);
 				screen = game.Run("click nextButton", "wait 0.5", "tap " + QuestTests.Point(screen, "farm"), "wait 1", "screen");
 				Assert.Contains("TutorialArrow points at farm", screen);
-				Assert.Contains("text: Tap the settings button.", game.Run("wait 61", "screen"));
+				// The farm's progress window (the produce window closed by a tap beside it) points at its speed-up button.
+				screen = game.Run("tap 100 650", "wait 1", "tap " + QuestTests.Point(screen, "farm"), "wait 1", "screen");
+				Assert.Contains("text: Tap the speed-up button to finish at once.", screen);
+				Assert.Contains("TutorialArrow points at speedUpButton", screen);
+				Assert.Contains("text: Tap the settings button.", game.Run("click speedUpButton", "wait 1", "screen"));
 				Assert.Contains("UITraningAnim lessonAnimator plays Settings", game.Run("click nextButton", "click settingsButton", "wait 0.5", "screen"));
+				// The girl walks to the tutorial's path and along it, to its last point.
+				screen = game.Run("click okButton", "wait 5", "pinch 640 360 400 100", "wait 5", "screen");
+				Vector3 end = Camera.main.WorldToScreenPoint(GameObject.Find("/Tutorials/Tutorial Path/Tutorial Path 2").transform.position);
+				Assert.Contains($"unit girl at {Mathf.RoundToInt(end.x)} {Mathf.RoundToInt(end.y)}", screen);
 				// It waits for a citizen to be given the goods it asks for: tapped where the zoomed-out map shows it.
-				screen = game.Run("click okButton", "wait 5", "pinch 640 360 400 100", "wait 1", "screen");
 				Assert.DoesNotContain("text: Visit your friends", screen);
 				foreach (Match citizen in Regex.Matches(screen, @"  citizen at (\d+ \d+)"))
 					if ((screen = game.Run("tap " + citizen.Groups[1].Value, "wait 0.5", "screen")).Contains("[UIMobsInterface]"))
@@ -41,8 +48,15 @@ namespace Mimenia.Tests
 				string[] item = QuestTests.Point(screen, "drag item \\d+").Split(' ');
 				int x = int.Parse(item[0]), y = int.Parse(item[1]);
 				screen = game.Run($"press {x} {y}", $"move {x + 60} {y + 60}", $"move {x + 120} {y + 120}", "release", "wait 0.5", "screen");
+				Assert.DoesNotContain("text: Visit your friends", screen);
+				// The farm's wheat collected from its table, a tap opens its produce window, whose recipe the tutorial selects.
+				screen = game.Run("tap " + QuestTests.Point(screen, "table item"), "wait 1", "screen");
+				screen = game.Run("tap " + QuestTests.Point(screen, "farm"), "wait 1", "screen");
+				Assert.Contains("[UIProduceInterface]", screen);
 				Assert.Contains("text: Visit your friends", screen);
-				Assert.Contains("text: Well done!", game.Run("click nextButton", "click friendsButton", "wait 2", "screen"));
+				// Another window does not end the friends step; the friends window does.
+				Assert.DoesNotContain("text: Well done!", game.Run("click nextButton", "click addCrystalButton", "wait 1", "screen"));
+				Assert.Contains("text: Well done!", game.Run("click friendsButton", "wait 2", "screen"));
 				Assert.DoesNotContain("[UITutorialInterface]", game.Run("click nextButton", "wait 1", "screen"));
 				game.Run("quit");
 				Assert.Equal(1, (int)Played(game.PrefsFile)["Tutorial"]);
