@@ -1,5 +1,6 @@
 // Stand-ins for UnityEngine's Animator, Animation and ParticleSystem. No clips are here: they keep the state,
-// parameters and play calls the game makes; an Animator has the states its data names.
+// parameters and play calls the game makes; an Animator has the states its data names, and a bool set or a trigger
+// named as one of them plays that state (the controller's transitions are not here).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -95,6 +96,8 @@ namespace UnityEngine
 		public void SetBool(int id, bool value)
 		{
 			parameters[id] = value;
+			if (value && HasState(0, id))
+				Play(id);
 		}
 
 		public bool GetBool(string name)
@@ -116,6 +119,8 @@ namespace UnityEngine
 		public void SetTrigger(int id)
 		{
 			parameters[id] = true;
+			if (HasState(0, id))
+				Play(id);
 		}
 
 		public void ResetTrigger(int id)

@@ -203,6 +203,23 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void ABarnBoughtFromTheShopMakesMilkOfWheatAndItsCowsWanderWhileItProduces()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				string barn = At(game.Run("wait 1", "click shopButton", "wait 1", "click production", "wait 1", "click barn", "wait 1", "screen"), "barn");
+				game.Run("tap 100 600", "wait 21", "tap " + barn, "wait 1", "tap 640 600", "wait 1");
+				Assert.Contains("cow animator plays Idle", game.Run("screen"));
+				game.Tap("barn");
+				string window = game.Run("screen");
+				Assert.Contains("[UIProduceInterface]", window);
+				Assert.Contains("cow animator plays IsMoving", game.Run(Drag(At(window, "drag item 4"), game.PointOf("barn")).Concat(new[] { "wait 2", "screen" }).ToArray()));
+				Assert.Contains("cow animator plays Idle", game.Run("wait 120", "screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void ARecipeWithoutItsItemsStartsNothingUntilTheShortageIsBoughtWithGems()
 		{
 			using (GameFixture game = new GameFixture())
