@@ -332,6 +332,9 @@ namespace Mimenia.Host
 				if (OnScreen(world))
 					output.WriteLine("  " + go.name + " at " + ScreenPoint(world));
 			}
+			// The tiles the road and the footpath lay.
+			foreach (Mimenia.SDK.Road.RoadBase road in UnityEngine.Object.FindObjectsOfType<Mimenia.SDK.Road.RoadBase>())
+				output.WriteLine("  " + road.name + " lays " + road.Points.Count + " tiles");
 			if (AreaHighlight.instance != null && AreaHighlight.instance.IsShown)
 				output.WriteLine("  area selected at " + ScreenPoint(AreaHighlight.instance.transform.position) + ", " + AreaHighlight.instance.Nodes.Count + " cells");
 			// The buttons a dragged building is dropped on, while they show.

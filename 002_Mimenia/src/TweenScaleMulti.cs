@@ -28,6 +28,8 @@ public class TweenScaleMulti : MonoBehaviour
 			}
 		}
 		if (tween == null) tween = _go.AddComponent<TweenScaleMulti>();
+		// A hidden object is shown by its tween, as a batch's new part pops in.
+		_go.SetActive(true);
 		tween.Set(_duration, _baseScale, _scales);
 		return tween;
 	}
