@@ -124,10 +124,10 @@ namespace Mimenia.Tests
 			using (GameFixture game = new GameFixture())
 			{
 				string screen = game.Run("wait 1", "screen");
-				game.Run("tap " + Point(screen, "delivery"), "wait 1", "click SendButton", "wait 1", "click button", "wait 1", "click takeRewardButton", "wait 1");
+				game.Run("tap " + Point(screen, "delivery"), "wait 1", "click SendButton", "wait 1", "click The first order", "wait 1", "click takeRewardButton", "wait 1");
 				ReachLevel(game, 2);
-				game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fence", "wait 1", "tap 1100 150", "wait 1");
-				Assert.Matches(@"itemProgress: 1/1\s+itemDescription: Build: Fence x 1", game.Run("click button", "wait 1", "screen"));
+				game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fence", "wait 1", "tap 100 600", "wait 1");
+				Assert.Matches(@"itemProgress: 1/1\s+itemDescription: Build: Fence x 1", game.Run("click A bigger town", "wait 1", "screen"));
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
