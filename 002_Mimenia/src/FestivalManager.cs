@@ -22,6 +22,8 @@ public class FestivalManager : MonoBehaviour
 
 	public static FestivalManager Instance;
 
+	private const string SaveKey = "festival";
+
 	[Tooltip("Уровень, с которого открывается фестиваль")]
 	public int Level = 8;
 	public List<int> RestockHours = new List<int> { 0, 8, 16 };
@@ -52,11 +54,47 @@ public class FestivalManager : MonoBehaviour
 	{
 		Instance = this;
 		Player.OnAfterLoaded += OnAfterLoaded;
+		PlayerData.SerializationSubscribe<JsonObject>(SaveKey, Serialize, Deserialize);
 	}
 
 	private void OnDestroy()
 	{
 		Player.OnAfterLoaded -= OnAfterLoaded;
+		PlayerData.SerializationUnsubscribe(SaveKey);
+	}
+
+	// The coins of the sale, their time and the stock are kept in the profile.
+	private JsonObject Serialize(Player _player)
+	{
+		var stock = new JsonArray();
+		foreach (var item in Items)
+		{
+			var data = item.Serialize();
+			data["b"] = item.IsBought;
+			stock.Add(data);
+		}
+		var result = new JsonObject();
+		result["c"] = pendingCoins != null ? pendingCoins.Serialize() : null;
+		result["t"] = pendingTime;
+		result["s"] = stock;
+		return result;
+	}
+
+	private void Deserialize(Player _player, JsonObject _data)
+	{
+		if (_player != Player.Current)
+			return;
+		Items.Clear();
+		var coins = JSONHelper.Get(_data, "c", (JsonObject)null);
+		pendingCoins = coins != null ? new Item(coins) : null;
+		pendingTime = JSONHelper.Get(_data, "t", 0L);
+		var stock = JSONHelper.Get(_data, "s", (JsonArray)null);
+		if (stock != null)
+			foreach (var element in stock)
+			{
+				var item = new Item((JsonObject)element);
+				Items.Add(new ItemFlagged(item.id, (int)item.Count) { IsBought = JSONHelper.Get((JsonObject)element, "b", false) });
+			}
 	}
 
 	// The market is stocked once the player's profile is there.
@@ -66,7 +104,7 @@ public class FestivalManager : MonoBehaviour
 			GenerateItems();
 	}
 
-	// A new stock of StockCount items the player can produce.
+	// A new stock of StockCount goods the player can produce.
 	public void GenerateItems()
 	{
 		Items.Clear();
@@ -74,7 +112,7 @@ public class FestivalManager : MonoBehaviour
 		foreach (var entry in ItemDatabase.instance.entries)
 		{
 			var data = entry as ItemData;
-			if (data != null && data.Category != ItemCategory.Currency && data.CanBeProduced(Player.Current))
+			if (data != null && data.Category == ItemCategory.Resource && data.CanBeProduced(Player.Current))
 				ids.Add(data.id);
 		}
 		while (ids.Count > 0 && Items.Count < StockCount)

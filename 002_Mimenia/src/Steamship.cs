@@ -64,9 +64,9 @@ public class Steamship: Vehicle {
         ToggleWiggle(false);
         if (unlocked && cooldown > 0L)
         {
-            // A ship still on cooldown waits at the last point of the return path and re-attaches
-            // the saved return callback.
-            transform.position = path[path.count - 1];
+            // A ship still on cooldown waits at sea at the first point of the return path (at its last
+            // point, the wharf's load would take it for home) and re-attaches the saved return callback.
+            transform.position = path[0];
             onReturnOnce = Player.Current.Quests.ShipReturn;
             if (onReturnOnce != null)
                 onReturn += onReturnOnce;
@@ -102,7 +102,11 @@ public class Steamship: Vehicle {
 	protected override void Update() {
 		base.Update();
 		if (Player.Current != null && Player.Current.Loaded && unlocked && !available && !sailing && cooldown == 0L)
+		{
+			// The summon attaches the return callback again.
+			onReturn -= onReturnOnce;
 			SummonShip(Player.Current.Quests.ShipReturn);
+		}
 	}
 
 	protected override void Start(){

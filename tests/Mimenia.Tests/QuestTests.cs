@@ -77,6 +77,21 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void AnotherDeliveryOrderIsSelectedByItsTileThatShowsItsName()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("tap " + Point(game.Run("wait 1", "screen"), "delivery"), "wait 1");
+				string name = Language.Get(Player.Current.Quests.CarQuests[1].Name);
+				string screen = game.Run("click " + name, "wait 1", "screen");
+				Assert.Contains("QuestText: " + name + "\n", screen);
+				Assert.Contains("QuestNumber: 2\n", screen);
+				Assert.DoesNotContain("quest_name", screen);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
 		public void ADeletedDeliveryOrderIsReplacedAfterItsCooldown()
 		{
 			using (GameFixture game = new GameFixture())

@@ -1,5 +1,6 @@
 // Jobs 30 and 35 and the tourists: the ship repaired at its wharf, its crates loaded, its tourists ashore and aboard,
-// the ship gone and back; a festival box loaded from the storage and sold; through the host's start and commands.
+// the ship gone and back; a festival box loaded from the storage and sold; the crates, the trip and the sale kept
+// across a restart; through the host's start and commands.
 using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
@@ -20,10 +21,9 @@ namespace Mimenia.Tests
 		// Pans the view to the wharf and taps it.
 		static void TapWharf(GameFixture game)
 		{
-			string screen = game.Run("screen");
-			if (QuestTests.Point(screen, "Desk_ship") == "")
-				screen = game.Run("press 900 300", "move 700 300", "move 500 300", "release", "wait 1", "screen");
-			game.Run("tap " + QuestTests.Point(screen, "Desk_ship"), "wait 1");
+			if (QuestTests.Point(game.Run("screen"), "Desk_ship") == "")
+				game.Run("press 900 300", "move 700 300", "move 500 300", "release", "wait 1");
+			game.Tap("Desk_ship");
 		}
 
 		[Fact]
@@ -43,12 +43,15 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void TheShipIsRepairedItsCratesLoadedItLeavesWithItsTouristsAndComesBackWithWhatTheyBought()
+		public void TheShipIsRepairedItsCratesLoadedItLeavesWithItsTouristsAndComesBackWithWhatTheyBoughtAfterARestart()
 		{
+			string prefs;
+			int coins;
 			using (GameFixture game = new GameFixture())
 			{
+				prefs = game.PrefsFile;
 				game.Run("wait 1");
-				int coins = Coins;
+				coins = Coins;
 				TapWharf(game);
 				Assert.True(Player.Current.Quests.ShipIsRepaired);
 				Assert.Equal(coins - 150, Coins);
@@ -70,9 +73,50 @@ namespace Mimenia.Tests
 				Assert.False(Steamship.instance.available);
 				Assert.True(Player.Current.Quests.currentShipTimer > 0);
 				coins = Coins;
-				game.Run("wait 100");
+				game.Run("quit");
+			}
+			// The trip goes on from its saved departure; the clock starts again from the real time, which the first run's
+			// game time ran ahead of.
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				game.Run("wait 5");
+				Assert.False(Steamship.instance.available);
+				Assert.Equal(coins, Coins);
+				game.Run("wait 300");
 				Assert.True(Steamship.instance.available);
 				Assert.Equal(coins + 1, Coins);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void TheShipsCratesAndTheOnesLoadedAreKeptAcrossRestarts()
+		{
+			string prefs;
+			using (GameFixture game = new GameFixture())
+			{
+				prefs = game.PrefsFile;
+				game.Run("wait 1");
+				TapWharf(game);
+				game.Run("wait 30");
+				foreach (int id in new[] { 4, 5, 8 })
+					Player.Current.Items.AddItem(id, 10, null, StatisticTag.NONE);
+				game.Run("quit");
+			}
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				game.Run("wait 1");
+				TapWharf(game);
+				game.Run("quit");
+			}
+			// The first crate stays loaded: two more make the full load, and the boat leaves.
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				game.Run("wait 1");
+				TapWharf(game);
+				Assert.True(Boat.instance.available);
+				TapWharf(game);
+				Assert.False(Boat.instance.available);
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
@@ -103,6 +147,33 @@ namespace Mimenia.Tests
 				game.Run("wait 150", "click FestivalButton", "wait 1", "click FestivalBox(Clone)", "wait 1");
 				Assert.Equal(coins + 30, Coins);
 				Assert.Null(FestivalManager.Instance.PendingCoins);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void AFestivalSaleAndTheMarketsNewStockOfGoodsAreKeptAcrossARestart()
+		{
+			string prefs;
+			string stock;
+			using (GameFixture game = new GameFixture())
+			{
+				prefs = game.PrefsFile;
+				SellWheatAtTheFestival(game);
+				// A new stock for gems: goods only.
+				game.Run("click FestivalButton", "wait 1", "click ResetItemsButton", "wait 1");
+				stock = string.Join(",", FestivalManager.Instance.Items.Select(i => i.id + "x" + (int)i.Count));
+				Assert.All(FestivalManager.Instance.Items, i => Assert.Equal(ItemCategory.Resource, i.Data.Category));
+				game.Run("quit");
+			}
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				game.Run("wait 1");
+				Assert.Equal(stock, string.Join(",", FestivalManager.Instance.Items.Select(i => i.id + "x" + (int)i.Count)));
+				int coins = Coins;
+				// The clock starts again from the real time, which the first run's game time ran ahead of.
+				game.Run("wait 170", "click FestivalButton", "wait 1", "click FestivalBox(Clone)", "wait 1");
+				Assert.Equal(coins + 30, Coins);
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}

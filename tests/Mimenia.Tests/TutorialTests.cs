@@ -49,10 +49,14 @@ namespace Mimenia.Tests
 				Assert.Empty(game.Errors);
 				prefs = game.PrefsFile;
 			}
-			// The played profile's next start does not play it again, and its quit saves.
+			// The played profile's next start does not play it again, the delivery station the tutorial built beside
+			// opens by a tap, and its quit saves.
 			using (GameFixture game = new GameFixture(prefs, tutorial: true))
 			{
-				Assert.DoesNotContain("[UITutorialInterface]", game.Run("wait 1", "screen"));
+				string screen = game.Run("wait 1", "screen");
+				Assert.DoesNotContain("[UITutorialInterface]", screen);
+				Assert.Contains("[UICarQuests]", game.Run("tap " + QuestTests.Point(screen, "delivery"), "wait 1", "screen"));
+				game.Run("click CloseButton", "wait 1");
 				game.Run("quit");
 				Assert.Equal(2, (int)Played(prefs)["Tutorial Start"]);
 				Assert.Empty(game.Errors);

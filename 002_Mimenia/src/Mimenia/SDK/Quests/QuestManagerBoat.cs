@@ -132,6 +132,8 @@ namespace Mimenia.SDK.Quests
                 for (var j = 1; j < min; j++)
                     ActiveQuests[i*differentItems + j] = ActiveQuests[i*differentItems].Clone();
             }
+            // GenerateQuest has also added each row's first crate after the grid.
+            ActiveQuests.RemoveRange(differentItems*differentItems, differentItems);
 
             var left = CrateCount - (min*differentItems);
             var cur = min*differentItems;
@@ -204,7 +206,7 @@ namespace Mimenia.SDK.Quests
                     items.Add(new Item(reward.itemID, reward.itemCount));
 
             Player.Current.Items.AddItems(items, null, StatisticTag.QUEST_SHIP, ProcessMethod.NoCheck);
-            quest.state = QuestState.Complete;
+            quest.SetComplete();
             onQuestComplete.Execute(quest);
             checkAllComplete();
             return true;
@@ -296,9 +298,15 @@ namespace Mimenia.SDK.Quests
                 foreach (var qD in qData)
                 {
                     // Non-empty entries are added through LoadQuest, and empty ones are kept as
-                    // null so the 3x3 layout is preserved.
+                    // null so the 3x3 layout is preserved. LoadQuest makes every quest active: a
+                    // crate loaded before the save stays loaded.
                     if (((JsonObject)qD).Count > 0)
-                        LoadQuest((JsonObject) qD);
+                    {
+                        var crate = LoadQuest((JsonObject) qD);
+                        if (((JsonObject)qD).ContainsKey("done"))
+                            crate.state = QuestState.Complete;
+                        ActiveQuests.Add(crate);
+                    }
                     else
                         ActiveQuests.Add(null);
                 }
