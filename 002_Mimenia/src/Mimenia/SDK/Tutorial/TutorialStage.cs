@@ -127,7 +127,7 @@ namespace Mimenia.SDK.Tutorial
 			IsActive = false;
 			completedInBegin = false;
 			StopDelay();
-			CallEnd();
+			End();
 		}
 
 		public void Complete()
@@ -195,7 +195,7 @@ namespace Mimenia.SDK.Tutorial
 		{
 			IsActive = false;
 			StopDelay();
-			CallEnd();
+			End();
 
 			if (Owner == null)
 			{
@@ -209,18 +209,6 @@ namespace Mimenia.SDK.Tutorial
 			finally
 			{
 				IsReporting = false;
-			}
-		}
-
-		private void CallEnd()
-		{
-			try
-			{
-				End();
-			}
-			catch (Exception e)
-			{
-				Debug.LogException(e);
 			}
 		}
 
