@@ -53,8 +53,8 @@ namespace Mimenia.Tests
 			{
 				game.Run("wait 1");
 				EntityBase.Create(EntityDatabase.instance[30], new Vector3(14.5f, 0f, 6.5f));
-				// The flag dragged on past the map's edge lays no tile there.
-				game.Run("wait 1", "tap " + At(14.5f, 2.5f), "wait 1", "press " + At(14.5f, 2.5f), "move " + At(14.5f, 0.5f), "move " + At(14.5f, -1.5f), "release");
+				// The flag dragged on past the map's edge, or a tap there, lays no tile there.
+				game.Run("wait 1", "tap " + At(14.5f, 2.5f), "wait 1", "press " + At(14.5f, 2.5f), "move " + At(14.5f, 0.5f), "move " + At(14.5f, -1.5f), "release", "wait 1", "tap " + At(12.5f, -1.5f));
 				Assert.Contains("PaymentText: 40", game.Run("wait 1", "screen"));
 				game.Run("click ConfirmButton", "wait 1");
 				Assert.Equal(460, Coins());

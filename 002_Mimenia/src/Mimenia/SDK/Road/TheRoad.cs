@@ -113,12 +113,12 @@ namespace Mimenia.SDK.Road
     }
 
     /// <summary>
-    /// In edit mode each map click adds one tile if it is available and not already on the road.
+    /// In edit mode each map click adds one tile if it is on the map, available and not already on the road.
     /// </summary>
     public void MapClickEdit(Vector2 worldPoint)
     {
       RoadPoint roadPoint = new RoadPoint(GameCamera.instance.ScreenPointToNavCoord(worldPoint), this);
-      if (!roadPoint.IsAvailible() || this.HavePoint(roadPoint.Point))
+      if (roadPoint.GetPointNodes().Count == 0 || !roadPoint.IsAvailible() || this.HavePoint(roadPoint.Point))
         return;
       this.CurrentPoint = roadPoint;
       this.StartCoroutine(this.AutomaticBuild(null));
