@@ -356,9 +356,9 @@ namespace Mimenia.Host
 				output.WriteLine("  unit " + unit.name + " at " + ScreenPoint(unit.transform.position));
 			if (SelectionHighlight.instance != null && SelectionHighlight.instance.IsShown)
 				output.WriteLine("  selected at " + ScreenPoint(SelectionHighlight.instance.Center) + ", " + SelectionHighlight.instance.Size.x + " x " + SelectionHighlight.instance.Size.y + " cells");
-			// The sprites the map's objects show (a desk's order icons, a station's marks and presents).
-			foreach (Component part in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.enabled && r.sprite != null)
-				.Concat<Component>(UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.enabled && i.sprite != null && i.transform.root.GetComponent<Canvas>() == null)).Where(c => c.gameObject.activeInHierarchy && OnScreen(c.transform.position)))
+			// The sprites the map's objects show (a desk's order icons, a station's marks and presents), a blank one left out.
+			foreach (Component part in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.enabled && r.sprite != null && r.sprite.name != "")
+				.Concat<Component>(UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.enabled && i.sprite != null && i.sprite.name != "" && i.transform.root.GetComponent<Canvas>() == null)).Where(c => c.gameObject.activeInHierarchy && OnScreen(c.transform.position)))
 				output.WriteLine("  " + part.name + " shows " + (part is Image ? ((Image)part).sprite : ((SpriteRenderer)part).sprite).name);
 			// The animators on show that play a state (on the map or on an open window), by the object of the game that carries them.
 			foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>().Where(a => a.isActiveAndEnabled && a.playing != null && (a.transform is RectTransform || OnScreen(a.transform.position))))
