@@ -117,11 +117,7 @@ namespace Mimenia.SDK.Road
     /// </summary>
     public void MapClickEdit(Vector2 worldPoint)
     {
-      RoadPoint roadPoint = new RoadPoint(GameCamera.instance.ScreenPointToNavCoord(worldPoint), this);
-      if (roadPoint.GetPointNodes().Count == 0 || !roadPoint.IsAvailible() || this.HavePoint(roadPoint.Point))
-        return;
-      this.CurrentPoint = roadPoint;
-      this.StartCoroutine(this.AutomaticBuild(null));
+      this.AddPoint(new RoadPoint(GameCamera.instance.ScreenPointToNavCoord(worldPoint), this));
     }
 
     protected override int GetPrice()
