@@ -82,14 +82,20 @@ namespace Mimenia.Host
 			foreach (GameObject root in roots.Where(r => r != players))
 				foreach (MonoBehaviour part in root.GetComponentsInChildren<MonoBehaviour>(true))
 					Placeholder.FillScene(part);
-			// The values the scene gave its objects: Resources/Settings/<object name>.json, field by field.
+			// The values the scene gave its objects: Resources/Settings/<object name>.json, field by field, and the
+			// children it gave an object ("$children", made once), which its parts link as "./<child>".
 			foreach (GameObject root in roots)
 				foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
 				{
 					TextAsset settings = Resources.Load<TextAsset>("Settings/" + t.name);
-					if (settings != null)
-						foreach (Behaviour part in t.GetComponents<Behaviour>())
-							SerializedFields.Fill(part, JsonObject.FromJson(settings.text));
+					if (settings == null)
+						continue;
+					JsonObject values = JsonObject.FromJson(settings.text);
+					foreach (Behaviour part in t.GetComponents<Behaviour>())
+					{
+						SerializedFields.FillPart(part, values);
+						values.Remove(SerializedFields.ChildrenKey);
+					}
 				}
 			// As the editor loads a scene, each object is validated with its values before it wakes.
 			foreach (GameObject root in roots)
@@ -213,6 +219,12 @@ namespace Mimenia.Host
 				default:
 					output.WriteLine("Unknown command: " + words[0]);
 					break;
+			}
+			// The game asked the device to open a page (NativeTools.OpenURL), which a phone's browser would show.
+			if (NativeTools.OpenedURL != null)
+			{
+				output.WriteLine("Opened " + NativeTools.OpenedURL);
+				NativeTools.OpenedURL = null;
 			}
 			// The game asked to quit (NativeTools.QuitApplication): the run ends there.
 			if (NativeTools.QuitRequested)

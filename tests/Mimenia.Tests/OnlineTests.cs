@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using Mimenia.SDK;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.SocialPlatforms;
@@ -133,6 +134,47 @@ namespace Mimenia.Tests
 						bool offered = SignIn(game).Contains("There is a newer savegame in the Cloud");
 						Assert.Equal(user == "dan:Dan", offered);
 					}
+				}
+			}
+		}
+
+		// The social quest (the HUD's fbButton from level 6): its stages pay only in order; the sign-in's second press
+		// pays 3 gems, the page liked (its address opened) 5, and the friends' stage with fewer than three friends sends
+		// an invite and closes, with three pays 10 and the HUD's button goes.
+		[Fact]
+		public void TheSocialQuestsStagesPayInOrder()
+		{
+			using (new GameServerFixture())
+			{
+				GameServerFixture.User("alice:Alice", "bob:Bob");
+				string prefs;
+				int gems, invites = SocialManager.AppRequests;
+				using (GameFixture game = new GameFixture())
+				{
+					prefs = game.PrefsFile;
+					game.Run("wait 1");
+					QuestTests.ReachLevel(game, 6);
+					gems = Player.Current.Items.Gems.Count;
+					game.Run("click fbButton", "click Like our page", "click Log in with Facebook");
+					Assert.Equal("alice", SocialManager.id);
+					Assert.Equal(gems, (int)Player.Current.Items.Gems.Count);
+					game.Run("click Log in with Facebook");
+					Assert.Equal(gems + 3, (int)Player.Current.Items.Gems.Count);
+					Assert.Contains("Opened https://www.facebook.com/", game.Run("click Like our page"));
+					Assert.Equal(gems + 8, (int)Player.Current.Items.Gems.Count);
+					game.Run("click Play with three friends");
+					Assert.Empty(WindowBase.OpenedWindows);
+					Assert.True(SocialManager.AppRequests > invites);
+					Assert.Equal(gems + 8, (int)Player.Current.Items.Gems.Count);
+					game.Run("quit");
+				}
+				GameServerFixture.User("alice:Alice", "bob:Bob,carol:Carol,dan:Dan");
+				using (GameFixture game = new GameFixture(prefs))
+				{
+					game.Run("wait 1", "click fbButton", "click Play with three friends");
+					Assert.Equal(gems + 18, (int)Player.Current.Items.Gems.Count);
+					Assert.Contains("No active button named fbButton", game.Run("click fbButton"));
+					Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 				}
 			}
 		}

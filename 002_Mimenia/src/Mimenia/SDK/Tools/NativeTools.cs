@@ -13,8 +13,9 @@ namespace Mimenia.SDK.Tools
 		// start reads it and ends the run, and clears it for a new run.
 		public static bool QuitRequested { get; set; }
 
-		// The last page the game asked the device to open.
-		public static string OpenedURL { get; private set; }
+		// The last page the game asked the device to open; the start prints it, where a phone's
+		// browser would show it, and clears it.
+		public static string OpenedURL { get; set; }
 
 		public static string IMEI
 		{
