@@ -319,6 +319,9 @@ namespace Mimenia.Host
 				output.WriteLine("  drag item " + item.ItemId + " at " + UiPoint(item.transform));
 			foreach (RawImage image in UnityEngine.Object.FindObjectsOfType<RawImage>().Where(i => i.isActiveAndEnabled && i.texture != null))
 				output.WriteLine("  " + image.name + " shows " + image.texture.name);
+			// The pictures an open window's parts show (a row's item, the daily bonus's mark of the current day), a blank one left out.
+			foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.isActiveAndEnabled && i.sprite != null && i.sprite.name != "" && WindowBase.OpenedWindows.Any(w => i.transform.IsChildOf(w.transform))))
+				output.WriteLine("  " + image.name + " shows " + image.sprite.name);
 			if (UIDialog.Current != null)
 				output.WriteLine("  Dialog " + UIDialog.Current);
 			// In another's city the shop button shows the way home.

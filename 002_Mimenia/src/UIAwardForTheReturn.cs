@@ -59,7 +59,7 @@ public class UIAwardForTheReturn : WindowBase
 				ItemPrefab prefab = items.getElement(i) as ItemPrefab;
 				if (prefab != null)
 				{
-					prefab.Init(award[i]);
+					prefab.Init(award[i].id, award[i].Count.ToString());
 				}
 			}
 		}

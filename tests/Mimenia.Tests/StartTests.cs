@@ -1,4 +1,6 @@
-// Jobs 1-3: the game's start, the profile's save and load, and levelling up, through the Player as the host starts it.
+// Jobs 1-3: the game's start, the profile's save and load, and levelling up, through the Player as the host starts it;
+// the daily bonus and the award for coming back, by the day of the profile's last save.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -8,6 +10,7 @@ using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Mimenia.Tests
@@ -132,6 +135,67 @@ namespace Mimenia.Tests
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 				Assert.Contains(WindowBase.OpenedWindows, w => w is UILevelUpInterface);
 			}
+		}
+
+		// The saved profile of PREFS at level 5 (the daily bonus's), saved DAYS earlier, with the daily bonus's state DAILY.
+		static void Away(string prefs, int days, string daily = null)
+		{
+			CityPartsTests.EditProfile(prefs, p =>
+			{
+				p["lvl"] = "5";
+				p["last"] = DateTime.FromBinary(long.Parse((string)p["last"])).AddDays(-days).ToBinary().ToString();
+				if (daily != null)
+				{
+					JObject custom = JObject.Parse((string)p["cdt"]);
+					custom["daily"] = JObject.Parse(daily);
+					p["cdt"] = custom.ToString();
+				}
+			});
+		}
+
+		[Fact]
+		public void TheDailyBonusRunGoesOnDayByDayRoundsPastItsLastDayAndTwoDaysAwayPayTheAwardForComingBackOnce()
+		{
+			string prefs;
+			using (GameFixture game = new GameFixture())
+			{
+				prefs = game.PrefsFile;
+				game.Run("wait 1", "quit");
+			}
+			// The days away, the run's state saved (else as the last start left it), the day then current (none: the window
+			// stays shut, as today's is taken) and its coins: the day after the last of five the run rounds to the first.
+			foreach ((int days, string daily, int current, int coins) start in new[] { (0, (string)null, 1, 50), (0, null, 0, 0), (1, null, 2, 100), (1, "{\"r\":4,\"c\":true}", 1, 50) })
+			{
+				Away(prefs, start.days, start.daily);
+				using (GameFixture game = new GameFixture(prefs))
+				{
+					string screen = game.Run("wait 3", "screen");
+					int coins = Count(Player.Current.Items.Coins);
+					Assert.Equal(start.current > 0, screen.Contains("[UIDailyBonus]"));
+					if (start.current > 0)
+						Assert.Contains("day " + start.current + " shows current", screen);
+					game.Run("click collectButton");
+					Assert.Equal(coins + start.coins, Count(Player.Current.Items.Coins));
+					game.Run("quit");
+				}
+			}
+			// Two days away the run starts again, and the award for coming back opens instead; it pays once.
+			Away(prefs, 2);
+			using (GameFixture game = new GameFixture(prefs))
+			{
+				string screen = game.Run("wait 3", "screen");
+				Assert.Contains("[UIAwardForTheReturn]", screen);
+				Assert.Contains("countText: 300", screen);
+				int coins = Count(Player.Current.Items.Coins), gems = Count(Player.Current.Items.Gems);
+				game.Run("click collectButton");
+				GUIManager.Instance.OpenWindow<UIAwardForTheReturn>();
+				game.Run("click collectButton");
+				Assert.Equal(coins + 300, Count(Player.Current.Items.Coins));
+				Assert.Equal(gems + 10, Count(Player.Current.Items.Gems));
+				Assert.Equal(0, UIDailyBonus.Instance.InARow);
+				Assert.Empty(game.Errors);
+			}
+			File.Delete(prefs);
 		}
 	}
 }
