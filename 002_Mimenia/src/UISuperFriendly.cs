@@ -122,10 +122,7 @@ public class UISuperFriendly : WindowBase
     {
         UIMainInterface.MainInterface.ShowFBButton(questStage < TASK_COUNT);
 
-        // Adds the handler on every Load, so the delegate holds it once per call; each button
-        // invocation then calls FBButtonPressed that many times, and the later calls return early
-        // on the stage check.
-        onClick += FBButtonPressed;
+        onClick = FBButtonPressed;
 
         foreach (UISuperFriendlyButton button in buttons)
         {

@@ -164,7 +164,7 @@ namespace Mimenia.Tests
 					Assert.Equal(gems + 8, (int)Player.Current.Items.Gems.Count);
 					game.Run("click Play with three friends");
 					Assert.Empty(WindowBase.OpenedWindows);
-					Assert.True(SocialManager.AppRequests > invites);
+					Assert.Equal(invites + 1, SocialManager.AppRequests);
 					Assert.Equal(gems + 8, (int)Player.Current.Items.Gems.Count);
 					game.Run("quit");
 				}
