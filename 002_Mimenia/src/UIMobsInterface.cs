@@ -394,6 +394,7 @@ public class UIMobsInterface : WindowBase
 
         showItemButton.onClick.AddListener(ShowItem);
         speedUpButton.onClick.AddListener(SpeedUp);
+        GameCamera.OnScrollBegin += Close;
     }
 
     public override void OnClose()
@@ -409,6 +410,7 @@ public class UIMobsInterface : WindowBase
         }
         UIEventManager.onReciepeDragStart -= ReciepeDragStart;
         UIEventManager.onReciepeDragEnd -= ReciepeDragEnd;
+        GameCamera.OnScrollBegin -= Close;
         speedUpButton.onClick.RemoveAllListeners();
         HideMobsPrefabs();
         showItemButton.onClick.RemoveAllListeners();

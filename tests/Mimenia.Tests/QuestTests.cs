@@ -263,6 +263,24 @@ namespace Mimenia.Tests
 		}
 	
 		[Fact]
+		public void ACitizensWindowClosesAtATapOnTheGroundAndTheCitizenWalksOnUnserved()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				EntityCitizen citizen = TapAskingCitizen(game);
+				QuestInfo quest = citizen.Quest;
+				int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+				UnityEngine.Vector3 place = citizen.ViewObjectTransform.position;
+				game.Run("tap 100 650", "wait 2");
+				Assert.DoesNotContain(WindowBase.OpenedWindows, w => w is UIMobsInterface);
+				Assert.Same(quest, citizen.Quest);
+				Assert.Equal(coins, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+				Assert.NotEqual(place, citizen.ViewObjectTransform.position);
+				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+	
+		[Fact]
 		public void TheBoardHoldsOrdersFromItsGeneratorAndTheProfileKeepsThem()
 		{
 			using (GameFixture game = new GameFixture())
