@@ -350,7 +350,7 @@ namespace Mimenia.Host
 				output.WriteLine("  bubble over " + bubble.GetComponentInParent<BubbleNode>().transform.parent.name);
 			// The tutorial's pointers on show (FloatingGUI's arrow and hand), by what they point at.
 			foreach (FloatingElement pointer in UnityEngine.Object.FindObjectsOfType<FloatingElement>().Where(e => e.isActiveAndEnabled && e.Target != null))
-				output.WriteLine("  " + pointer.GetType().Name + " points at " + pointer.Target.name + " at " + ScreenPoint(pointer.Target.position));
+				output.WriteLine("  " + pointer.GetType().Name + " points at " + pointer.Target.name + " at " + (pointer.Target is RectTransform ? UiPoint(pointer.Target) : ScreenPoint(pointer.Target.position)));
 			// The units walking or driving the town, where they are now.
 			foreach (Unit unit in UnityEngine.Object.FindObjectsOfType<Unit>().Where(u => u.isActiveAndEnabled && OnScreen(u.transform.position)))
 				output.WriteLine("  unit " + unit.name + " at " + ScreenPoint(unit.transform.position));

@@ -10,7 +10,13 @@ namespace UnityEngine
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
 		}
 
-		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+		[SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
+
+		public Vector2 sizeDelta
+		{
+			get { return m_SizeDelta; }
+			set { m_SizeDelta = value; }
+		}
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
 		public Rect rect

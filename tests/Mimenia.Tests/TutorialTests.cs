@@ -30,11 +30,12 @@ namespace Mimenia.Tests
 				Assert.Contains("text: This is your farm. Tap it!", screen);
 				screen = game.Run("click nextButton", "wait 0.5", "tap " + QuestTests.Point(screen, "farm"), "wait 1", "screen");
 				Assert.Contains("TutorialArrow points at farm", screen);
-				// The farm's progress window (the produce window closed by a tap beside it) points at its speed-up button.
+				// The farm's progress window (the produce window closed by a tap beside it) points at its speed-up button,
+				// which a tap at the point shown presses.
 				screen = game.Run("tap 100 650", "wait 1", "tap " + QuestTests.Point(screen, "farm"), "wait 1", "screen");
 				Assert.Contains("text: Tap the speed-up button to finish at once.", screen);
 				Assert.Contains("TutorialArrow points at speedUpButton", screen);
-				Assert.Contains("text: Tap the settings button.", game.Run("click speedUpButton", "wait 1", "screen"));
+				Assert.Contains("text: Tap the settings button.", game.Run("tap " + QuestTests.Point(screen, "points at speedUpButton"), "wait 1", "screen"));
 				Assert.Contains("UITraningAnim lessonAnimator plays Settings", game.Run("click nextButton", "click settingsButton", "wait 0.5", "screen"));
 				// The girl walks to the tutorial's path and along it, to its last point.
 				screen = game.Run("click okButton", "wait 5", "pinch 640 360 400 100", "wait 5", "screen");
