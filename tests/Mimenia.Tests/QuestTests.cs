@@ -91,6 +91,35 @@ namespace Mimenia.Tests
 			}
 		}
 
+		// The orders in use (sent, and on the station) have different names, and the free names are the ten less theirs.
+		static void AssertDeliveryNames()
+		{
+			var quests = Player.Current.Quests;
+			var used = quests.CarQuests.Select(q => q.Name).Append(quests.ActiveCarQuest.Name).ToList();
+			Assert.Equal(used.Count, used.Distinct().Count());
+			Assert.Equal(Enumerable.Range(1, 10).Select(i => "quest_name" + i).Except(used).OrderBy(n => n), quests.EnabledNames.OrderBy(n => n));
+		}
+
+		[Fact]
+		public void TheDeliveryOrdersFreeNamesAreTheTenLessThoseInUseAcrossRestarts()
+		{
+			string prefs;
+			using (GameFixture game = new GameFixture())
+			{
+				prefs = game.PrefsFile;
+				game.Run("tap " + Point(game.Run("wait 1", "screen"), "delivery"), "wait 1", "click SendButton", "wait 1");
+				AssertDeliveryNames();
+				game.Run("quit");
+			}
+			for (int restart = 0; restart < 2; restart++)
+				using (GameFixture game = new GameFixture(prefs))
+				{
+					game.Run("wait 1");
+					AssertDeliveryNames();
+					game.Run("quit");
+				}
+		}
+
 		[Fact]
 		public void ADeletedDeliveryOrderIsReplacedAfterItsCooldown()
 		{

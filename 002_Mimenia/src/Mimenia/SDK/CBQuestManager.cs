@@ -697,8 +697,7 @@ namespace Mimenia.SDK
 		{
 			if (_data == null)
 			{
-				for (int i = 1; i <= DeliveryQuestNamesCount; i++)
-					EnabledNames.Add("quest_name" + i);
+				FreeCarQuestNames();
 				return;
 			}
 
@@ -779,10 +778,6 @@ namespace Mimenia.SDK
 			FestivalIsRepaired = JSONHelper.Get(_data, "fr", false);
 			FestivalEndTime = JSONHelper.Get(_data, "fe", 0L);
 
-			var names = JSONHelper.Get(_data, "en", (JsonArray)null);
-			if (names != null)
-				foreach (var name in names)
-					EnabledNames.Add(name as string);
 			var cars = JSONHelper.Get(_data, "cq", (JsonArray)null);
 			if (cars != null)
 			{
@@ -809,6 +804,26 @@ namespace Mimenia.SDK
 			{
 				ActiveCarQuest = new CarQuestInfo();
 				ActiveCarQuest.Deserialize(activeCar);
+			}
+			FreeCarQuestNames();
+		}
+
+		// The free names are the ten less those of the orders in use (sent, or on the station and not cancelled), each
+		// once; an order on the station whose name another in use already has takes a free one.
+		private void FreeCarQuestNames()
+		{
+			EnabledNames.Clear();
+			for (int i = 1; i <= DeliveryQuestNamesCount; i++)
+				EnabledNames.Add("quest_name" + i);
+			if (ActiveCarQuest != null)
+				EnabledNames.Remove(ActiveCarQuest.Name);
+			foreach (var quest in CarQuests)
+			{
+				if (!DeletedCarQuestsManager.ContainsKey(quest) && !EnabledNames.Remove(quest.Name) && EnabledNames.Count > 0)
+				{
+					quest.Name = EnabledNames[0];
+					EnabledNames.RemoveAt(0);
+				}
 			}
 		}
 
