@@ -39,6 +39,8 @@ public class FestivalManager : MonoBehaviour
 	// The coins of the last sale and the Clocks time they are ready at.
 	private Item pendingCoins;
 	private long pendingTime;
+	// When the stock was made (DateTime.Now, as the restock hours are the clock's).
+	private DateTime stockTime;
 
 	public Item PendingCoins
 	{
@@ -77,6 +79,7 @@ public class FestivalManager : MonoBehaviour
 		result["c"] = pendingCoins != null ? pendingCoins.Serialize() : null;
 		result["t"] = pendingTime;
 		result["s"] = stock;
+		result["st"] = stockTime.ToBinary();
 		return result;
 	}
 
@@ -88,6 +91,8 @@ public class FestivalManager : MonoBehaviour
 		var coins = JSONHelper.Get(_data, "c", (JsonObject)null);
 		pendingCoins = coins != null ? new Item(coins) : null;
 		pendingTime = JSONHelper.Get(_data, "t", 0L);
+		// A profile saved without the stock's time had made it by its last save.
+		stockTime = DateTime.FromBinary(JSONHelper.Get(_data, "st", _player.LastSave.ToBinary()));
 		var stock = JSONHelper.Get(_data, "s", (JsonArray)null);
 		if (stock != null)
 			foreach (var element in stock)
@@ -100,7 +105,15 @@ public class FestivalManager : MonoBehaviour
 	// The market is stocked once the player's profile is there.
 	private void OnAfterLoaded(Player _player, bool _switched)
 	{
-		if (_player.IsCurrent() && Items.Count == 0)
+		if (_player.IsCurrent())
+			Restock();
+	}
+
+	// A new stock when there is none or one of RestockHours has passed since it was made (counted as
+	// Player.IsTimeReachedOffline counts from the last save).
+	public void Restock()
+	{
+		if (Items.Count == 0 || RestockHours.Exists(hour => (DateTime.Now - stockTime.Date.AddHours(hour)).TotalDays >= (stockTime.Hour >= hour ? 1 : 0)))
 			GenerateItems();
 	}
 
@@ -108,6 +121,7 @@ public class FestivalManager : MonoBehaviour
 	public void GenerateItems()
 	{
 		Items.Clear();
+		stockTime = DateTime.Now;
 		var ids = new List<int>();
 		foreach (var entry in ItemDatabase.instance.entries)
 		{

@@ -210,6 +210,7 @@ public class UINewFestivalInterface : WindowBase
         itemsImport.Clear();
 
         //заполняем покупки
+        FestivalManager.Instance.Restock();
         int k = 0;
         foreach (var item in FestivalManager.Instance.Items)
         {

@@ -16,7 +16,7 @@ namespace Mimenia.Tests
 	public class CityPartsTests
 	{
 		// Changes the saved profile (slot data_0) of a PlayerPrefs file, as another build or a spoiled file would have it.
-		static void EditProfile(string prefs, Action<JObject> edit)
+		internal static void EditProfile(string prefs, Action<JObject> edit)
 		{
 			JObject file = JObject.Parse(File.ReadAllText(prefs));
 			JObject profile = JObject.Parse((string)file["data_0"]);

@@ -1,12 +1,14 @@
 // Jobs 30 and 35 and the tourists: the ship repaired at its wharf, its crates loaded, its tourists ashore and aboard,
-// the ship gone and back; a festival box loaded from the storage and sold; the crates, the trip and the sale kept
-// across a restart; through the host's start and commands.
+// the ship gone and back; a festival box loaded from the storage and sold; the crates, the trip, the sale and the stock kept
+// across a restart, the stock renewed once a restock hour has passed; through the host's start and commands.
+using System;
 using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Quests;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Mimenia.Tests
@@ -175,6 +177,34 @@ namespace Mimenia.Tests
 				game.Run("wait 170", "click FestivalButton", "wait 1", "click FestivalBox(Clone)", "wait 1");
 				Assert.Equal(coins + 30, Coins);
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+			}
+		}
+
+		[Fact]
+		public void TheMarketsStockMadeBeforeTheLastRestockHourIsRenewedAtTheNextStartAndOneMadeAfterItIsKept()
+		{
+			string prefs;
+			using (GameFixture game = new GameFixture())
+			{
+				prefs = game.PrefsFile;
+				game.Run("wait 1", "quit");
+			}
+			// A stock of 99 wheat, which the market never makes, made a day ago (one of the hours has passed since), then now.
+			foreach ((DateTime made, bool kept) in new[] { (DateTime.Now.AddDays(-1), false), (DateTime.Now, true) })
+			{
+				CityPartsTests.EditProfile(prefs, p =>
+				{
+					JObject data = JObject.Parse((string)p["cdt"]);
+					data["festival"]["s"] = JArray.Parse("[{\"i\":4,\"c\":99,\"b\":false}]");
+					data["festival"]["st"] = made.ToBinary();
+					p["cdt"] = data.ToString();
+				});
+				using (GameFixture game = new GameFixture(prefs))
+				{
+					game.Run("wait 1");
+					Assert.Equal(kept, FestivalManager.Instance.Items.Any(i => i.Count == 99));
+					Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
+				}
 			}
 		}
 
