@@ -109,11 +109,10 @@ public class FestivalManager : MonoBehaviour
 			Restock();
 	}
 
-	// A new stock when there is none or one of RestockHours has passed since it was made (counted as
-	// Player.IsTimeReachedOffline counts from the last save).
+	// A new stock when there is none or one of RestockHours has passed since it was made.
 	public void Restock()
 	{
-		if (Items.Count == 0 || RestockHours.Exists(hour => (DateTime.Now - stockTime.Date.AddHours(hour)).TotalDays >= (stockTime.Hour >= hour ? 1 : 0)))
+		if (Items.Count == 0 || RestockHours.Exists(hour => Player.IsTimeReached(stockTime, hour)))
 			GenerateItems();
 	}
 

@@ -93,19 +93,24 @@ namespace Mimenia.SDK
 
 		public bool IsDateChangedNow => IsTimeReachedNow(DateChangeHour);
 
+		// Whether the hour has come round since the time given. The anchor is the hour on that
+		// time's day; if the time was before the hour, one day is added so the last crossed
+		// boundary counts. Example: since 03:00, hour 5, now 05:30 same day gives 0.02 days + 1
+		// day, so the result is true.
+		public static bool IsTimeReached(DateTime since, int hour)
+		{
+			var timeSpan = DateTime.Now - new DateTime(since.Year, since.Month, since.Day, hour, 0, 0) +
+						   new TimeSpan(since.Hour >= hour ? 0 : 1, 0, 0, 0);
+
+			var diffHrs = (float)timeSpan.TotalDays;
+			return diffHrs >= 1f;
+		}
+
 		public bool IsTimeReachedNow(int hour)
 		{
 			try
 			{
-				// The anchor is the change hour on the day of LastSaveUpdated; if that save
-				// happened before the hour, one day is added so the last crossed boundary counts.
-				// Example: saved 03:00, hour 5, now 05:30 same day gives 0.02 days + 1 day, so the
-				// result is true.
-				var timeSpan = DateTime.Now - new DateTime(LastSaveUpdated.Year, LastSaveUpdated.Month, LastSaveUpdated.Day, hour, 0, 0) +
-							   new TimeSpan(LastSaveUpdated.Hour >= hour ? 0 : 1, 0, 0, 0);
-
-				var diffHrs = (float)timeSpan.TotalDays;
-				return diffHrs >= 1f;
+				return IsTimeReached(LastSaveUpdated, hour);
 			}
 			catch (Exception e)
 			{
@@ -122,11 +127,7 @@ namespace Mimenia.SDK
 
 				// Same rule as IsTimeReachedNow but measured from LastSave, the time stored in the
 				// loaded profile, not the time of the last save in this session.
-				var timeSpan = DateTime.Now - new DateTime(LastSave.Year, LastSave.Month, LastSave.Day, hour, 0, 0) +
-							   new TimeSpan(LastSave.Hour >= hour ? 0 : 1, 0, 0, 0);
-
-				var diffHrs = (float)timeSpan.TotalDays;
-				return diffHrs >= 1f;
+				return IsTimeReached(LastSave, hour);
 			}
 			catch (Exception e)
 			{
