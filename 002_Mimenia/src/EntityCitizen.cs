@@ -10,7 +10,7 @@ using UnityEngine;
 // A townsperson that walks the town, stops, and asks for goods through a citizen quest. Its view
 // carries a Unit that does the walking. When the player hands over the goods (UIMobsInterface
 // pays them, then calls TryCompleteQuest) the citizen gives the rewards and "sells": OnSold and
-// OnGlobalSold fire and it is free for the next quest.
+// OnGlobalSold fire and it walks on: its next stop gives it its next quest.
 public class EntityCitizen : EntityBase
 {
 	public static event Action<EntityCitizen, QuestInfo> OnGlobalSold;
@@ -134,6 +134,8 @@ public class EntityCitizen : EntityBase
 		StatisticTag tag = this is EntityElvis ? StatisticTag.QUEST_MOB_SPECIAL : StatisticTag.QUEST_MOB;
 		Player.Items.AddItems(quest.rewards.ToItems(), ViewGameObject, tag, ProcessMethod.NoCheck);
 		if (Player.CitizenQuests != null) Player.CitizenQuests.complete(quest);
+		// A tourist's OnSold sends it on its way instead.
+		if (!(this is EntityTourist)) MoveStart();
 
 		OnSold.Execute(this, quest);
 		OnGlobalSold.Execute(this, quest);

@@ -259,7 +259,7 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
-		public void ACitizenAsksForItemsAndGivesItsRewardWhenTheyAreDraggedToIt()
+		public void ACitizenAsksForItemsGivesItsRewardWhenTheyAreDraggedToItThenWalksOnAndAsksAgainAtItsNextStop()
 		{
 			using (GameFixture game = new GameFixture())
 			{
@@ -268,9 +268,15 @@ namespace Mimenia.Tests
 				QuestInfo quest = citizen.Quest;
 				int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
 				Assert.Contains("countText: 5/" + quest.tasks[0].itemCount, game.Run("screen"));
+				UnityEngine.Vector3 place = citizen.ViewObjectTransform.position;
 				game.Run("press 640 360", "move 700 420", "move 760 480", "release", "wait 1");
-				Assert.Null(citizen.Quest);
 				Assert.Equal(coins + quest.rewards.First(r => r.itemID == ItemDatabase.instance.basicCurrencyId).itemCount, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+				// Served, it walks on and asks again at its next stop.
+				for (int i = 0; i < 10 && (citizen.Quest == null || citizen.Quest == quest); i++)
+					game.Run("wait 1");
+				Assert.NotNull(citizen.Quest);
+				Assert.NotSame(quest, citizen.Quest);
+				Assert.NotEqual(place, citizen.ViewObjectTransform.position);
 				Assert.True(game.Errors.Length == 0, string.Join("\n", game.Errors));
 			}
 		}
