@@ -10,20 +10,23 @@ public class AnimJumping : PopOnEnable
 	public bool		JumpInLocalSpace = true;
 
 	protected Vector3 baseScale;
+	protected Vector3 basePosition;
 
 
 	protected virtual void Awake ()
 	{
 		baseScale = transform.localScale;
+		basePosition = transform.localPosition;
 	}
 
 
 
 	protected override void OnEnable ()
 	{
-		// Resets the scale first, so a disable that cut the tween short does not leave a distorted
-		// scale.
+		// Resets the scale and position first, so a disable that cut the tween or arc short does not
+		// leave a distorted scale or a displaced position.
 		transform.localScale = baseScale;
+		transform.localPosition = basePosition;
 
 		base.OnEnable ();
 
