@@ -129,7 +129,7 @@ public class Area : MonoBehaviour
 		if (nodes == null)
 		{
 			GetNodes();
-			ApplyNavArea(index);
+			ApplyNavArea(Index);
 		}
 		if (_applyColliders) Apply();
 	}
