@@ -41,7 +41,7 @@ public class AreaBorder : MonoBehaviour
 
         for (var i = Dependencies.Length - 1; i >= 0; i--)
         {
-            if (Dependencies[i].gameObject.activeSelf)
+            if (Dependencies[i] != null && Dependencies[i].gameObject.activeSelf)
             {
                 enabled = true;
                 break;
