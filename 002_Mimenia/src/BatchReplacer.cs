@@ -80,6 +80,7 @@ public class BatchReplacer : BatchAnimatorBase
 			{
 				case StepKind.Enable:
 					{
+						act.TargetA.gameObject.SetActive(true);
 						DoScaling(act.TargetA, 0.3f, 0.2f * Vector2.one, new Vector2(1.1f, 0.8f), new Vector2(0.95f, 1.1f), Vector2.one);
 						AudioController.Play("pop", act.TargetA.position, null);
 						break;
