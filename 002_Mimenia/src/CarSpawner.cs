@@ -90,13 +90,19 @@ public class CarSpawner : MonoBehaviour
 		Instance = this;
 		Existing = new List<Unit>(CurrentCount);
 		EntityBase.OnEntityVisibility += OnVisible;
-		Player.OnBeforeLoad += (_player, _b) => Targets.Clear();
+		Player.OnBeforeLoad += ClearTargets;
 		Player.OnAfterLoaded += OnLoad;
+	}
+
+	void ClearTargets(Player _player, bool _b)
+	{
+		Targets.Clear();
 	}
 
 	void OnDestroy()
 	{
 		EntityBase.OnEntityVisibility -= OnVisible;
+		Player.OnBeforeLoad -= ClearTargets;
 		Player.OnAfterLoaded -= OnLoad;
 	}
 
