@@ -545,8 +545,9 @@ public class ClickerManager : MonoBehaviour, ISerializationCallbackReceiver
 			_groupLinks_values.Add(groups.IndexOf(pair.Value));
 		}
 
-		// group2Areas must have been built, for example through Group2Areas, or this throws on
-		// null.
+		// When group2Areas has not been built yet, the saved links are still current and are
+		// kept as they are.
+		if (group2Areas == null) return;
 		_tempsLinksSaved = new List<TempLinkElem>(group2Areas.Count);
 		foreach (var pair in group2Areas)
 		{
