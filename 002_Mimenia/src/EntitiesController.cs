@@ -565,10 +565,10 @@ public class EntitiesController : PlayerStored
     readonly List<ushort> removed = new List<ushort>();
 
     /// <summary>
-    /// Built once on first lookup and never rebuilt, so it keeps the defaults of whichever player
-    /// was current then.
+    /// Built on lookup and rebuilt whenever the current player's defaults array changes.
     /// </summary>
     static Dictionary<ushort, EntityDefault> defaultsSearch = null;
+    static EntityDefault[] defaultsSearchSource = null;
 
     #endregion
 
@@ -835,9 +835,10 @@ public class EntitiesController : PlayerStored
 
     static EntityDefault GetDefaults(ushort _id)
     {
-        if (defaultsSearch == null)
+        var arr = Defaults;
+        if (defaultsSearch == null || defaultsSearchSource != arr)
         {// use dictionary for avoid array walking
-            var arr = Defaults;
+            defaultsSearchSource = arr;
             defaultsSearch = new Dictionary<ushort, EntityDefault>(arr.Length);
             // Add throws on a duplicate default ID, so ids in the defaults array must be unique.
             for (int i = arr.Length - 1; i >= 0; --i)
