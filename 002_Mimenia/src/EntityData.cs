@@ -315,7 +315,7 @@ public class EntityData : DatabaseEntry
         	if (_count >= pack.maxSelfCount && pack.maxSelfCount >= 0)
         		continue;
 
-			if (pack.PopulationRequired < _population)
+			if (pack.PopulationRequired <= _population)
 				return pack;
 		}
 
