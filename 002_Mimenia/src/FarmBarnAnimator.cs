@@ -306,9 +306,8 @@ public class FarmBarnAnimator : MonoBehaviour
                     if (unit == this)
                         continue;
 
-                    // This compares a local position with the other unit's world position, unlike
-                    // the target check above.
-                    Vector3 dst = trans.localPosition - unit.gameObject.transform.position;
+                    // This compares local positions, like the target check above.
+                    Vector3 dst = trans.localPosition - unit.gameObject.transform.localPosition;
                     dstFloat = dst.magnitude;
                     if (dstFloat < size)
                     {
