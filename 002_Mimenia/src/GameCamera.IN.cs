@@ -247,6 +247,8 @@ public partial class GameCamera : MonoBehaviour {
     
     void OnDestroy() {
         Map.onGridUpdate -= RefreshCameraConstraints;
+        // A follow cut short by the camera's end leaves no move block behind.
+        Unblock(this);
     }
 
     #endregion
@@ -1497,6 +1499,13 @@ public partial class GameCamera : MonoBehaviour {
 
         scrollOffset = transform.position - cameraOffset - shakeOffset;
         
+        if(!reached) {
+            Block(this,
+                GetRestrictions(this) & ~Restrictions.Move
+            );
+            OnEnable();
+        }
+
         GameCamera.OnStopFollow.Execute();
         
         show = false;
