@@ -102,7 +102,7 @@ public class GirlSpawner : MonoBehaviour
 
         // кот был спасен и теперь ждет пока дойдет время, чтоб убежать
 
-        if (!catRunAway && timeToRun > Clocks.time)
+        if (catRunAway && timeToRun > Clocks.time)
         {
             var entityCat = SpawnCat();
             entityCat.StartRunTimer();
