@@ -108,7 +108,8 @@ public class HUD : MonoBehaviour {
         Vector3 localGUIPosition;
         RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, screenPoint, camera, out localGUIPosition);
         Transform particle = SetupResourceParticles(id, localGUIPosition, removedAmount);
-        StartCoroutine(FollowRoutine(position, particle));
+        if (particle != null)
+            StartCoroutine(FollowRoutine(position, particle));
     }
 
     /// <summary>
@@ -117,7 +118,7 @@ public class HUD : MonoBehaviour {
     /// </summary>
     IEnumerator FollowRoutine(Vector3 worldPosition, Transform particle) {
         RectTransform r = GetComponent<RectTransform>();
-        Camera c = GetComponentInChildren<Camera>();
+        Camera c = camera;
         while (particle.gameObject.activeInHierarchy) {
             Vector2 p = RectTransformUtility.WorldToScreenPoint(UnityEngine.Camera.main, worldPosition);
             Vector3 pos;
