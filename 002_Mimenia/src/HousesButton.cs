@@ -84,6 +84,7 @@ public class HousesButton : MonoBehaviour, IPointerUpHandler, IPointerEnterHandl
         }
 
         EntityView entityView = draggedObj.GetComponent<EntityView>();
+        draggedObj = null;
         if (entityView == null)
         {
             UIMainInterface.MainInterface.ShowHouseButton(false);
