@@ -19,9 +19,9 @@ public abstract class LanguageReciever : MonoBehaviour, __ILanguageReciever
 
 	public static void OnChangedLanguage(LanguageCode _code)
 	{
-		// A receiver that enables or disables itself inside ChangedLanguage changes this list
-		// while it is being walked.
-		foreach (LanguageReciever _reciever in Existing)
+		// A receiver that enables or disables itself inside ChangedLanguage changes this list,
+		// so a copy of it is walked.
+		foreach (LanguageReciever _reciever in Existing.ToArray())
 		{
 			_reciever.ChangedLanguage(_code);
 		}
