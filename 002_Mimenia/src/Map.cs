@@ -178,16 +178,9 @@ public partial class Map : MonoBehaviour {
             gameCamera.onTryObjectDrag += OnTryObjectDrag;
             gameCamera.onDragCellProgress += OnObjectDragProgress;
             gameCamera.onDragEnd += OnObjectDragEnd;
-            // This anonymous handler cannot be removed by the -= in DeselectCurrentMapObject,
-            // because that removes a different delegate.
-            GameCamera.OnClick += delegate (Transform _target) {
-                var isActive = (GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks) == 0;
-                if (!isActive) {
-                    return;
-                }
-
-                DeselectCurrentMapObject(_target, true);
-            };
+            // The click handler is a named method, so DeselectCurrentMapObject can remove it.
+            GameCamera.OnClick -= OnClickDeselect;
+            GameCamera.OnClick += OnClickDeselect;
         }
 
         currentMapObject = mapObject;
@@ -198,6 +191,15 @@ public partial class Map : MonoBehaviour {
         DeselectCurrentMapObject(_target, false);
     }
 
+    private void OnClickDeselect(Transform _target) {
+        var isActive = (GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks) == 0;
+        if (!isActive) {
+            return;
+        }
+
+        DeselectCurrentMapObject(_target, true);
+    }
+
     public virtual void DeselectCurrentMapObject(Transform _target, bool _forced) {
         // Clicking the selected object or one of its children does not deselect it.
         if (!currentMapObject || (_target != null && (_target == currentMapObject.transform || _target.IsChildOf(currentMapObject.transform)))) {
@@ -206,6 +208,10 @@ public partial class Map : MonoBehaviour {
 
         // Leaving the selection first settles any drag. If that is blocked, the selection stays.
         if (!DragAccept(_forced)) {
+            return;
+        }
+
+        if (!currentMapObject) {
             return;
         }
 
@@ -221,6 +227,7 @@ public partial class Map : MonoBehaviour {
         gameCamera.onDragCellProgress -= OnObjectDragProgress;
         gameCamera.onDragEnd -= OnObjectDragEnd;
         GameCamera.OnClick -= DeselectCurrentMapObject;
+        GameCamera.OnClick -= OnClickDeselect;
         currentMapObject = null;
     }
 
@@ -792,6 +799,8 @@ public partial class Map : MonoBehaviour {
                             node.Penalty = mapObject ? (uint) mapObject.Penalty : basePenalty;
                         }
                     }
+
+                    mapObject.Nodes = kj;
                 }
               
                 return;
