@@ -46,7 +46,7 @@ public class MapObject : MonoBehaviour, IClickable, IClickChargeable, IMapObject
     {
         get
         {
-            if (collider == null)
+            if (collider == null && colliders == null)
             {
                 SetCollider();
             }
