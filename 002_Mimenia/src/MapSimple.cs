@@ -198,6 +198,7 @@ public class MapSimple : MonoBehaviour
         List<Node> _nodes = nodeLinks.GetOrNew(_object);
         foreach (Node _node in _nodes)
             _node.Remove(_object);
+        _nodes.Clear();
 
         ObjectAdd(_object, _baseDepth);
     }
@@ -210,6 +211,7 @@ public class MapSimple : MonoBehaviour
         List<Node> _nodes = nodeLinks.GetOrNew(_object);
         foreach (Node _node in _nodes)
             _node.Remove(_object);
+        _nodes.Clear();
 
         ObjectAdd(_object, _position, _depth);
     }
