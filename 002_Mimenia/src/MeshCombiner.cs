@@ -51,14 +51,15 @@ public class MeshCombiner : MonoBehaviour {
             prevMeshes = Meshes.ToArray();
 
             var mesh = new Mesh();
-            var combine = new CombineInstance[Meshes.Length];
+            var filters = System.Array.FindAll(Meshes, f => f != null);
+            var combine = new CombineInstance[filters.Length];
 
-            for (var i = 0; i < Meshes.Length; ++i)
+            for (var i = 0; i < filters.Length; ++i)
             {
-                combine[i].mesh = Meshes[i].sharedMesh;
-                // World-space matrices place each source mesh in the combined mesh where it sits
-                // in the scene.
-                combine[i].transform = Meshes[i].transform.localToWorldMatrix;
+                combine[i].mesh = filters[i].sharedMesh;
+                // Matrices relative to this object place each source mesh in the combined mesh
+                // where it sits in the scene.
+                combine[i].transform = transform.worldToLocalMatrix * filters[i].transform.localToWorldMatrix;
             }
 
             GetComponent<MeshFilter>().mesh = mesh;
