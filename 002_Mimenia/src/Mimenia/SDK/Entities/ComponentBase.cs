@@ -179,9 +179,7 @@ namespace Mimenia.SDK.Entities
 			// Update lists are chosen by the ComponentUpdate attribute, and only its first
 			// instance is read.
 			var attributes = GetType().GetCustomAttributes(typeof(ComponentUpdate), true);
-			if (attributes.Length == 0) return;
-
-			var upd = attributes[0] as ComponentUpdate;
+			var upd = attributes.Length > 0 ? attributes[0] as ComponentUpdate : null;
 			if (upd != null && (upd.events & UpdateEvent.PerFrame) > 0)
 			{
 				subscriptor += listUpdateFrame.Add;
