@@ -660,7 +660,7 @@ namespace Mimenia.SDK.Entities {
 		/// <summary>
 		/// Prefers an entity whose current job makes productId; otherwise picks the entity with the
 		/// smallest product ID above it, and failing that the smallest ID below it. With
-		/// _mustHaveJob false the current job is null, so this overload expects busy entities.
+		/// _mustHaveJob false the first idle entity is returned.
 		/// </summary>
 		[CanBeNull]
 		static EntityBase GetNext(List<EntityBase> _list, bool _mustHaveJob, int productId) {
@@ -672,6 +672,8 @@ namespace Mimenia.SDK.Entities {
 				ComponentJobQueueData _entity = entity.GetData<ComponentJobQueueData>();
 
 				if (_entity != null && _entity.GotJob() == _mustHaveJob) {
+					if (!_mustHaveJob)
+						return entity;
 					if (_entity.GetCurrentJob().ID == productId) {
 						return entity;
 					} else {
