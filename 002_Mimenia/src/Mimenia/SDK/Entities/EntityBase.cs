@@ -198,9 +198,9 @@ namespace Mimenia.SDK.Entities
 
 			if (_controller == null) _controller = Player.Current.Entities;
 
-			// MultiplyVector applies rotation and scale but no translation, so the controller's
-			// own offset is not taken off the position.
-			_position = _controller.Transform.worldToLocalMatrix.MultiplyVector(_position);
+			// MultiplyPoint3x4 applies rotation, scale and translation, so the controller's
+			// own offset is taken off the position.
+			_position = _controller.Transform.worldToLocalMatrix.MultiplyPoint3x4(_position);
 			_entity.ViewObjectPosition = _position;
 			
 			List<ScriptableObject> _components = _data.ComponentList();
@@ -249,7 +249,7 @@ namespace Mimenia.SDK.Entities
 				EntityData _entityData = EntityDatabase.instance[_entityDatabaseID];
 				if (_entityData == null) return null;
 
-				_entity = Create(_entityData, _nextPosition, _entityID, _controller);
+				_entity = Create(_entityData, _controller.Transform.TransformPoint(_nextPosition), _entityID, _controller);
 			}
 			else
 			{
@@ -414,9 +414,10 @@ namespace Mimenia.SDK.Entities
 			}
 
 			_go.name = _entity.name;
-			// The ?? falls back to AddComponent only when GetComponent returns a real null;
-			// Unity's fake-null objects do not trigger it.
-			EntityView _entityView = _go.GetComponent<EntityView>() ?? _go.AddComponent<EntityView>();
+			// Falls back to AddComponent when GetComponent finds no EntityView, including
+			// Unity's fake-null objects.
+			EntityView _entityView = _go.GetComponent<EntityView>();
+			if (_entityView == null) _entityView = _go.AddComponent<EntityView>();
 			_entityView.transform.localPosition = ViewObjectPosition;
 			_entityView.Entity = this;
 			ViewObject = _entityView;
@@ -484,10 +485,9 @@ namespace Mimenia.SDK.Entities
 		{
 			if (ViewObject == null) return;
 
-			// The world position is stored in the local field, so a later rebuild places the view
-			// at this value as a local position. The two match only while the parent transform is
-			// at the origin with no rotation or scale.
-			ViewObjectPosition = ViewObject.Transform.position;
+			// The local position is stored in the local field, so a later rebuild places the view
+			// at this value as a local position.
+			ViewObjectPosition = ViewObject.Transform.localPosition;
 
 			if (OnThisEntityVisibility != null) OnThisEntityVisibility(ViewObject, false);
 			if (OnEntityVisibility != null) OnEntityVisibility(ViewObject, false);
