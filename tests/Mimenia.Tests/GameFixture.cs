@@ -92,8 +92,6 @@ namespace Mimenia.Tests
 			Mimenia.SDK.Player.IsQuitting = false;
 			// The scene objects' save keys, which they keep for the whole run.
 			((System.Collections.IDictionary)Static(typeof(PlayerData), "CustomSerializers").GetValue(null)).Clear();
-			// The items' effects held back by a collect whose claim failed (it never ends the delay).
-			Static(typeof(Mimenia.SDK.Items.PlayerItems), "delayEffects").SetValue(null, false);
 			// The profile's keys the player gathers for its saves and replays.
 			((System.Collections.IDictionary)Static(typeof(Mimenia.SDK.Player), "param").GetValue(null)).Clear();
 			// The map objects waiting for their colliders, and the coroutine of the gone map that gave them out: a run that

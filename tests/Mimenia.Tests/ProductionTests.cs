@@ -212,6 +212,25 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void WheatAFullStorageRefusesStaysOnTheFarmAndWhatIsGainedLaterStillFliesToTheHud()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				StartWheat(game);
+				game.Run("wait 61");
+				Player.Current.Items.AddItem(Wood, Player.Current.Items.Size - Player.Current.Items.totalCount(), null, Mimenia.SDK.Plugins.StatisticTag.NONE, ProcessMethod.Forced);
+				game.Tap("farm");
+				game.Run(Drag(At(game.Run("screen"), "drag item -1"), game.PointOf("farm")).Concat(new[] { "wait 3" }).ToArray());
+				Assert.True(FarmJobs.GotDrop());
+				int particles = UnityEngine.Object.FindObjectsOfType<AttractedParticles>().Length;
+				game.Run("tap " + At(game.Run("screen"), "bush"), "wait 0.2");
+				Assert.True(UnityEngine.Object.FindObjectsOfType<AttractedParticles>().Length > particles);
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void ABarnBoughtFromTheShopMakesMilkOfWheatAndItsCowsWanderWhileItProduces()
 		{
 			using (GameFixture game = new GameFixture())

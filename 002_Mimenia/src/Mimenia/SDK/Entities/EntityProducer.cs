@@ -230,7 +230,8 @@ namespace Mimenia.SDK.Entities
 			Player.Items.EffectDelayBegin();
 			if (!jobs.ClaimDropAll(true, GetBonusKoef()))
 			{
-				// A failed claim returns here without calling EffectDelayEnd.
+				// A failed claim closes the delay and shows any held effects at once.
+				Player.Items.EffectDelayExecute(Player.Items.EffectDelayEnd());
 				return false;
 			}
 			map.Pump();
