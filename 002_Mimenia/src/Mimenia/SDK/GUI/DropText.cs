@@ -38,6 +38,7 @@ namespace Mimenia.SDK.GUI {
         public void Initialize(string text, GameObject go) {
             if(go != null) { 
                 dropText.text = text;
+                dropText.gameObject.SetActive(true);
 
                 anchorGameObject = go;
                 randomOffset = new Vector3(Random.Range(-RANDOM_OFFSET, RANDOM_OFFSET),
