@@ -759,7 +759,7 @@ namespace Mimenia.SDK.Items
 			// The event goes out before the count changes and carries the new total rather than a
 			// delta, with an empty name and no statistic tag.
 			OnItemsUpdate(pId, ncount, string.Empty, null, Plugins.StatisticTag.NONE);
-			Item item = GetItem(pId);
+			Item item = GetItemForced(pId);
 			if (item != null)
 				item.Count = ncount;
 		}
@@ -868,13 +868,17 @@ namespace Mimenia.SDK.Items
 			if (_items == null)
 				return false;
 
+			int pending = 0;
 			foreach (var item in _items)
 			{
 				if (item == null || item.Count <= 0)
 					continue;
 
-				if (!CanAddItem(item.id, (int)item.Count, pMethod))
+				if (!CanAddItem(item.id, pending + (int)item.Count, pMethod))
 					return false;
+
+				if (item.Data != null && !item.IsWeightless)
+					pending += (int)item.Count;
 			}
 			return true;
 		}
