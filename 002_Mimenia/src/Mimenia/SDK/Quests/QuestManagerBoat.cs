@@ -324,7 +324,11 @@ namespace Mimenia.SDK.Quests
             // If the docked phase ended while the game was closed, the timer switches to the wait
             // phase, counted from the old deadline.
             if ((currentTimer > 0) && (currentTimer <= Clocks.time))
+            {
+                ActiveQuests.Clear();
+                Bonus.Clear();
                 currentTimer = -(currentTimer + taskRegenTime);
+            }
         }
     }
 }
