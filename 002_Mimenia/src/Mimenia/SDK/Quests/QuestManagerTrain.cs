@@ -37,7 +37,8 @@ namespace Mimenia.SDK.Quests
         {
             var quests = new List<QuestInfo>(_taskCount * 2);
             // Premades can add several quests at once, so the list may end up longer than
-            // _taskCount. tasks is sized _taskCount, and any extra then overflows that array.
+            // _taskCount. tasks is sized _taskCount, one a carriage, and only that many quests
+            // become tasks.
             while (quests.Count < _taskCount)
             {
                 var newQuest = GetPremade(_genData);
@@ -80,7 +81,7 @@ namespace Mimenia.SDK.Quests
             var otherQuest = new OtherQuestInfo();
             otherQuest.state = OtherQuestState.active;
             otherQuest.tasks = new OtherQuestTask[_taskCount];
-            for (var i = 0; i < quests.Count; i++)
+            for (var i = 0; i < otherQuest.tasks.Length; i++)
             {
                 var rewards = quests[i].rewards;
                 // Only currency and None-category rewards are kept. One item drawn from RewardList
