@@ -282,9 +282,9 @@ namespace Mimenia.SDK.Quests {
 
         public virtual JsonObject Serialize() {
 
-            // Without a cached object or a change, the earlier JSON is returned as is, even if
-            // fields were altered since.
-            if (this.serialized == null || changed) {
+            // Without a cached object, a change or new task progress, the earlier JSON is returned
+            // as is, even if other fields were altered since.
+            if (this.serialized == null || changed || ProgressChanged(false)) {
                 this.changed = false;
                 JsonObject qData = new JsonObject();
                 JsonArray taskl = new JsonArray();
@@ -329,6 +329,19 @@ namespace Mimenia.SDK.Quests {
                 this.serialized = qData;
             }
             return this.serialized;
+        }
+
+        // Whether a task's progress differs from the cached JSON's; _everyTask compares the tasks
+        // whose type stores no progress too.
+        protected bool ProgressChanged(bool _everyTask) {
+            var saved = JSONHelper.Get(this.serialized, "task", (JsonArray)null);
+            if (saved == null || saved.Count != this.tasks.Count) return true;
+            for (int i = 0; i < this.tasks.Count; i++) {
+                if (!_everyTask && !QuestConnections.NeedSaveProgress(this.tasks[i].type)) continue;
+                var taskData = saved[i] as JsonObject;
+                if (taskData == null || JSONHelper.Get(taskData, "p", 0) != this.tasks[i].progress) return true;
+            }
+            return false;
         }
 
         public QuestInfo Clone() {
@@ -386,7 +399,7 @@ namespace Mimenia.SDK.Quests {
         public override JsonObject Serialize() {
 
             // changed is never cleared here, so once it is set every later call rebuilds the JSON.
-            if (this.serialized == null || changed) {
+            if (this.serialized == null || changed || ProgressChanged(true)) {
                 JsonObject qData = new JsonObject();
                 JsonArray taskl = new JsonArray();
 
