@@ -498,7 +498,7 @@ namespace Mimenia.SDK.Road
         }
 
         /// <summary>
-        /// Returns true if any of the four neighbouring path tiles lies outside a road tile's
+        /// Returns true if any of the four neighbouring path tiles lies outside every road tile's
         /// nodes. The check is repeated for every road tile, and false is returned when no road
         /// exists.
         /// </summary>
@@ -509,19 +509,19 @@ namespace Mimenia.SDK.Road
                 foreach (var road in TheRoad.Instance.Points.Values)
                 {
                     string addr = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
-                    if (Points.ContainsKey(addr) && !road.NodesContainPoint(Points[addr]))
+                    if (Points.ContainsKey(addr) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[addr])))
                         return true;
 
                     addr = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
-                    if (Points.ContainsKey(addr) && !road.NodesContainPoint(Points[addr]))
+                    if (Points.ContainsKey(addr) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[addr])))
                         return true;
 
                     addr = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
-                    if (Points.ContainsKey(addr) && !road.NodesContainPoint(Points[addr]))
+                    if (Points.ContainsKey(addr) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[addr])))
                         return true;
 
                     addr = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
-                    if (Points.ContainsKey(addr) && !road.NodesContainPoint(Points[addr]))
+                    if (Points.ContainsKey(addr) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[addr])))
                         return true;
 
                 }
