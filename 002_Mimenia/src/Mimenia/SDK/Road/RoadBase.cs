@@ -117,15 +117,15 @@ namespace Mimenia.SDK.Road
             if (HavePoint(roadPoint.Point + Vector2.left * CellWidth) || HavePoint(roadPoint.Point + Vector2.right * CellWidth))
             {
                 newPoint = new RoadPoint(roadPoint.Point + Vector2.left * CellWidth, this);
-                // newPoint is freshly built here, so its NotDeleted is always false and only the
-                // stored cells' neighbours decide the stop.
-                while (HavePoint(newPoint.Point) && !newPoint.NotDeleted && !HavePoint(newPoint.Point + Vector2.up * CellHeight) && !HavePoint(newPoint.Point + Vector2.down * CellHeight))
+                // newPoint is freshly built here, so the NotDeleted flag is read from the stored
+                // cell at its address.
+                while (HavePoint(newPoint.Point) && !Points[PointAddress(newPoint.Point)].NotDeleted && !HavePoint(newPoint.Point + Vector2.up * CellHeight) && !HavePoint(newPoint.Point + Vector2.down * CellHeight))
                 {
                     result.Add(newPoint);
                     newPoint = new RoadPoint(newPoint.Point + Vector2.left * CellWidth, this);
                 }
                 newPoint = new RoadPoint(roadPoint.Point + Vector2.right * CellWidth, this);
-                while (HavePoint(newPoint.Point) && !newPoint.NotDeleted && !HavePoint(newPoint.Point + Vector2.up * CellHeight) && !HavePoint(newPoint.Point + Vector2.down * CellHeight))
+                while (HavePoint(newPoint.Point) && !Points[PointAddress(newPoint.Point)].NotDeleted && !HavePoint(newPoint.Point + Vector2.up * CellHeight) && !HavePoint(newPoint.Point + Vector2.down * CellHeight))
                 {
                     result.Add(newPoint);
                     newPoint = new RoadPoint(newPoint.Point + Vector2.right * CellWidth, this);
@@ -136,13 +136,13 @@ namespace Mimenia.SDK.Road
                 // The vertical branch adds CellWidth for the first step and CellHeight after, so
                 // it relies on square cells.
                 newPoint = new RoadPoint(roadPoint.Point + Vector2.up * CellWidth, this);
-                while (HavePoint(newPoint.Point) && !newPoint.NotDeleted && !HavePoint(newPoint.Point + Vector2.right * CellHeight) && !HavePoint(newPoint.Point + Vector2.left * CellHeight))
+                while (HavePoint(newPoint.Point) && !Points[PointAddress(newPoint.Point)].NotDeleted && !HavePoint(newPoint.Point + Vector2.right * CellHeight) && !HavePoint(newPoint.Point + Vector2.left * CellHeight))
                 {
                     result.Add(newPoint);
                     newPoint = new RoadPoint(newPoint.Point + Vector2.up * CellHeight, this);
                 }
                 newPoint = new RoadPoint(roadPoint.Point + Vector2.down * CellHeight, this);
-                while (HavePoint(newPoint.Point) && !newPoint.NotDeleted && !HavePoint(newPoint.Point + Vector2.right * CellHeight) && !HavePoint(newPoint.Point + Vector2.left * CellHeight))
+                while (HavePoint(newPoint.Point) && !Points[PointAddress(newPoint.Point)].NotDeleted && !HavePoint(newPoint.Point + Vector2.right * CellHeight) && !HavePoint(newPoint.Point + Vector2.left * CellHeight))
                 {
                     result.Add(newPoint);
                     newPoint = new RoadPoint(newPoint.Point + Vector2.down * CellHeight, this);
