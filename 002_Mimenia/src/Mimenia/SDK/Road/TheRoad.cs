@@ -227,11 +227,14 @@ namespace Mimenia.SDK.Road
       foreach (RoadPoint roadPoint in this.Points.Values)
       {
         RoadPoint p = roadPoint;
+        bool isInit = false;
         foreach (RoadPoint initPoint in this.InitPoints)
         {
-          if (initPoint.Point != p.Point)
-            this.DeleteTags(p);
+          if (initPoint.Point == p.Point)
+            isInit = true;
         }
+        if (!isInit)
+          this.DeleteTags(p);
       }
       this.Init((IList<RoadPoint>) this.InitPoints);
       this.ReBuild(true, null);
@@ -406,6 +409,7 @@ namespace Mimenia.SDK.Road
         pointNode.Tag = 0U;
       }
       // Restores the footpath tag on footpath nodes that this tile covered.
+      if ((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null)
       foreach (RoadPoint pathPoint in Path.Instance.Points.Values)
       {
         if (roadPoint.NodesContainPoint(pathPoint))
@@ -468,7 +472,8 @@ namespace Mimenia.SDK.Road
           }
         }
       }
-      Path.Instance.ReBuild(true, null);
+      if ((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null)
+        Path.Instance.ReBuild(true, null);
       this.EditModeOff();
       this.ReBuild(true, null);
     }
