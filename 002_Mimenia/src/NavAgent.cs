@@ -29,7 +29,8 @@ public class NavAgent : MonoBehaviour
     {
         // Adds a Seeker when none is attached, so the agent works on any object; an existing
         // MonoModifier is registered so its post-processing applies to every path.
-        seek = gameObject.GetComponent<Seeker>() ?? gameObject.AddComponent<Seeker>();
+        seek = gameObject.GetComponent<Seeker>();
+        if (seek == null) seek = gameObject.AddComponent<Seeker>();
         var mod = gameObject.GetComponent<Pathfinding.MonoModifier>();
         if (mod != null) seek.RegisterModifier(mod);
     }
