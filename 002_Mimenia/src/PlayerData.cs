@@ -83,7 +83,7 @@ public class PlayerData : PlayerStored
 			else
 			{
 				var serializer = CustomSerializers.ContainsKey(_key) ? CustomSerializers[_key] : null;
-				return serializer != null ? serializer.Serialize(_player).Cast<T>() : self.currentData.Get<T>(_key);
+				return serializer != null && serializer.Serialize != null ? serializer.Serialize(_player).Cast<T>() : self.currentData.Get<T>(_key);
 			}
 		}
 		return default(T);
