@@ -78,6 +78,7 @@ public class Players : MonoBehaviour
 		if (!player.Loaded)
 		{
 			UIDialog.ShowQueued("Error".Localize(), "friendError".Localize(), new UIDialog.ButtonInfo("Home".Localize()));
+			if (!player.IsCurrent()) playersToUnload.Add(player);
 			player = null;
 			ReturnHome();
 		}
