@@ -234,7 +234,8 @@ public class QuestLogicCollect : QuestLogic
 
     public override void Deserialize(JsonObject _data)
     {
-        // Progress is read back for every kind, and base.Deserialize is not called here.
+        // Progress is read back for every kind, after the base state.
+        base.Deserialize(_data);
         progress = JSONHelper.Get(_data, "p", 0);
     }
 }
