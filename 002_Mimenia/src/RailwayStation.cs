@@ -37,8 +37,9 @@ public class RailwayStation: MonoBehaviour {
 	public void ShowPresents(){
 		foreach(var present in Presents){
 			present.gameObject.SetActive(true);
-			// Each time presents are shown another handler is added, so taking one may call the
-			// reward several times.
+			// The handler is removed before it is added, so taking one present calls the reward
+			// once.
+			present.OnTakeReward -= Player.Current.Quests.TakeTrainReward;
 			present.OnTakeReward += Player.Current.Quests.TakeTrainReward;
 		}
 	}
@@ -101,14 +102,19 @@ public class RailwayStation: MonoBehaviour {
             workArrow.SetActive(repaired);
         // Before repair, setup is put off until the train-repaired event calls Init again.
         if (!repaired) {
+            CBQuestManager.OnTrainRepaired -= Init;
             CBQuestManager.OnTrainRepaired += Init;
             return;
         }
-        // Runs on every visibility change, so handlers may be added more than once; errors here
+        // Runs on every visibility change, so handlers are removed before being added; errors here
         // are ignored.
         try {
             Quests_OnTrainReward();
             Quests_OnTrainTask();
+            quests.OnTrainReturn -= Quests_OnTrainSend;
+            quests.OnTrainReward -= Quests_OnTrainReward;
+            quests.OnTrainTask -= Quests_OnTrainTask;
+            Train.instance.onReturn -= train_onReturn;
             quests.OnTrainReturn += Quests_OnTrainSend;
             quests.OnTrainReward += Quests_OnTrainReward;
             quests.OnTrainTask += Quests_OnTrainTask;
@@ -184,6 +190,7 @@ public class RailwayStation: MonoBehaviour {
     /// Unsubscribes by reference; this needs Player.Current and Train.instance to still exist.
     /// </summary>
     private void OnDestroy() {
+        CBQuestManager.OnTrainRepaired -= Init;
         var quests = Player.Current.Quests;
         quests.OnTrainReturn -= Quests_OnTrainSend;
         quests.OnTrainReward -= Quests_OnTrainReward;
