@@ -226,6 +226,7 @@ public class ShopWindow : WindowBase {
 				catNo++;
 				yield return null;
 			}
+			SetNewCountText();
 		}
 		else {
 			// catCnt counts the tabs still to fill, the current one included. With 6 categories
@@ -249,6 +250,7 @@ public class ShopWindow : WindowBase {
 				yield return null;
 			}
 			allTabsLoad = true;
+			SetNewCountText();
 		}		
 	}
 
