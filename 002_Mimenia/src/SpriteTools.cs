@@ -124,10 +124,10 @@ public static class SpriteTools {
 	    		uv.yMin = Mathf.Min(uv.yMin, v.y);
 	    		uv.yMax = Mathf.Max(uv.yMax, v.y);
 	    	}
-	    	uv.xMin += _pixelOffset.x;
-	    	uv.yMin += _pixelOffset.y;
-	    	uv.xMax -= _pixelOffset.x;
-	    	uv.yMax -= _pixelOffset.y;
+	    	uv.xMin += _pixelOffset.x / _spriteIndex.texture.width;
+	    	uv.yMin += _pixelOffset.y / _spriteIndex.texture.height;
+	    	uv.xMax -= _pixelOffset.x / _spriteIndex.texture.width;
+	    	uv.yMax -= _pixelOffset.y / _spriteIndex.texture.height;
 	    }
 	    
         return uv;
