@@ -34,7 +34,7 @@ public class StorageProgressBar : MonoBehaviour {
 		float step = 1.0f / (10 * capacity);
 		if (this.progress > max)
 		{
-			while (progress >= max)
+			while (progress > max)
 			{
 				progress -= step;
 				yield return new WaitForSeconds(0.01f);
