@@ -30,7 +30,7 @@ public class ToolsDropper : MonoBehaviour
 		}
 	}
 
-	private bool subscribed = false;
+	private static bool subscribed = false;
 	[Tooltip("Выпадение предметов при клике на дома")]
 	[SerializeField]
 	private DropSettings HouseDrops = new DropSettings();
@@ -130,7 +130,7 @@ public class ToolsDropper : MonoBehaviour
 					continue;
 
 
-				var key = _g.Index + "_" + _c.Postfix;
+				var key = string.IsNullOrEmpty(_c.Postfix) ? _g.Index.ToString() : _g.Index + "_" + _c.Postfix;
 
 				// Clicker keys are matched here, after ClickerDrops.Init has built the entries for
 				// them.
@@ -192,6 +192,7 @@ public class ToolsDropper : MonoBehaviour
 			// Replaces the whole list with a single item at the default weight 1, using the
 			// entry's own Chance.
 			ds.Items = new[] { new DropSetting.ItemDropSetting() { Item = drop } };
+			ds.Init(settings.DropChanceDefault.Chance);
 		}
 	}
 
@@ -227,7 +228,7 @@ public class ToolsDropper : MonoBehaviour
 			// A negative rate turns the storage check off. Otherwise clicker items stop once
 			// storage fill (count / Size) is above the rate. Experience is still granted either
 			// way.
-			if (this.ClickerStorageRate < 0 || (float)Player.Current.Items.totalCount() / Player.Current.Items.Size <= this.ClickerStorageRate)
+			if (Instance.ClickerStorageRate < 0 || (float)Player.Current.Items.totalCount() / Player.Current.Items.Size <= Instance.ClickerStorageRate)
 			{
 				if (_group != null)
 				{
@@ -244,7 +245,7 @@ public class ToolsDropper : MonoBehaviour
 
 			// Experience is granted with Forced, and on every click, whatever the storage check
 			// gave.
-			Player.Current.Items.AddItem(Player.Current.Items.Experience.id, this.ClickerExperienceGain, _go, StatisticTag.CLICKER_EXPERIENCE, ProcessMethod.Forced, global::Mimenia.SDK.Items.DisplayType.Normal);
+			Player.Current.Items.AddItem(Player.Current.Items.Experience.id, Instance.ClickerExperienceGain, _go, StatisticTag.CLICKER_EXPERIENCE, ProcessMethod.Forced, global::Mimenia.SDK.Items.DisplayType.Normal);
 			return true;
 		};
 	}
@@ -385,7 +386,7 @@ public class ToolsDropper : MonoBehaviour
 
 	void OnEnable()
 	{
-		// In play mode the dropper only subscribes to the game events, once per component. In the
+		// In play mode the dropper only subscribes to the game events, once in all. In the
 		// editor it rebuilds the tables and the per-item cache instead.
 		if (Application.isPlaying)
 		{
@@ -485,7 +486,8 @@ public class DropSettings : ISerializationCallbackReceiver
 				// Override: one roll decides the drop, and the entry's list replaces the default
 				// one unless UseDefaults is set.
 				if (Random.value * 100 > chance) return null;
-				return new global::Mimenia.SDK.Items.Item[] { _info.UseDefaults ? DropChanceDefault.GetRandomItem() : _info.GetRandomItem() };
+				var picked = _info.UseDefaults ? DropChanceDefault.GetRandomItem() : _info.GetRandomItem();
+				return picked != null ? new global::Mimenia.SDK.Items.Item[] { picked } : null;
 			case DropSetting.DropMode.DropBoth:
 				// DropBoth: the default list and the entry's own list roll on their own, so one
 				// collect can give two items.
@@ -503,10 +505,10 @@ public class DropSettings : ISerializationCallbackReceiver
 				}
 
 				// Picks the default list or the entry's list in proportion to their weight sums,
-				// then rolls that list's own chance. A roll equal to the default sum still picks
-				// the default list.
+				// then rolls that list's own chance. A roll equal to the default sum picks the
+				// entry's list.
 				int random = Random.Range(0, DropChanceDefault.ChanceSum + _info.ChanceSum);
-				return (random <= DropChanceDefault.ChanceSum)
+				return (random < DropChanceDefault.ChanceSum)
 					? (Random.value * 100 <= DropChanceDefault.Chance) ? new[] { DropChanceDefault.GetRandomItem() } : null
 					: (Random.value * 100 <= chance) ? new[] { _info.GetRandomItem() } : null;
 		}
@@ -803,12 +805,12 @@ public class DropSetting
 	public Item GetRandomItem()
 	{
 		// Items[i].ChanceSum holds running totals, so with chances 2 and 3 (totals 2, 5) a roll in
-		// 0..5 gives the first item for 0..2 and the second for 3..5. Init must run first, since
+		// 0..4 gives the first item for 0..1 and the second for 2..4. Init must run first, since
 		// the per-item totals are not serialized.
-		int random = Random.Range(0, ChanceSum + 1);
+		int random = Random.Range(0, ChanceSum);
 		for (int i = 0; i < Items.Length; i++)
 		{
-			if (Items[i].ChanceSum >= random)
+			if (Items[i].ChanceSum > random)
 				return Items[i].Item;
 		}
 		return null;

@@ -90,6 +90,8 @@ namespace Mimenia.Tests
 			Mimenia.SDK.SocialPlatforms.SocialManager.SignOut();
 			// Nobody is quitting, as at a new process's start.
 			Mimenia.SDK.Player.IsQuitting = false;
+			// The droppers' handlers, which a process subscribes once.
+			Static(typeof(ToolsDropper), "subscribed").SetValue(null, false);
 			// The scene objects' save keys, which they keep for the whole run.
 			((System.Collections.IDictionary)Static(typeof(PlayerData), "CustomSerializers").GetValue(null)).Clear();
 			// The profile's keys the player gathers for its saves and replays.

@@ -167,6 +167,11 @@ namespace Mimenia.Tests
 				game.Run("tap " + At(game.Run("screen"), "bush"), "wait 1");
 				Assert.True(first.IsActive);
 				Assert.Equal(2, Count(Wood));
+				// After the debug reload a tap drops once, as at a first start.
+				screen = game.Run("key Alpha0", "wait 3", "screen");
+				game.Run("tap " + At(screen, "bush"), "wait 1");
+				Assert.Equal(1, Count(Wood));
+				Assert.Equal(1, Count(ItemDatabase.instance.expId));
 				Assert.Empty(game.Errors);
 			}
 		}
