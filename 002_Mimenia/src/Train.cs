@@ -140,7 +140,7 @@ public class Train : Vehicle, IClickable {
 		// PathBegin turns off carriage colliders so carriages cannot be tapped while moving.
 		PathBegin ();
 		float distance = 0;
-		for(int i=1;i<currentPath.Length-1;i++){
+		for(int i=1;i<currentPath.Length;i++){
 			distance+=Vector3.Distance(currentPath[i].position, currentPath[i-1].position);
 		}
 		iTween.MoveTo(gameObject, iTween.Hash("path", currentPath, "time", distance/speed, "looktime", 0.5f, "easetype", "easeInOutSine", "oncomplete", "PathDone"));		
@@ -295,6 +295,9 @@ public class Train : Vehicle, IClickable {
 		if(Carriages == null || Carriages.Length==carriageCount){
 			return;
 		}
+        foreach(var c in Carriages){
+            if(c != null && c != defaultCarriage) Destroy(c.gameObject);
+        }
         // The new array starts empty, so every carriage after the first is created again.
         Carriages = new Carriage[carriageCount];
 		Carriages[0] = defaultCarriage;

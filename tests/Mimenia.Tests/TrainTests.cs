@@ -15,7 +15,7 @@ namespace Mimenia.Tests
 		// A start at level 10 whose train is repaired by a tap on it and the repair window's button.
 		static string RepairTrain(GameFixture game)
 		{
-			game.Run("wait 1");
+			game.Run("wait 4");
 			QuestTests.ReachLevel(game, 10);
 			game.Run("tap " + QuestTests.Point(game.Run("screen"), "Train"), "wait 0.5", "click repairButton", "wait 1");
 			GUIManager.Instance.CloseAllWindows(true);
@@ -42,11 +42,11 @@ namespace Mimenia.Tests
 				foreach (string carriage in carriages.Skip(1))
 					game.Run("tap " + carriage, "wait 0.5");
 				Assert.Equal(3, Player.Current.Quests.TrainBonus.Count);
-				game.Run("wait 8");
+				game.Run("wait 14");
 				Assert.False(Train.instance.available);
 				int gems = Player.Current.Items.ItemCount(1);
 				Assert.Contains("[UISpeedUpTrain]", game.Run("tap " + QuestTests.Point(game.Run("screen"), "Train"), "wait 0.5", "screen"));
-				Assert.Contains("present 0 shows present", game.Run("click couseNowButton", "wait 15", "screen"));
+				Assert.Contains("present 0 shows present", game.Run("click couseNowButton", "wait 27", "screen"));
 				Assert.True(Train.instance.available);
 				Assert.True(Player.Current.Items.ItemCount(1) < gems);
 				gems = Player.Current.Items.ItemCount(1);
@@ -63,7 +63,8 @@ namespace Mimenia.Tests
 		{
 			using (GameFixture game = new GameFixture())
 			{
-				string train = QuestTests.Point(game.Run("wait 1", "screen"), "Train");
+				Assert.Contains("Train myAnimator plays On", game.Run("wait 1", "screen"));
+				string train = QuestTests.Point(game.Run("wait 3", "screen"), "Train");
 				Assert.Contains("text: Opens at level 10", game.Run("tap " + train, "wait 0.3", "screen"));
 				string screen = RepairTrain(game);
 				OtherQuestTask task = Player.Current.Quests.TrainQuest.tasks[0];
