@@ -53,8 +53,8 @@ public class TutorialActionMovePath : Mimenia.SDK.Tutorial.TutorialAction
 				return;
 			}
 		}
-		// If no unit was found and WaitForComplete is set, this step never completes.
-		if(!WaitForComplete)
+		// If no unit was found there is nothing to wait for, so the step ends here.
+		if(!WaitForComplete || waitList.Count == 0)
 			Complete();
 	}
 
