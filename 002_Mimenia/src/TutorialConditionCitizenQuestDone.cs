@@ -40,10 +40,11 @@ public class TutorialConditionCitizenQuestDone : TutorialCondition {
     }
 
     protected override void End() {
-        // This assumes Begin reached the list creation; if End runs after an early exit, citizens
+        // Begin may not have reached the list creation; if End runs after an early exit, citizens
         // is null.
-        foreach (EntityCitizen citizen in citizens)
-            citizen.OnSold -= citizen_OnSold;
+        if (citizens != null)
+            foreach (EntityCitizen citizen in citizens)
+                citizen.OnSold -= citizen_OnSold;
 
         citizens = null;
     }
