@@ -22,21 +22,12 @@ public class TutorialConditionEntityGot : TutorialCondition {
 
     protected override void Begin() {
 
-        List<EntityBase> lst = Player.Current.Entities.GetEntities(Entity);
-        int c = 0;
-        for (int i = lst.Count-1; i >= 0; i--) {
-            // Buildings still under construction are counted only when IncludeNotComplete is set.
-            if (IncludeNotComplete || !(lst[i] is EntityBuilder))
-                c++;
-        }
-
-        if (c >= Count) {
+        if (CountOwned() >= Count) {
             Complete();
             return;
         }
 
-        // After this point a single finished building of the kind completes the stage, even if
-        // Count is above one.
+        // After this point each finished building of the kind recounts the owned entities.
         EntityBuilder.OnGlobalBuilt += OnBuilt;
 
 	}
@@ -46,8 +37,19 @@ public class TutorialConditionEntityGot : TutorialCondition {
 	}
 
     void OnBuilt(EntityBase _entityBase, bool _isBuilt) {
-        if (_isBuilt && _entityBase.EntityData == Entity)
+        if (_isBuilt && _entityBase.EntityData == Entity && CountOwned() >= Count)
             Complete();
+    }
+
+    int CountOwned() {
+        List<EntityBase> lst = Player.Current.Entities.GetEntities(Entity);
+        int c = 0;
+        for (int i = lst.Count-1; i >= 0; i--) {
+            // Buildings still under construction are counted only when IncludeNotComplete is set.
+            if (IncludeNotComplete || !(lst[i] is EntityBuilder))
+                c++;
+        }
+        return c;
     }
 
 }
