@@ -64,9 +64,10 @@ public class TutorialConditionEvent : TutorialCondition {
         else if (typeof (iComponentData).IsAssignableFrom(TargetType)) {
             foreach (EntityBase entity in Owner.Targets) {
                 iComponentData component = entity.GetData(TargetType);
-                // A target without the component adds null here, which would then subscribe as if
+                // A target without the component is skipped, since null would subscribe as if
                 // the event were static.
-                InvokeTargets.Add(component);
+                if (component != null)
+                    InvokeTargets.Add(component);
             }
         }
         else if (typeof(PlayerStored).IsAssignableFrom(TargetType)) {
