@@ -63,8 +63,9 @@ public class TutorialConditionQuestDone : TutorialCondition {
         // Both subscriptions assume Begin got past its early exits; otherwise customers is null
         // here.
         Mimenia.SDK.Player.Current.Items.ItemsUpdatedEvent -= ItemsCheck;
-        foreach (EntityCustomer customer in customers)
-            customer.OnArrived -= CustomerCheck;
+        if (customers != null)
+            foreach (EntityCustomer customer in customers)
+                customer.OnArrived -= CustomerCheck;
         customers = null;
     }
 }
