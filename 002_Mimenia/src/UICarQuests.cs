@@ -31,6 +31,8 @@ public class UICarQuests : WindowBase
     [SerializeField]
     Animator deliveryGuy;
 
+    Coroutine animationCoroutine;
+
     public CarQuestItem SelectedQuest { get; private set; }
 
     public static UICarQuests Instance { get; set; }
@@ -87,7 +89,7 @@ public class UICarQuests : WindowBase
         };
         StopCoroutine(Player.Current.Quests.UpdateDeletedQuest());
         StartCoroutine(Player.Current.Quests.UpdateDeletedQuest());
-        StartCoroutine(UpdateAnimation());
+        animationCoroutine = StartCoroutine(UpdateAnimation());
     }
 
     public override void OnClose()
@@ -98,7 +100,7 @@ public class UICarQuests : WindowBase
         // Puts the selection frame back on the first slot so the next open starts there.
         Frame.transform.position = new Vector3(Frame.transform.position.x, ((CarQuestItem)CarQuestItems.getElement(0, true)).transform.position.y, Frame.transform.position.z);
         Delivery.CheckQuestReady();
-        StopCoroutine(UpdateAnimation());
+        if (animationCoroutine != null) StopCoroutine(animationCoroutine);
     }
 
     /// <summary>
