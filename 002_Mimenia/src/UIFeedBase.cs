@@ -315,6 +315,7 @@ public abstract class UIFeedBase : WindowBase
 		{
 			// When the tapped building has a drop, the line links other buildings with drops;
 			// otherwise it links buildings with no job running.
+			if (job == null) continue;
 			if (gotDrop && job.GotDrop())
 				drawSourceEntities.Add(job.Entity);
 			else if (!gotDrop && !job.GotJob())
