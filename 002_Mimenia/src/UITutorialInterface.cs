@@ -176,13 +176,13 @@ public class UITutorialInterface : WindowBase
             tutorial.Open();
         }
 
+        tutorial.ShowMob(mob);
+
         // Coroutines can only start on an active object.
         if (tutorial.gameObject.activeSelf)
         {
             tutorial.StartCoroutine(tutorial.JustShownRoutine());
         }
-
-        tutorial.ShowMob(mob);
     }
 
     /// <summary>
@@ -326,7 +326,7 @@ public class UITutorialInterface : WindowBase
         }
 
         var anim = clicker.GetComponent<Animator>() ?? clicker.GetComponentInChildren<Animator>();
-        if (anim != null)
+        if (anim != null && t1 != null)
         {
             StartAnim(anim, t1);
         }
