@@ -158,6 +158,9 @@ public abstract class UnitAppearance : MonoBehaviour
         for (var e = customAnimationStates.GetEnumerator(); e.MoveNext(); )
             if (e.Current != null)
                 yield return customStateToHash[e.Current];
+        for (var e = idleAnimationStates.GetEnumerator(); e.MoveNext(); )
+            if (e.Current != null)
+                yield return customStateToHash[e.Current];
     }
 
     public virtual void TriggerState(string _stateName)
