@@ -122,7 +122,7 @@ public class UnitAppearance3D : UnitAppearance
         // many frames to reach equality.
         while (targetRotation != transform.rotation)
         {
-            transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.LookRotation(target - transform.position, Vector3.up), Time.deltaTime * angularSpeed);
+            transform.rotation = Quaternion.Lerp(transform.rotation, targetRotation, Time.deltaTime * angularSpeed);
             yield return null;
         }
     }
