@@ -153,9 +153,7 @@ public class Steamship: Vehicle {
 		iTween.Stop(gameObject);
 		PathBegin ();
 		float distance = 0;
-		// The loop stops before the last node, so the final segment is not counted in the travel
-		// time.
-		for(int i=1;i<currentPath.Length-1;i++){
+		for(int i=1;i<currentPath.Length;i++){
 			distance+=Vector3.Distance(currentPath[i].position, currentPath[i-1].position);
 		}
 		// Duration is distance divided by speed, so 10 units at speed 0.5 take 20 seconds; a zero

@@ -39,7 +39,7 @@ namespace Mimenia.Tests
 				Assert.Contains("Promo Crop 2 Promo Crop 2 plays harvest_wheat", screen);
 				Assert.DoesNotContain("bubble over Promo House", screen);
 				Assert.Contains("bubble over Promo Elvis", game.Run("wait 2", "screen"));
-				game.Run("wait 2");
+				game.Run("wait 72");
 				Assert.True(Player.Current.Quests.ShipIsRepaired);
 				Assert.True(Steamship.instance.available);
 				Assert.Empty(game.Errors);

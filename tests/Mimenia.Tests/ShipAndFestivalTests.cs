@@ -36,7 +36,7 @@ namespace Mimenia.Tests
 				game.Run("wait 1");
 				Assert.Empty(Player.Current.Entities.GetEntities<EntityTourist>());
 				TapWharf(game);
-				game.Run("wait 10");
+				game.Run("wait 45");
 				EntityTourist[] tourists = Player.Current.Entities.GetEntities<EntityTourist>().ToArray();
 				Assert.Equal(2, tourists.Length);
 				Assert.All(tourists, t => Assert.True(UnityEngine.Vector3.Distance(t.ViewObjectWorldPosition, Wharf.PointNavigateToWharf) > 2f));
@@ -57,7 +57,7 @@ namespace Mimenia.Tests
 				TapWharf(game);
 				Assert.True(Player.Current.Quests.ShipIsRepaired);
 				Assert.Equal(coins - 150, Coins);
-				game.Run("wait 30");
+				game.Run("wait 45");
 				Assert.True(Steamship.instance.available && Boat.instance.available);
 				// A tourist buys once, then the crates are loaded: the tourists go aboard and the ship sails.
 				foreach (int id in new[] { 4, 5, 8 })
