@@ -75,7 +75,8 @@ public class ClickerArea
 
 		Vector3 position = Zone.GetRandomPoint(true);
 		Transform instance = Pool().Spawn(prefab.transform, position, Quaternion.identity);
-		ClickerObject clicker = instance.GetComponent<ClickerObject>() ?? instance.gameObject.AddComponent<ClickerObject>();
+		ClickerObject clicker = instance.GetComponent<ClickerObject>();
+		if (clicker == null) clicker = instance.gameObject.AddComponent<ClickerObject>();
 		clicker.Init(_group, info, this);
 		Objects.Add(clicker);
 		_group.Usages++;

@@ -269,7 +269,8 @@ public class QuestsInterface : WindowBase
         {
             _animationStates.AddRange(_unitAppearance.IdleAnimationStates);
         }
-        Animator mobAnimator = (clicker.GetComponent<Animator>() ?? clicker.GetComponentInChildren<Animator>());
+        Animator mobAnimator = clicker.GetComponent<Animator>();
+        if (mobAnimator == null) mobAnimator = clicker.GetComponentInChildren<Animator>();
         if (mobAnimator != null)
         {
             StartAnim(mobAnimator, _animationStates);

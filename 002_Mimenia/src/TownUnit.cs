@@ -58,7 +58,8 @@ public class TownUnit : Unit
 	// WaitMin..WaitMax seconds, and goes on.
 	private IEnumerator NavigatorRoutine(Vector3 _center, Vector2 _area)
 	{
-		NavAgent agent = GetComponent<NavAgent>() ?? gameObject.AddComponent<NavAgent>();
+		NavAgent agent = GetComponent<NavAgent>();
+		if (agent == null) agent = gameObject.AddComponent<NavAgent>();
 		agent.onMove = _point => appearance.OnMove(_point);
 		agent.onStop = () => appearance.OnStop();
 		while (true)

@@ -132,7 +132,8 @@ public class UIMobsInterface : WindowBase
             idleAnimationStates = unitAppearance.IdleAnimationStates;
         }
 
-        Animator anim = clicker.GetComponent<Animator>() ?? clicker.GetComponentInChildren<Animator>();
+        Animator anim = clicker.GetComponent<Animator>();
+        if (anim == null) anim = clicker.GetComponentInChildren<Animator>();
         if (anim != null)
         {
             if (clicker.name == "girl")

@@ -325,7 +325,8 @@ public class UITutorialInterface : WindowBase
             animations = t1.IdleAnimationStates;
         }
 
-        var anim = clicker.GetComponent<Animator>() ?? clicker.GetComponentInChildren<Animator>();
+        var anim = clicker.GetComponent<Animator>();
+        if (anim == null) anim = clicker.GetComponentInChildren<Animator>();
         if (anim != null && t1 != null)
         {
             StartAnim(anim, t1);

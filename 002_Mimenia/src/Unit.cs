@@ -113,7 +113,8 @@ public class Unit : MonoBehaviour
         appearanceNode = transform;
         appearancePrefab = transform;
 
-        appearance = GetComponent<UnitAppearance>() ?? gameObject.AddComponent<UnitAppearance>();
+        appearance = GetComponent<UnitAppearance>();
+        if (appearance == null) appearance = gameObject.AddComponent<UnitAppearance>();
     }
 
     protected EntityView View

@@ -89,7 +89,8 @@ public class VCFreeArea : VCReactor
     void Reset()
     {
         // Reuses a child box collider or adds one, marked as a trigger.
-        Collider = GetComponentInChildren<BoxCollider>() ?? gameObject.AddComponent<BoxCollider>();
+        Collider = GetComponentInChildren<BoxCollider>();
+        if (Collider == null) Collider = gameObject.AddComponent<BoxCollider>();
         Collider.isTrigger = true;
     }
 }

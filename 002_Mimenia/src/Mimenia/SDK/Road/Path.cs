@@ -211,7 +211,8 @@ namespace Mimenia.SDK.Road
                     node.Walkable = false;
             // The Seeker is reused if one is attached, so repeated builds never add a second
             // component.
-            var seeker = gameObject.GetComponent<Seeker>() ?? gameObject.AddComponent<Seeker>();
+            var seeker = gameObject.GetComponent<Seeker>();
+            if (seeker == null) seeker = gameObject.AddComponent<Seeker>();
             seeker.StartPath(CurrentPoint.PointToWorld3D, target.PointToWorld3D, p =>
                 {
                     // The nodes are made walkable again before the result is processed. They stay
