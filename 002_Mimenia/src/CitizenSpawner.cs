@@ -68,7 +68,7 @@ public class CitizenSpawner : MonoBehaviour
 		Instance = this;
 		Player.OnAfterLoaded += OnAfterLoaded;
 		Player.OnLevelUp += DoSpawn;
-		Player.OnBeforeLoad += (_player, _b) => CleanupMobs();
+		Player.OnBeforeLoad += OnBeforeLoad;
 	}
 
 	void OnAfterLoaded(Player _player, bool _b)
@@ -79,10 +79,16 @@ public class CitizenSpawner : MonoBehaviour
 		DoSpawn(_player);
 	}
 
+	void OnBeforeLoad(Player _player, bool _b)
+	{
+		CleanupMobs();
+	}
+
 	void OnDestroy()
 	{
 		Player.OnAfterLoaded -= OnAfterLoaded;
 		Player.OnLevelUp -= DoSpawn;
+		Player.OnBeforeLoad -= OnBeforeLoad;
 	}
 
 	#endregion

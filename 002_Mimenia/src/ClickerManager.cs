@@ -443,7 +443,18 @@ public class ClickerManager : MonoBehaviour, ISerializationCallbackReceiver
 	{
 		Instance = this;
 		Player.OnBeforeLoad += DoClear;
-		Player.OnAfterLoaded += (_player, _b) => Activate();
+		Player.OnAfterLoaded += OnAfterLoaded;
+	}
+
+	void OnAfterLoaded(Player _player, bool _b)
+	{
+		Activate();
+	}
+
+	void OnDestroy()
+	{
+		Player.OnBeforeLoad -= DoClear;
+		Player.OnAfterLoaded -= OnAfterLoaded;
 	}
 
 	void Start()

@@ -88,6 +88,7 @@ public class EntityDelivery : EntityStatic
     {
         Player.Current.Items.ItemsUpdatedEvent -= OnItemsUpdated;
         Player.OnLevelUp -= OnLevelUp;
+        Helicopter.OnLoaded -= OnLoaded;
     }
 
     private void OnLevelUp(Player obj)

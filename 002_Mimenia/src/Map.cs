@@ -146,6 +146,7 @@ public partial class Map : MonoBehaviour {
 
     void OnDestroy() {
         instance = null;
+        Player.OnBeforeLoad -= Reset;
     }
 
     public void InitNav() {

@@ -34,6 +34,11 @@ public class ProfileLoader : MonoBehaviour
 		SocialManager.OnLogin += ReturnProfileInfo;
 	}
 
+	void OnDestroy ()
+	{
+		SocialManager.OnLogin -= ReturnProfileInfo;
+	}
+
 
 
 	/// <summary>

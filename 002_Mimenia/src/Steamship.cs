@@ -94,7 +94,17 @@ public class Steamship: Vehicle {
         // PathDone also runs when the wharf loads, so availability is checked again on load.
         Wharf.OnWharfLoad += PathDone;
         // The ship's repair (the boat quests') repairs the steamship too.
-        QuestManagerBoat.OnRepaired += _boat => Player.Current.Quests.TryRepairShip(true);
+        QuestManagerBoat.OnRepaired += RepairShip;
+	}
+
+	void RepairShip(QuestManagerBoat _boat) {
+		Player.Current.Quests.TryRepairShip(true);
+	}
+
+	void OnDestroy() {
+		Wharf.OnWharfLoad -= PathDone;
+		QuestManagerBoat.OnRepaired -= RepairShip;
+		Player.OnLoaded -= OnLoad;
 	}
 
 	// A repaired ship that is neither home nor under way comes back once its trip time is over,

@@ -64,15 +64,22 @@ public class TouristSpawner : MonoBehaviour
     {
         Instance = this;
 
-        Player.OnBeforeLoad += (_player, _b) =>
-        {
-            CleanupMobs();
-        };
+        Player.OnBeforeLoad += OnBeforeLoad;
 
         AllOnTheBoat += Player.Current.Quests.SendShip;
         // Each arrival of the steamship brings tourists ashore; a full load of the ship calls them aboard.
         Steamship.instance.onReturn += SpawnTourist;
         Player.Current.GetComponent<QuestManagerBoat>().onFullLoad += SendAllToShip;
+    }
+
+    void OnBeforeLoad(Player _player, bool _b)
+    {
+        CleanupMobs();
+    }
+
+    void OnDestroy()
+    {
+        Player.OnBeforeLoad -= OnBeforeLoad;
     }
 
     void CleanupMobs()

@@ -315,19 +315,16 @@ public class UIMainInterface : MonoBehaviour
 		Player.Current.Items.ItemsUpdatedEvent += ItemUpdate;
 
         PlayerExperience.LevelUpEvent += OpenLevelUpWindow;
-        PlayerExperience.LevelUpEvent += () => Statistics.TrackEvent("Info", "levelup", string.Empty, "level", Player.Current.level);
+        PlayerExperience.LevelUpEvent += TrackLevelUp;
         Player.NewBuildingListUpdate += SetCountOfNewInShop;
         Player.OnActiveChanged += PlayerOnOnActiveChanged;
         Population.OnValuesDown += SetPopulation;
-        Population.OnValuesGlobalChanged += _population => Population_OnValuesGlobalChanged();
+        Population.OnValuesGlobalChanged += OnPopulationChanged;
 
 
         ShowHouseButton(false);
 
-        CityBillboard.OnNameLoad += (newName =>
-        {
-            cityNameText.text = newName;
-        });
+        CityBillboard.OnNameLoad += OnNameLoad;
 
         renameCityButton.onClick.AddListener(BillboardInterface.Show);
 
@@ -342,7 +339,25 @@ public class UIMainInterface : MonoBehaviour
         Player.NewBuildingListUpdate -= SetCountOfNewInShop;
         Player.OnActiveChanged -= PlayerOnOnActiveChanged;
         Population.OnValuesDown -= SetPopulation;
+        PlayerExperience.LevelUpEvent -= TrackLevelUp;
+        Population.OnValuesGlobalChanged -= OnPopulationChanged;
+        CityBillboard.OnNameLoad -= OnNameLoad;
         PlayerData.SerializationUnsubscribe("vote");
+    }
+
+    private void TrackLevelUp()
+    {
+        Statistics.TrackEvent("Info", "levelup", string.Empty, "level", Player.Current.level);
+    }
+
+    private void OnPopulationChanged(Population _population)
+    {
+        Population_OnValuesGlobalChanged();
+    }
+
+    private void OnNameLoad(string newName)
+    {
+        cityNameText.text = newName;
     }
 
     private void SetPopulation(int i)

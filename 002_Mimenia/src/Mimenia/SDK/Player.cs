@@ -1031,6 +1031,11 @@ namespace Mimenia.SDK
 
 		#endregion
 
+		void OnDestroy()
+		{
+			PlayerExperience.LevelUpEvent -= UpdateNewsList;
+		}
+
 		#region Saving
 		void OnApplicationQuit()
 		{

@@ -43,21 +43,31 @@ namespace Mimenia.SDK
 
 			Player.Current.Items.ItemUpdatedEventEnd += OnItemUpdate;
 			
-			Player.OnLevelUp += (player) =>
-			{
-				if(sfx && Player.Current.Loaded)
-					AudioController.Play(congrats);
-			};
+			Player.OnLevelUp += OnLevelUp;
 
 			EntityBuilder.OnGlobalBuilt += OnEntityBuild;
-			FestivalFireworks.OnFireworksPlay += () => 
-			{
-				if(sfx && Player.Current.Loaded)
-					AudioController.Play(congrats);
-			};
+			FestivalFireworks.OnFireworksPlay += PlayCongrats;
 
 			// The first idle animal sound waits at least 10 seconds after start.
 			nextAnimalSound = Clocks.time + 10;
+		}
+
+		private void OnDestroy()
+		{
+			Player.OnLevelUp -= OnLevelUp;
+			EntityBuilder.OnGlobalBuilt -= OnEntityBuild;
+			FestivalFireworks.OnFireworksPlay -= PlayCongrats;
+		}
+
+		private void OnLevelUp(Player player)
+		{
+			PlayCongrats();
+		}
+
+		private void PlayCongrats()
+		{
+			if(sfx && Player.Current.Loaded)
+				AudioController.Play(congrats);
 		}
 
 		private void Update()

@@ -251,6 +251,11 @@ namespace Mimenia.SDK.Items
 			Player.OnBeforeLoad += ResetRequesters;
 		}
 
+		void OnDestroy()
+		{
+			Player.OnBeforeLoad -= ResetRequesters;
+		}
+
 		void ResetRequesters(Player _player, bool _b)
 		{
 			int length=this.requestCount.Length-1;
