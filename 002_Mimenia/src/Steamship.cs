@@ -94,7 +94,17 @@ public class Steamship: Vehicle {
         // PathDone also runs when the wharf loads, so availability is checked again on load.
         Wharf.OnWharfLoad += PathDone;
         // The ship's repair (the boat quests') repairs the steamship too.
-        QuestManagerBoat.OnRepaired += _boat => Player.Current.Quests.TryRepairShip(true);
+        QuestManagerBoat.OnRepaired += RepairShip;
+	}
+
+	void RepairShip(QuestManagerBoat _boat) {
+		Player.Current.Quests.TryRepairShip(true);
+	}
+
+	void OnDestroy() {
+		Wharf.OnWharfLoad -= PathDone;
+		QuestManagerBoat.OnRepaired -= RepairShip;
+		Player.OnLoaded -= OnLoad;
 	}
 
 	// A repaired ship that is neither home nor under way comes back once its trip time is over,
@@ -153,9 +163,7 @@ public class Steamship: Vehicle {
 		iTween.Stop(gameObject);
 		PathBegin ();
 		float distance = 0;
-		// The loop stops before the last node, so the final segment is not counted in the travel
-		// time.
-		for(int i=1;i<currentPath.Length-1;i++){
+		for(int i=1;i<currentPath.Length;i++){
 			distance+=Vector3.Distance(currentPath[i].position, currentPath[i-1].position);
 		}
 		// Duration is distance divided by speed, so 10 units at speed 0.5 take 20 seconds; a zero

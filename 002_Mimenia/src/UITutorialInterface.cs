@@ -176,13 +176,13 @@ public class UITutorialInterface : WindowBase
             tutorial.Open();
         }
 
+        tutorial.ShowMob(mob);
+
         // Coroutines can only start on an active object.
         if (tutorial.gameObject.activeSelf)
         {
             tutorial.StartCoroutine(tutorial.JustShownRoutine());
         }
-
-        tutorial.ShowMob(mob);
     }
 
     /// <summary>
@@ -325,8 +325,9 @@ public class UITutorialInterface : WindowBase
             animations = t1.IdleAnimationStates;
         }
 
-        var anim = clicker.GetComponent<Animator>() ?? clicker.GetComponentInChildren<Animator>();
-        if (anim != null)
+        var anim = clicker.GetComponent<Animator>();
+        if (anim == null) anim = clicker.GetComponentInChildren<Animator>();
+        if (anim != null && t1 != null)
         {
             StartAnim(anim, t1);
         }

@@ -90,10 +90,10 @@ namespace Mimenia.Tests
 			Mimenia.SDK.SocialPlatforms.SocialManager.SignOut();
 			// Nobody is quitting, as at a new process's start.
 			Mimenia.SDK.Player.IsQuitting = false;
+			// The droppers' handlers, which a process subscribes once.
+			Static(typeof(ToolsDropper), "subscribed").SetValue(null, false);
 			// The scene objects' save keys, which they keep for the whole run.
 			((System.Collections.IDictionary)Static(typeof(PlayerData), "CustomSerializers").GetValue(null)).Clear();
-			// The items' effects held back by a collect whose claim failed (it never ends the delay).
-			Static(typeof(Mimenia.SDK.Items.PlayerItems), "delayEffects").SetValue(null, false);
 			// The profile's keys the player gathers for its saves and replays.
 			((System.Collections.IDictionary)Static(typeof(Mimenia.SDK.Player), "param").GetValue(null)).Clear();
 			// The map objects waiting for their colliders, and the coroutine of the gone map that gave them out: a run that

@@ -167,6 +167,11 @@ namespace Mimenia.Tests
 				game.Run("tap " + At(game.Run("screen"), "bush"), "wait 1");
 				Assert.True(first.IsActive);
 				Assert.Equal(2, Count(Wood));
+				// After the debug reload a tap drops once, as at a first start.
+				screen = game.Run("key Alpha0", "wait 3", "screen");
+				game.Run("tap " + At(screen, "bush"), "wait 1");
+				Assert.Equal(1, Count(Wood));
+				Assert.Equal(1, Count(ItemDatabase.instance.expId));
 				Assert.Empty(game.Errors);
 			}
 		}
@@ -207,6 +212,25 @@ namespace Mimenia.Tests
 				Assert.Equal(6, Count(Wheat));
 				Assert.Equal(20, Count(ItemDatabase.instance.expId));
 				Assert.DoesNotContain("table item", game.Run("screen"));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
+		public void WheatAFullStorageRefusesStaysOnTheFarmAndWhatIsGainedLaterStillFliesToTheHud()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				game.Run("wait 1");
+				StartWheat(game);
+				game.Run("wait 61");
+				Player.Current.Items.AddItem(Wood, Player.Current.Items.Size - Player.Current.Items.totalCount(), null, Mimenia.SDK.Plugins.StatisticTag.NONE, ProcessMethod.Forced);
+				game.Tap("farm");
+				game.Run(Drag(At(game.Run("screen"), "drag item -1"), game.PointOf("farm")).Concat(new[] { "wait 3" }).ToArray());
+				Assert.True(FarmJobs.GotDrop());
+				int particles = UnityEngine.Object.FindObjectsOfType<AttractedParticles>().Length;
+				game.Run("tap " + At(game.Run("screen"), "bush"), "wait 0.2");
+				Assert.True(UnityEngine.Object.FindObjectsOfType<AttractedParticles>().Length > particles);
 				Assert.Empty(game.Errors);
 			}
 		}

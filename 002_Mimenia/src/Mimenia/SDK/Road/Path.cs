@@ -211,7 +211,8 @@ namespace Mimenia.SDK.Road
                     node.Walkable = false;
             // The Seeker is reused if one is attached, so repeated builds never add a second
             // component.
-            var seeker = gameObject.GetComponent<Seeker>() ?? gameObject.AddComponent<Seeker>();
+            var seeker = gameObject.GetComponent<Seeker>();
+            if (seeker == null) seeker = gameObject.AddComponent<Seeker>();
             seeker.StartPath(CurrentPoint.PointToWorld3D, target.PointToWorld3D, p =>
                 {
                     // The nodes are made walkable again before the result is processed. They stay
@@ -498,7 +499,7 @@ namespace Mimenia.SDK.Road
         }
 
         /// <summary>
-        /// Returns true if any of the four neighbouring path tiles lies outside a road tile's
+        /// Returns true if any of the four neighbouring path tiles lies outside every road tile's
         /// nodes. The check is repeated for every road tile, and false is returned when no road
         /// exists.
         /// </summary>
@@ -509,19 +510,19 @@ namespace Mimenia.SDK.Road
                 foreach (var road in TheRoad.Instance.Points.Values)
                 {
                     string addr = PointAddress(pathPoint.Point + new Vector2(CellWidth, 0));
-                    if (Points.ContainsKey(addr) && !road.NodesContainPoint(Points[addr]))
+                    if (Points.ContainsKey(addr) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[addr])))
                         return true;
 
                     addr = PointAddress(pathPoint.Point + new Vector2(-CellWidth, 0));
-                    if (Points.ContainsKey(addr) && !road.NodesContainPoint(Points[addr]))
+                    if (Points.ContainsKey(addr) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[addr])))
                         return true;
 
                     addr = PointAddress(pathPoint.Point + new Vector2(0, -CellHeight));
-                    if (Points.ContainsKey(addr) && !road.NodesContainPoint(Points[addr]))
+                    if (Points.ContainsKey(addr) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[addr])))
                         return true;
 
                     addr = PointAddress(pathPoint.Point + new Vector2(0, CellHeight));
-                    if (Points.ContainsKey(addr) && !road.NodesContainPoint(Points[addr]))
+                    if (Points.ContainsKey(addr) && !TheRoad.Instance.Points.Values.Any(r => r.NodesContainPoint(Points[addr])))
                         return true;
 
                 }
