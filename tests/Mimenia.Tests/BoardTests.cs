@@ -1,4 +1,4 @@
-// Job 29: the airplane's board orders, opened by the scene's board button, one filled with items and rewarded, through
+// The airplane's board orders, opened by the scene's board button, one filled with items and rewarded, through
 // the host's start and commands.
 using System.Linq;
 using Mimenia.SDK;

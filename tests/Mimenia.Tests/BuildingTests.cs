@@ -1,4 +1,4 @@
-// Jobs 6-12 and 14: the camera, buying and placing buildings, moving, selling and storing them, buying areas and the
+// The camera, buying and placing buildings, moving, selling and storing them, buying areas and the
 // people limit, through the host's commands.
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Jobs 37-40: renaming the city, the sounds and their toggles, a session's replay, and a version reactor clearing an
+// Renaming the city, the sounds and their toggles, a session's replay, and a version reactor clearing an
 // area, through the host's start.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 4 and 5: sign-in, a friend's city and the cloud save, against the game server stand-in; the rules they rest on.
+// Sign-in, a friend's city and the cloud save, against the game server stand-in; the rules they rest on.
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;

@@ -1,4 +1,4 @@
-// The rules jobs 1-3 rest on: storage capacity and its upgrade, and the level thresholds.
+// The rules the start, the save and levelling up rest on: storage capacity and its upgrade, and the level thresholds.
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;

@@ -1,4 +1,4 @@
-// Jobs 18-23: production, its speed-up, garbage, clickers, table drops and pets, through the host's commands.
+// Production, its speed-up, garbage, clickers, table drops and pets, through the host's commands.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Mimenia.SDK;

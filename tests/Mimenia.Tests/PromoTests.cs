@@ -1,4 +1,4 @@
-// Jobs 41 and 42: the promo scene, built with the main one, plays its cutscene's timed events to the steamship, its batches revealed.
+// The promo scene, built with the main one, plays its cutscene's timed events to the steamship, its batches revealed.
 using System.Collections.Generic;
 using Mimenia.SDK;
 using Xunit;

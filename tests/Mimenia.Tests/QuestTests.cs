@@ -1,4 +1,4 @@
-// Jobs 28-35: story quests, orders, the ship, the train, the delivery station, achievements and the festival, through
+// Story quests, orders, the ship, the train, the delivery station, achievements and the festival, through
 // the host's start and commands.
 using System.Linq;
 using Mimenia.SDK;

@@ -1,4 +1,4 @@
-// Jobs 30 and 35 and the tourists: the ship repaired at its wharf, its crates loaded, its tourists ashore and aboard,
+// The ship repaired at its wharf, its crates loaded, its tourists ashore and aboard,
 // the ship gone and back; a festival box loaded from the storage and sold; the crates, the trip, the sale and the stock kept
 // across a restart, the stock renewed once a restock hour has passed; through the host's start and commands.
 using System;

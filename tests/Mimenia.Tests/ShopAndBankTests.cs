@@ -1,4 +1,4 @@
-// Jobs 24-27: storage and its upgrade, the shortage bought with gems, the bank and special offers, through the host's commands.
+// Storage and its upgrade, the shortage bought with gems, the bank and special offers, through the host's commands.
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Monetization;

@@ -1,4 +1,4 @@
-// Job 42: a farm's clips and small visual parts, running in the started game.
+// A farm's clips and small visual parts, running in the started game.
 using UnityEngine;
 using Xunit;
 

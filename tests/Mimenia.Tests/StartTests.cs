@@ -1,4 +1,4 @@
-// Jobs 1-3: the game's start, the profile's save and load, and levelling up, through the Player as the host starts it;
+// The game's start, the profile's save and load, and levelling up, through the Player as the host starts it;
 // the daily bonus and the award for coming back, by the day of the profile's last save.
 using System;
 using System.Collections.Generic;

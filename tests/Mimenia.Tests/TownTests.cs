@@ -1,4 +1,4 @@
-// Jobs 13 and 15-17: a fence by a house, roads and footpaths laid, priced, confirmed and deleted, and the units that
+// A fence by a house, roads and footpaths laid, priced, confirmed and deleted, and the units that
 // walk and drive the town. A road or path is put where the shop puts what it sells (EntityBase.Create); the rest is
 // typed.
 using System.Collections.Generic;

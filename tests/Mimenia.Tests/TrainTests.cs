@@ -1,4 +1,4 @@
-// Job 32: the train, repaired at level 10, its carriages loaded with items, its trip sped up and its rewards taken,
+// The train, repaired at level 10, its carriages loaded with items, its trip sped up and its rewards taken,
 // through the host's start and commands.
 using System.Linq;
 using System.Text.RegularExpressions;

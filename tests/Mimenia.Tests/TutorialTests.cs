@@ -1,4 +1,4 @@
-// Job 36: the tutorial a new profile plays, answered through the host's commands, and the waits it rests on.
+// The tutorial a new profile plays, answered through the host's commands, and the waits it rests on.
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;

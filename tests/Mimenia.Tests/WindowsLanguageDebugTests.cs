@@ -1,4 +1,4 @@
-// Jobs 43, 44 and 46: the banner window's weighted pick, a language set reaching its receivers, the debug keys and helpers.
+// The banner window's weighted pick, a language set reaching its receivers, the debug keys and helpers.
 using System.Collections.Generic;
 using System.Linq;
 using Mimenia.SDK;
