@@ -86,7 +86,7 @@ namespace Mimenia.SDK.Road
       RaycastHit hitInfo;
       // Hides the delete bubble on any click except one whose raycast hits the bubble's own first
       // button.
-      if (Physics.Raycast(ray, out hitInfo, 500f, (int) LayersManager.clickable) && !((UnityEngine.Object) hitInfo.transform != (UnityEngine.Object) this.DeleteButton.bubbles[0].transform))
+      if (Physics.Raycast(ray, out hitInfo, 500f, (int) LayersManager.clickable) && hitInfo.transform == this.DeleteButton.bubbles[0].transform)
         return;
       this.DeleteButton.gameObject.SetActive(false);
     }
@@ -95,7 +95,7 @@ namespace Mimenia.SDK.Road
     {
       // Only a click on empty ground counts: the player must be current, clicks unrestricted, no
       // transform passed in and nothing clickable under the cursor.
-      if (!Player.Active.IsCurrent() || (GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks) != GameCamera.Restrictions.None || (!((UnityEngine.Object) obj == (UnityEngine.Object) null) || Physics.Raycast(GameCamera.instance.camera.MouseRay(), out RaycastHit _, 500f, (int) LayersManager.clickable)))
+      if (!Player.Active.IsCurrent() || (GameCamera.GetRestrictions() & GameCamera.Restrictions.Clicks) != GameCamera.Restrictions.None || (obj != null || Physics.Raycast(GameCamera.instance.camera.MouseRay(), out RaycastHit _, 500f, (int) LayersManager.clickable)))
         return;
       this.SelectRoadPart();
       if (this.CurrentPoint == null || this.CurrentPoint.NotDeleted)
@@ -214,7 +214,7 @@ namespace Mimenia.SDK.Road
         this.DeleteTags(roadPoint);
       }
       this.ReBuild(true, null);
-      if (!((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null))
+      if (Path.Instance == null)
         return;
       Path.Instance.ReBuild(true, null);
     }
@@ -236,7 +236,7 @@ namespace Mimenia.SDK.Road
         if (!isInit)
           this.DeleteTags(p);
       }
-      this.Init((IList<RoadPoint>) this.InitPoints);
+      this.Init(this.InitPoints);
       this.ReBuild(true, null);
     }
 
@@ -283,7 +283,7 @@ namespace Mimenia.SDK.Road
     /// </summary>
     protected override void CheckCross(RoadPoint roadPoint)
     {
-      if (!((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null))
+      if (Path.Instance == null)
         return;
       foreach (RoadPoint roadPoint1 in Path.Instance.Points.Values)
       {
@@ -409,7 +409,7 @@ namespace Mimenia.SDK.Road
         pointNode.Tag = 0U;
       }
       // Restores the footpath tag on footpath nodes that this tile covered.
-      if ((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null)
+      if (Path.Instance != null)
       foreach (RoadPoint pathPoint in Path.Instance.Points.Values)
       {
         if (roadPoint.NodesContainPoint(pathPoint))
@@ -421,7 +421,7 @@ namespace Mimenia.SDK.Road
     {
       // Drops the crossing flag from tiles no footpath overlaps any more, then redraws and retags
       // every tile.
-      if ((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null)
+      if (Path.Instance != null)
       {
         foreach (RoadPoint roadPoint in this.Points.Values)
         {
@@ -472,7 +472,7 @@ namespace Mimenia.SDK.Road
           }
         }
       }
-      if ((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null)
+      if (Path.Instance != null)
         Path.Instance.ReBuild(true, null);
       this.EditModeOff();
       this.ReBuild(true, null);
@@ -496,7 +496,7 @@ namespace Mimenia.SDK.Road
       foreach (RoadPoint roadPoint in this.Points.Values)
       {
         this.SetTags(roadPoint);
-        if ((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null)
+        if (Path.Instance != null)
         {
           foreach (RoadPoint p in Path.Instance.Points.Values)
           {
@@ -506,7 +506,7 @@ namespace Mimenia.SDK.Road
         }
       }
       this.DeleteButton.gameObject.SetActive(false);
-      if (!((UnityEngine.Object) Path.Instance != (UnityEngine.Object) null))
+      if (Path.Instance == null)
         return;
       Path.Instance.ReBuild(true, null);
     }
