@@ -571,7 +571,7 @@ namespace Mimenia.SDK.Road
             List<GraphNode> nodes = pPoint.GetPointNodes();
             // Tag 3 is set only when the tile covers exactly one node and that node does not hold
             // tag 2.
-            if (nodes.Count == 1 && nodes[0].Tag != 2)
+            if (nodes.Count == 1 && nodes[0].Tag != (uint) NodeTag.OF_TIER1)
                 nodes[0].Tag = 3;
         }
 

@@ -341,7 +341,7 @@ namespace Mimenia.SDK.Road
     {
       // Tag 3 marks a footpath node and is never overwritten by the sidewalk tag 2.
       if (node.Tag != (uint) 3)
-        node.Tag = (uint) 2;
+        node.Tag = (uint) NodeTag.OF_TIER1;
       if (this.SidewalkNodes.Contains(node))
         return;
       this.SidewalkNodes.Add(node);
