@@ -216,9 +216,7 @@ public partial class Map : MonoBehaviour {
             return;
         }
 
-        if (currentMapObject) {
-            currentMapObject.Deselect();
-        }
+        currentMapObject.Deselect();
 
         if (onObjectDeselect != null) {
             onObjectDeselect(currentMapObject);
