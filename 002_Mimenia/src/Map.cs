@@ -779,9 +779,9 @@ public partial class Map : MonoBehaviour {
             // safety ring and never reach the code below.
             if (mapObject.ObjectType == MapObject.Type.YardUnit || mapObject.ObjectType == MapObject.Type.FreeWalker) {
                 if (_forceClear) {
-                    var kj = gridGraph.GetNodesInArea(bounds);
+                    var walkerNodes = gridGraph.GetNodesInArea(bounds);
                     
-                    if (kj == null) {
+                    if (walkerNodes == null) {
                         return;
                     }
 
@@ -792,14 +792,14 @@ public partial class Map : MonoBehaviour {
                         }
                     }
                     
-                    foreach (GridNode node in kj) {
+                    foreach (GridNode node in walkerNodes) {
                         if (node.mapObject == null || _override) {
                             node.mapObject = mapObject;
                             node.Penalty = mapObject ? (uint) mapObject.Penalty : basePenalty;
                         }
                     }
 
-                    mapObject.Nodes = kj;
+                    mapObject.Nodes = walkerNodes;
                 }
               
                 return;

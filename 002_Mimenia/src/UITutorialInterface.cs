@@ -319,17 +319,17 @@ public class UITutorialInterface : WindowBase
 
         var animations = new List<string>();
 
-        var t1 = clicker.GetComponent<UnitAppearance>();
-        if (t1 != null)
+        var appearance = clicker.GetComponent<UnitAppearance>();
+        if (appearance != null)
         {
-            animations = t1.IdleAnimationStates;
+            animations = appearance.IdleAnimationStates;
         }
 
         var anim = clicker.GetComponent<Animator>();
         if (anim == null) anim = clicker.GetComponentInChildren<Animator>();
-        if (anim != null && t1 != null)
+        if (anim != null && appearance != null)
         {
-            StartAnim(anim, t1);
+            StartAnim(anim, appearance);
         }
 
         var spine = clicker.GetComponent<Spine.Unity.SkeletonAnimation>();
