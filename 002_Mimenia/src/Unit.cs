@@ -134,7 +134,7 @@ public class Unit : MonoBehaviour
 
     protected virtual List<Unit> GetOthers()
     {
-        return null;
+        return new List<Unit>();
     }
 
     public bool IsWalking()
@@ -364,8 +364,8 @@ public class Unit : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns true when another unit is closer than 0.75 × size, so a true result means the spot
-    /// is taken; units equal to View.Entity are skipped.
+    /// Returns false when another unit is closer than 0.75 × size, so a true result means the spot
+    /// is free; units equal to View.Entity are skipped.
     /// </summary>
     protected bool CheckFree(Vector3 _destination, List<Unit> _others, float _size)
     {
@@ -377,9 +377,9 @@ public class Unit : MonoBehaviour
             var dif = _destination - other.Trans.localPosition;
 
             if (dif.magnitude < _size * 0.75f)
-                return true;
+                return false;
         }
-        return false;
+        return true;
     }
 
     /// <summary>
