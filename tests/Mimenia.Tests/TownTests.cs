@@ -126,6 +126,25 @@ namespace Mimenia.Tests
 		}
 
 		[Fact]
+		public void AFenceBesideAnotherBuildingDrawsThatSideOneCellInAndTheSidesBesideItEndThere()
+		{
+			using (GameFixture game = new GameFixture())
+			{
+				// The garbage dragged onto the house's fence line below it.
+				game.Run("wait 1", "press " + At(8f, 10f), "wait 1.5", "move " + At(6f, 9f), "move " + At(4f, 7f), "release", "wait 1", "tap " + At(18.5f, 14.5f), "wait 1");
+				game.Run("click shopButton", "wait 1", "click decorations", "wait 1", "click fence", "wait 1", "tap 1100 150", "wait 1");
+				ushort house = Player.Current.Entities.GetEntities(EntityCategory.House)[0].ID;
+				HouseFence fence = (HouseFence)typeof(HouseFenceBuilder).GetMethod("GetFenceByHouseID", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(HouseFenceBuilder.Instance, new object[] { house });
+				Vector3[] tiles = fence.FenceTiles.Select(t => (Vector3)t.Node.position).ToArray();
+				Assert.Equal(22, tiles.Length);
+				Assert.All(tiles, t => Assert.True(t.z <= 5.5f));
+				// The far corners keep both their tiles.
+				Assert.Equal(2, tiles.Count(t => t.x == 6.5f && t.z == 1.5f));
+				Assert.Empty(game.Errors);
+			}
+		}
+
+		[Fact]
 		public void AFenceWhoseShortageIsDeclinedIsNotDrawn()
 		{
 			using (GameFixture game = new GameFixture())
@@ -157,6 +176,11 @@ namespace Mimenia.Tests
 				Assert.Contains(walkers, n => n == "citizen" || n == "customer");
 				Assert.Contains(units, u => !later.Contains(u));
 				Assert.Contains(units, u => u.StartsWith("unit citizen") && !later.Contains(u));
+				// A customer's next spot on its path is free only where no other walker stands.
+				TownUnit[] customers = Object.FindObjectsOfType<TownUnit>().Where(u => u.name == "customer").ToArray();
+				var checkFree = typeof(Unit).GetMethod("CheckFree", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(Vector3) }, null);
+				Assert.False((bool)checkFree.Invoke(customers[0], new object[] { customers[1].Trans.localPosition }));
+				Assert.True((bool)checkFree.Invoke(customers[0], new object[] { new Vector3(1000f, 0f, 1000f) }));
 				Assert.Empty(game.Errors);
 			}
 		}

@@ -725,7 +725,7 @@ namespace Mimenia.SDK.Fences
 					}
 				}
 			}
-			if (shiftingDirections[2])
+			if (shiftingDirections[1])
 			{
 				for (int i = 0; i < fenceTiles.Count; i++)
 				{
@@ -738,7 +738,7 @@ namespace Mimenia.SDK.Fences
 					}
 				}
 			}
-			if (shiftingDirections[1])
+			if (shiftingDirections[2])
 			{
 				for (int i = 0; i < fenceTiles.Count; i++)
 				{
