@@ -106,7 +106,7 @@ public class SpecialOfferData : PlayerStored
 		    {
 		        Offer = newOffer;
 		        StartOffer();
-		        StopCoroutine(UpdateTime());
+		        StopAllCoroutines();
 		        StartCoroutine(UpdateTime());
 		    }
 		}
@@ -178,7 +178,7 @@ public class SpecialOfferData : PlayerStored
 		if (thru > 0)
 			NextTime = thru;
 		else
-			NextTime = Clocks.time + Offer.offerTime;
+			NextTime = Clocks.time + CurrentOffer.offerTime;
 		UIMainInterface.MainInterface.RefreshOfferButton(true);
 	}
 

@@ -69,6 +69,9 @@ namespace Mimenia.Tests
 				Player.Current.Items.AddItem(ItemDatabase.instance.expId, 100, null, Mimenia.SDK.Plugins.StatisticTag.NONE);
 				game.Run("wait 2");
 				Assert.Equal("gems_medium", SpecialOfferData.instance.Offer.Name);
+				// The level-up's timer replaces the one the load started: one runs.
+				var timers = (System.Collections.IList)typeof(UnityEngine.MonoBehaviour).GetField("coroutines", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(SpecialOfferData.instance);
+				Assert.Equal(1, timers.Count);
 				string offer = game.Run("click closeButton", "click specialOfferButton", "wait 1", "screen");
 				Assert.Contains("[UISuperOfferInterface]", offer);
 				Assert.Contains("amountText: 110", offer);
