@@ -306,10 +306,9 @@ public class TouristSpawner : MonoBehaviour
                 int idt = JSONHelper.Get<int>(vTourist, "idt");
                 int itemCounter = JSONHelper.Get<int>(vTourist, "ic");
 
-                // Only tourists with items left are kept. The key is the entity id, so a second
-                // tourist of the same type throws on Add.
+                // Only tourists with items left are kept, counted by their entity id.
                 if (itemCounter > 0)
-                    serializedTourists.Add(idt, itemCounter);
+                    serializedTourists[idt] = serializedTourists.GetOrDefault(idt) + 1;
             }
         }
     }
