@@ -249,11 +249,11 @@ namespace Mimenia.SDK.Quests {
         }
 
         public virtual void forceReject(QuestInfo quest) {
-            // The event fires while the quest is still in ActiveQuests, so the request list
-            // rebuilt by onUpdate still counts its tasks.
+            // The quest leaves ActiveQuests before the event fires, so the request list rebuilt
+            // by onUpdate no longer counts its tasks.
+            ActiveQuests.Remove(quest);
             onQuestReject.Execute(quest);
             QuestConnections.SetDone(quest);
-            ActiveQuests.Remove(quest);
         }
 
         public PremadeQuest getPremadeById(int _complexID) {
@@ -298,12 +298,12 @@ namespace Mimenia.SDK.Quests {
             foreach (PremadeQuest p in _quests) {
                 if (!checkAvaliable(p))
                     continue;
-                // The event fires before the quest is added to ActiveQuests, so the request list
-                // rebuilt by onUpdate does not yet include it.
+                // The quest is added to ActiveQuests before the event fires, so the request list
+                // rebuilt by onUpdate includes it.
                 p.state = QuestState.Active;
                 p.complex = QuestComplexity.Premade;
-                onQuestNew.Execute(p);
                 ActiveQuests.Add(p);
+                onQuestNew.Execute(p);
                 return p;
             }
             return null;
