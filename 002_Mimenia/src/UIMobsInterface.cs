@@ -364,11 +364,11 @@ public class UIMobsInterface : WindowBase
                                         {
                                             GameCamera.instance.ShowObject(citizen.ViewObjectTransform);
                                         }
+                                        // Returns once a citizen can bring a quest that rewards the
+                                        // item; otherwise the item is spawned below.
+                                        return;
                                     }
                                 }
-                                // Returns after the first unfinished premade quest, whether or not
-                                // it rewards the item, so at most one such quest is ever examined.
-                                return;
                             }
                         }
 
