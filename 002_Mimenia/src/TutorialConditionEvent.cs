@@ -26,7 +26,9 @@ public class TutorialConditionEvent : TutorialCondition {
 
     List<object> InvokeTargets = new List<object>();
     private EventInfo ev;
-    private Delegate del;
+    // One handler a target, so that in AllTargets mode each target counts once.
+    private List<Delegate> dels = new List<Delegate>();
+    private List<object> invokedTargets = new List<object>();
 
     public enum EventType {
         Static,
@@ -38,6 +40,7 @@ public class TutorialConditionEvent : TutorialCondition {
 
     protected override void Begin() {
         invokeCount = 0;
+        invokedTargets.Clear();
 
         // Static events are searched with the Static flag, and every other mode with Instance.
         ev = TargetType.Type.GetEvent(EventName, BindingFlags.Public | (Type == EventType.Static ? BindingFlags.Static : BindingFlags.Instance));
@@ -46,9 +49,6 @@ public class TutorialConditionEvent : TutorialCondition {
             Complete();
             return;
         }
-
-        // Delegates.Make builds a handler of the event's own delegate type that calls Invoked.
-        del = Delegates.Make(ev, Invoked);
 
         if (Type == EventType.Static) {
             // A null target tells the reflection API that the event is static.
@@ -86,7 +86,11 @@ public class TutorialConditionEvent : TutorialCondition {
             return;
         }
 
+        dels.Clear();
         foreach (object targ in InvokeTargets) {
+            // Delegates.Make builds a handler of the event's own delegate type that calls Invoked.
+            Delegate del = Delegates.Make(ev, () => Invoked(targ));
+            dels.Add(del);
             ev.AddEventHandler(targ, del);
         }
     }
@@ -94,18 +98,19 @@ public class TutorialConditionEvent : TutorialCondition {
     protected override void End() {
         // Assumes Begin reached the subscription step; after an early exit ev may be null.
         for (int i = InvokeTargets.Count - 1; i >= 0; i--) {
-            ev.RemoveEventHandler(InvokeTargets[i], del);
+            ev.RemoveEventHandler(InvokeTargets[i], dels[i]);
         }
     }
 
-    protected void Invoked() {
+    protected void Invoked(object _target) {
             Debug.Log("Invoked!");
 
         if (Type != EventType.AllTargets)
             Complete();
-        else {
-            // The counter is a byte, so AllTargets with more than 255 targets wraps around and
-            // never completes.
+        else if (!invokedTargets.Contains(_target)) {
+            // Each target counts once. The counter is a byte, so AllTargets with more than 255
+            // targets wraps around and never completes.
+            invokedTargets.Add(_target);
             invokeCount++;
             if (invokeCount >= InvokeTargets.Count)
                 Complete();
