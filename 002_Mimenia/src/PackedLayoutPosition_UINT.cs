@@ -18,7 +18,7 @@ public struct PackedLayoutPosition_UINT
 		maskSelect = ~(0xFFFFFFFF << _bitSize) << bitOffset;
 	}
 
-    public ushort Set(uint _pack, uint _value)
+    public uint Set(uint _pack, uint _value)
     {
         if (_value > maxValue)
         {
@@ -28,11 +28,10 @@ public struct PackedLayoutPosition_UINT
             );
         }
 
-        // The result is cast to ushort, so any bits above 15 are dropped.
-        return (ushort)((_pack & ~maskSelect) | _value << bitOffset);
+        return (_pack & ~maskSelect) | _value << bitOffset;
     }
 
-    public ushort Set(uint _pack, bool _value)
+    public uint Set(uint _pack, bool _value)
     {
         return Set(_pack, (uint)( _value? 1u: 0u ));
     }
