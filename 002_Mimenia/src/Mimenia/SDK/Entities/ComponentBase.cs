@@ -280,7 +280,7 @@ namespace Mimenia.SDK.Entities
 
 		public iComponentSettings DuplicateSettings([NotNull]iComponentSettings _settings, [NotNull]DatabaseEntry _entry)
 		{
-			return MakeSettings(_entry, _entry.Owner, _entry.GetCategoryKey());
+			return InitSettings(Instantiate((TSettings)_settings), _entry, _entry.Owner, _entry.id.ToString(), _entry.GetCategoryKey());
 		}
 
 		public void RemoveSettings(iComponentSettings _settings)
