@@ -40,10 +40,14 @@ public class TableItem : MonoBehaviour, IClickable
                 }
                 collider.isTrigger = true;
 
-                // Reapplies the sprite to size the new collider; Set returns early when the sprite
-                // is unchanged.
+                // Reapplies the sprite to size the new collider, keeping the drop; the sprite is
+                // cleared first, as Set returns early when the sprite is unchanged.
                 if (sprite!=null)
-                    Set(sprite.sprite);
+                {
+                    var current = sprite.sprite;
+                    sprite.sprite = null;
+                    Set(current, false);
+                }
             }
             else if (collider != null)
             {
