@@ -28,7 +28,6 @@ public class TutorialConditionEvent : TutorialCondition {
     private EventInfo ev;
     // One handler a target, so that in AllTargets mode each target counts once.
     private List<Delegate> dels = new List<Delegate>();
-    private List<object> invokedTargets = new List<object>();
 
     public enum EventType {
         Static,
@@ -40,7 +39,6 @@ public class TutorialConditionEvent : TutorialCondition {
 
     protected override void Begin() {
         invokeCount = 0;
-        invokedTargets.Clear();
 
         // Static events are searched with the Static flag, and every other mode with Instance.
         ev = TargetType.Type.GetEvent(EventName, BindingFlags.Public | (Type == EventType.Static ? BindingFlags.Static : BindingFlags.Instance));
@@ -107,10 +105,10 @@ public class TutorialConditionEvent : TutorialCondition {
 
         if (Type != EventType.AllTargets)
             Complete();
-        else if (!invokedTargets.Contains(_target)) {
-            // Each target counts once. The counter is a byte, so AllTargets with more than 255
-            // targets wraps around and never completes.
-            invokedTargets.Add(_target);
+        else {
+            // Each target counts once: its handler comes off as it fires. The counter is a byte,
+            // so AllTargets with more than 255 targets wraps around and never completes.
+            ev.RemoveEventHandler(_target, dels[InvokeTargets.IndexOf(_target)]);
             invokeCount++;
             if (invokeCount >= InvokeTargets.Count)
                 Complete();
